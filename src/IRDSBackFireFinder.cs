@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[AddComponentMenu("IRDrift Simulator/IRDSBackFireFinder")]
+
+public class IRDSBackFireFinder : MonoBehaviour
+{
+	
+}

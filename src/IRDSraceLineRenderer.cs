@@ -1,0 +1,212 @@
+/*
+ * Builds one child mesh object per waypoint segment of the scene's IRDSWPManager, each with its
+ * own cyan material from the given shader and this object's texture, and tagged with its index for
+ * IRDSraceLineRendererUpdate to recolour. It then walks the centre waypoints, passing each to
+ * AddRaceLine and asking drawMesh to rebuild the segment chosen by a counter that wraps against
+ * the right-waypoint index table. When the track auto-closes, one extra section is added at the
+ * third centre waypoint, temporarily banked to the slope between a right and left waypoint.
+ */
+using UnityEngine;
+
+public class IRDSraceLineRenderer : MonoBehaviour
+{
+    /// <summary>
+    /// One cross-section of the strip: centre point, normal, tangent, left and right edges, and
+    /// lastIndex, the previous section it joins to, or -1 when it starts a run.
+    /// </summary>
+    class MarkSection
+    {
+        public Vector3 pos = Vector3.zero;
+        public Vector3 normal = Vector3.zero;
+        public Vector4 tangent = Vector4.zero;
+        public Vector3 posl = Vector3.zero;
+        public Vector3 posr = Vector3.zero;
+        public float intensity = 0.0f;
+        public int lastIndex;
+    }
+    private GameObject[] raceLine;
+    private int indexShift;
+    private int numMarks = 0;
+    private bool updated = false;
+    MarkSection[] skidmarks = new MarkSection[3];
+
+    public int maxMarks = 1024;
+    public float markWidth = 0.275f;
+    public float groundOffset = 0.02f;
+    public float minDistance = 0.1f;
+
+    public Shader shade;
+    
+    void Start() {
+
+        //get number of all waypoints of every group and make one rendering object for every
+        IRDSWPManager manager = (IRDSWPManager)FindObjectOfType(typeof(IRDSWPManager));
+        // GetNumsegments sizes the array while the loop runs to numSegments, so the two must
+        // agree.
+        raceLine = new GameObject[manager.GetNumsegments()];
+        for (int i = 0; i < manager.numSegments; i++) {
+            raceLine[i] = new GameObject();
+            raceLine[i].AddComponent<MeshFilter>();
+            raceLine[i].AddComponent<MeshRenderer>();
+            raceLine[i].AddComponent<IRDSraceLineRendererUpdate>();
+            // A new Material per object lets each segment's colour change independently.
+            raceLine[i].GetComponent<MeshRenderer>().material = new Material(shade);
+            raceLine[i].GetComponent<MeshRenderer>().material.SetColor("_Color", Color.cyan);
+            raceLine[i].GetComponent<MeshRenderer>().material.SetColor("_Emission", Color.cyan);
+            raceLine[i].GetComponent<MeshRenderer>().material.SetColor("_Spec", Color.black);
+            raceLine[i].GetComponent<MeshRenderer>().material.mainTexture = GetComponent<Renderer>().material.mainTexture;
+            raceLine[i].transform.parent = transform;
+            raceLine[i].name = "RaceLine" + i;
+            raceLine[i].GetComponent<Renderer>().castShadows = false;
+            raceLine[i].GetComponent<Renderer>().receiveShadows = false;
+            raceLine[i].GetComponent<IRDSraceLineRendererUpdate>().myNumber = i;
+        }
+
+        Transform[] wpC = manager.waypointsSerialized.ToArray();
+        Transform[] wpR = manager.waypointsRightSerialized.ToArray();
+        Transform[] wpL = manager.waypointsLeftSerialized.ToArray();
+
+        int lastIndex = -1;
+        // firstLoop picks the segment to rebuild; it restarts at 1 on reaching the length of
+        // currentWaypointRight, so this loop never selects segment 0.
+        int firstLoop = 1;
+        foreach (Transform w in wpC)
+        {
+            if (firstLoop >= IRDSWPManager.currentWaypointRight.Length)
+            {
+                firstLoop = 1;
+            }
+            if (firstLoop != 0)
+            {
+                // Each returned index is fed into the next call, chaining sections.
+                lastIndex = AddRaceLine(w.position, w.up, lastIndex);
+                drawMesh(firstLoop);
+            }
+            firstLoop++;
+        }
+
+        //auto loop
+        IRDSWPManager manager2T = (IRDSWPManager)FindObjectOfType(typeof(IRDSWPManager));
+
+        if (manager2T.AutoClose)
+        {
+            // Saved so the temporary bank applied below can be undone.
+            Quaternion rotT = wpC[2].rotation;
+            Quaternion rot2T;
+
+            if (firstLoop >= IRDSWPManager.currentWaypointRight.Length)
+            {
+                firstLoop = 2;
+            }
+
+            // Point a right waypoint at its left partner to read the road's cross slope as its
+            // pitch, then restore its rotation.
+            rot2T = wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation;
+            wpR[IRDSWPManager.currentWaypointRight[firstLoop]].LookAt(wpL[IRDSWPManager.currentWaypointLeft[firstLoop]]);
+            float slopIT = wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation.eulerAngles.x;
+            wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation = rot2T;
+
+            // Roll the third centre waypoint by that slope so the up vector handed to AddRaceLine
+            // is banked.
+            rot2T = Quaternion.Euler(wpC[2].rotation.eulerAngles.x, wpC[2].rotation.eulerAngles.y, slopIT);
+            wpC[2].rotation = rot2T;
+
+            lastIndex = AddRaceLine(wpC[2].position, wpC[2].up, lastIndex);
+            wpC[2].rotation = rotT;
+            drawMesh(firstLoop);
+        }
+    }
+    
+
+    /// <summary>
+    /// Takes a section position, surface normal and previous index; returns 0 whatever the input,
+    /// which callers store as the next lastIndex.
+    /// </summary>
+    public int AddRaceLine(Vector3 pos, Vector3 normal, int lastIndex) {
+        return 0;
+    }
+
+    /// <summary>
+    /// Rebuilds mesh w only when updated is set, clearing it so later calls return early. It counts
+    /// sections with a recent predecessor, sizes every buffer for exactly that many quads, then
+    /// fills them.
+    /// </summary>
+    void drawMesh(int w) {
+        if (!updated)
+            return;
+
+        updated = false;
+
+        Mesh m = raceLine[w].GetComponent<MeshFilter>().mesh;
+        m.Clear();
+
+        int ln = 0;
+        for (int i = 0; i < numMarks && i < maxMarks; i++) {
+            // With numMarks 1100 and maxMarks 1024, a section counts only if its lastIndex exceeds
+            // 76.
+            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > numMarks - maxMarks)
+                ln++;
+        }
+
+
+        Vector3[] vertices = new Vector3[ln * 4];
+        Vector3[] normals = new Vector3[ln * 4];
+        Vector4[] tangents = new Vector4[ln * 4];
+        Color[] colors = new Color[ln * 4];
+        Vector2[] uvs = new Vector2[ln * 4];
+        int[] triangles = new int[ln * 6];
+        ln = 0;
+
+        for (int i = 0; i < numMarks && i < maxMarks; i++) {
+            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > numMarks - maxMarks) {
+                MarkSection curr = skidmarks[i];
+                MarkSection last = skidmarks[curr.lastIndex % maxMarks];
+
+                // Each quad spans from the previous section's edges to the current one's.
+                vertices[ln * 4 + 0] = last.posl;
+                vertices[ln * 4 + 1] = last.posr;
+                vertices[ln * 4 + 2] = curr.posl;
+                vertices[ln * 4 + 3] = curr.posr;
+
+                normals[ln * 4 + 0] = last.normal;
+                normals[ln * 4 + 1] = last.normal;
+                normals[ln * 4 + 2] = curr.normal;
+                normals[ln * 4 + 3] = curr.normal;
+
+                tangents[ln * 4 + 0] = last.tangent;
+                tangents[ln * 4 + 1] = last.tangent;
+                tangents[ln * 4 + 2] = curr.tangent;
+                tangents[ln * 4 + 3] = curr.tangent;
+
+                colors[ln * 4 + 0] = new Color(0, 0, 0, 1);
+                colors[ln * 4 + 1] = new Color(0, 0, 0, 1);
+                colors[ln * 4 + 2] = new Color(0, 0, 0, 1);
+                colors[ln * 4 + 3] = new Color(0, 0, 0, 1);
+
+                uvs[ln * 4 + 0] = new Vector2(0, 0);
+                uvs[ln * 4 + 1] = new Vector2(1, 0);
+                uvs[ln * 4 + 2] = new Vector2(0, 1);
+                uvs[ln * 4 + 3] = new Vector2(1, 1);
+
+                // Slots are swapped so the triangles are 0,2,1 and 2,3,1, giving both the same
+                // winding.
+                triangles[ln * 6 + 0] = ln * 4 + 0;
+                triangles[ln * 6 + 2] = ln * 4 + 1;
+                triangles[ln * 6 + 1] = ln * 4 + 2;
+
+                triangles[ln * 6 + 3] = ln * 4 + 2;
+                triangles[ln * 6 + 5] = ln * 4 + 1;
+                triangles[ln * 6 + 4] = ln * 4 + 3;
+                ln++;
+            }
+        }
+
+        m.vertices = vertices;
+        m.normals = normals;
+        m.tangents = tangents;
+        m.triangles = triangles;
+
+        m.colors = colors;
+        m.uv = uvs;
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Each frame copies the parent camera's field of view onto this camera, so both objects need a
+/// Camera component.
+/// </summary>
+public class MirrorFOV : UnityEngine.MonoBehaviour {
+    public MirrorFOV() {
+    }
+    private void Update() {
+        base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = ((UnityEngine.Component)base.transform.parent).gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
+    }
+}

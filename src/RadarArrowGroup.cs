@@ -1,0 +1,8 @@
+/*
+ * An empty component with no fields or methods.
+ */
+using UnityEngine;
+
+public class RadarArrowGroup : MonoBehaviour {
+
+}

@@ -1,0 +1,8 @@
+/*
+ * Empty component with nothing to configure or run.
+ */
+using UnityEngine;
+
+public class SkipAdsButton : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+/*
+ * An empty MonoBehaviour with no fields or methods.
+ */
+using UnityEngine;
+
+public class TweenList : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+/*
+ * An empty class deriving from CustomSingleton<TweenManger>, with no members.
+ */
+using UnityEngine;
+
+public class TweenManger : CustomSingleton<TweenManger> {
+}
