@@ -40,17 +40,14 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 	private IRDSCarControllerAI playerCar;
 	private IRDSCarControllInput playerInput;
 
+	// Before the physics step too, so that the player's car is known when its triggers first fire.
+	void FixedUpdate () {
+		takePlayerCar();
+	}
+
 	void Update () {
-		LevelClass active = CustomUnitySingleton<LevelContainer>.Instance.activeLevel;
-		if (active == null || !active.gameObject.activeInHierarchy) {
-			return;
-		}
-		IRDSCarControllerAI car = findPlayerCar(active);
-		// A player car other than the one held means the level has placed new cars: a new race.
-		if (car != null && car != playerCar) {
-			startRace(active, car);
-		}
-		if (level != active || playerCar == null) {
+		LevelClass active = takePlayerCar();
+		if (active == null || level != active || playerCar == null) {
 			return;
 		}
 		if (currentState == ParkingState.Start && IRDSStatistics.GetCanRace()) {
@@ -85,6 +82,19 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 		failReasonIndex = reason;
 		endRace();
 		continuePanel.playTween(true, null, true, -1);
+	}
+
+	private LevelClass takePlayerCar () {
+		LevelClass active = CustomUnitySingleton<LevelContainer>.Instance.activeLevel;
+		if (active == null || !active.gameObject.activeInHierarchy) {
+			return null;
+		}
+		IRDSCarControllerAI car = findPlayerCar(active);
+		// A player car other than the one held means the level has placed new cars: a new race.
+		if (car != null && car != playerCar) {
+			startRace(active, car);
+		}
+		return active;
 	}
 
 	private IRDSCarControllerAI findPlayerCar (LevelClass active) {

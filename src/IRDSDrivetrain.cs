@@ -36,8 +36,9 @@ public class IRDSDrivetrain : MonoBehaviour {
 	public bool automaticClucth = true;
 	/// <summary>Blip the throttle on downshifts to match the new gear's speed.</summary>
 	public bool autoHeel_ToeBrakeTech;
-	// The automatic gearbox's thresholds (IRDSCarControllInput), as shares of gearSpeed and of the throttle.
-	public float shiftUpRpmPercent = 0.9f;
+	// The automatic gearbox's thresholds (IRDSCarControllInput), as shares of gearSpeed and of the throttle
+	// (gearSpeed has no wheel slip, so a car at full throttle in first tops out below it).
+	public float shiftUpRpmPercent = 0.85f;
 	public float maxRPMPercentageToShiftUp = 0.97f;
 	public float minThrottleToShiftup = 0.1f;
 	public float shiftDownRpmPercent = 0.55f;

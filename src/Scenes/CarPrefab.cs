@@ -29,8 +29,10 @@ public static class CarPrefab {
 		GameObject car = Make(n, false);
 		car.AddComponent<RoadCheck>();
 		BoxCollider cargo = SceneKit.Add<BoxCollider>("Cargo", car.transform);
-		cargo.transform.localPosition = new Vector3(0f, 1.4f, 0f);
-		cargo.size = new Vector3(1.6f, 0.5f, 4.4f);
+		// A long crate on the roof rack, above the other cars' cabins and just past both bumpers:
+		// a wall or a roll hits it.
+		cargo.transform.localPosition = new Vector3(0f, 1.9f, 0f);
+		cargo.size = new Vector3(1.4f, 0.4f, 4.6f);
 		cargo.gameObject.AddComponent<FrailPackage>();
 		return car;
 	}

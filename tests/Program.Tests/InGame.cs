@@ -52,6 +52,37 @@ namespace Program.Tests {
 			EngineHost.Frame();
 		}
 
+		/// <summary>Drives the player's car along the track's centre line through the keyboard axes
+		/// that GameController reads, as a player would, for that many seconds of game time or until
+		/// the race ends for the player.</summary>
+		public static void Drive (float seconds, float bendSpeed = 14f) {
+			GameHud hud = CustomUnitySingleton<GameHud>.Instance;
+			float stuck = 0f;
+			for (float t = 0f; t < seconds && hud.currentState != GameHud.ParkingState.End; t += 0.1f) {
+				Transform car = hud.player.transform;
+				float speed = hud.player.GetComponent<IRDSCarControllInput>().GetCarSpeed();
+				Vector3 p = car.position, heading;
+				bool bend, bendAhead = false;
+				float best = 0f, bestDistance = float.MaxValue;
+				for (float s = 0f; s < RaceTrack.Length; s += 0.5f) {
+					float d = (RaceTrack.Point(s, out heading, out bend) - new Vector3(p.x, 0f, p.z)).sqrMagnitude;
+					if (d < bestDistance) { bestDistance = d; best = s; }
+				}
+				for (float ahead = 0f; ahead < 25f && !bendAhead; ahead += 1f) RaceTrack.Point(best + ahead, out heading, out bendAhead);
+				Vector3 to = RaceTrack.Point(best + 6f + speed * 0.5f, out heading, out bend) - p;
+				Vector3 forward = car.forward;
+				float angle = Vector3.Angle(new Vector3(forward.x, 0f, forward.z), new Vector3(to.x, 0f, to.z)) * Mathf.Sign(Vector3.Cross(forward, to).y);
+				// Against a wall: back away for two seconds, steering the other way.
+				stuck = speed < 1f && hud.currentState == GameHud.ParkingState.Game ? stuck + 0.1f : stuck > 1f ? stuck + 0.1f : 0f;
+				if (stuck > 3f) stuck = 0f;
+				Input.SetAxis("Horizontal", Mathf.Clamp(angle / 20f, -1f, 1f) * (stuck > 1f ? -1f : 1f));
+				Input.SetAxis("Vertical", stuck > 1f || bendAhead && speed > bendSpeed ? -1f : 1f);
+				EngineHost.Wait(0.1f);
+			}
+			Input.SetAxis("Horizontal", 0f);
+			Input.SetAxis("Vertical", 0f);
+		}
+
 		public static T Awake<T> () where T : Component {
 			return new GameObject(typeof(T).Name).AddComponent<T>();
 		}
