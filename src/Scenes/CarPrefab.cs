@@ -27,7 +27,11 @@ public static class CarPrefab {
 	/// (RoadCheck) and carries the cargo that must not be hit (FrailPackage).</summary>
 	public static Object Build (int n) {
 		GameObject car = Make(n, false);
-		car.AddComponent<RoadCheck>();
+		// Under the body: it touches only what the car stands on (the ground, the off-road strip).
+		BoxCollider road = SceneKit.Add<BoxCollider>("RoadCheck", car.transform);
+		road.isTrigger = true;
+		road.size = new Vector3(1.6f, 0.4f, 3.8f);
+		road.gameObject.AddComponent<RoadCheck>();
 		BoxCollider cargo = SceneKit.Add<BoxCollider>("Cargo", car.transform);
 		// A long crate on the roof rack, above the other cars' cabins and just past both bumpers:
 		// a wall or a roll hits it.
