@@ -91,6 +91,29 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void TheTyresGripLessOnGrassSoTheCarAcceleratesSlowerThere () {
+			GameHud hud = Race(0, 0);
+			Transform car = hud.player.transform;
+			Rigidbody body = car.GetComponent<Rigidbody>();
+			IRDSCarControllInput input = car.GetComponent<IRDSCarControllInput>();
+			float[] speeds = new float[2];
+			for (int run = 0; run < 2; run++) {
+				Input.SetAxis("Vertical", 1f);
+				EngineHost.Wait(2.5f);
+				speeds[run] = input.GetCarSpeed();
+				foreach (IRDSWheel wheel in car.GetComponentsInChildren<IRDSWheel>()) Assert.Equal(run == 0 ? -1 : -2, wheel.materialIndex);
+				// Then from a standstill in the infield, on the grass, heading the same way.
+				Input.SetAxis("Vertical", 0f);
+				car.position = new Vector3(0f, car.position.y + 0.2f, -20f);
+				car.rotation = Quaternion.identity;
+				body.velocity = body.angularVelocity = Vector3.zero;
+				foreach (IRDSWheel wheel in car.GetComponentsInChildren<IRDSWheel>()) wheel.angularVelocity = 0f;
+				EngineHost.Wait(0.5f);
+			}
+			Assert.True(speeds[1] < speeds[0] * 0.9f, speeds[0] + " on the track, " + speeds[1] + " on grass");
+		}
+
+		[Fact]
 		public void TheCameraFollowsThePlayerThenTheCarItIsTurnedTo () {
 			GameHud hud = Race(0, 5);
 			IRDSCarCamera camera = hud.statistics[0].GetCarCamera();
