@@ -1328,10 +1328,11 @@ public class IRDSCarControllerAI : MonoBehaviour {
         {
             OpponentsVar[i].OpponentsVar.Remove(this);
         }
-        gameObject.layer = Mathf.RoundToInt(Mathf.Log(waypointscharged.dnfLayer.value, 2));
+        int dnfLayer = Mathf.RoundToInt(Mathf.Log(waypointscharged.dnfLayer.value, 2));
+        gameObject.layer = dnfLayer;
         foreach (Transform myTransform in gameObject.GetComponentsInChildren<Transform>())
         {
-            myTransform.gameObject.layer = Mathf.RoundToInt(Mathf.Log(waypointscharged.dnfLayer.value, 2));
+            myTransform.gameObject.layer = dnfLayer;
         }
     }
 

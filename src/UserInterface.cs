@@ -146,7 +146,7 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 	}
 
 	private void switchScreen(ScreenName screen) {
-		// Leaving the race stops it: its level's object goes off until a level is started again.
+		// Leaving the race stops it: its cars and its copy of the level go.
 		if (screen != ScreenName.Game && CustomUnitySingleton<LevelContainer>.hasInstance) {
 			CustomUnitySingleton<LevelContainer>.Instance.stopActiveLevel();
 		}

@@ -23,6 +23,10 @@ public static class CarPrefab {
 		return "Car" + n + "Level0";
 	}
 
+	public static string AIName (int n) {
+		return "Car" + n + "AI";
+	}
+
 	/// <summary>The player's version, under "Cars": it also checks the ground it drives on
 	/// (RoadCheck) and carries the cargo that must not be hit (FrailPackage).</summary>
 	public static Object Build (int n) {
@@ -44,7 +48,7 @@ public static class CarPrefab {
 	/// <summary>The AI drivers' version, under "AICars" (IRDSLevelLoadVariables.carsFolders).</summary>
 	public static Object BuildAI (int n) {
 		GameObject car = Make(n, false);
-		car.name = "Car" + n + "AI";
+		car.name = AIName(n);
 		return car;
 	}
 

@@ -10,7 +10,7 @@ public static class GameResources {
 		for (int n = 0; n < CarPrefab.Count; n++) {
 			int car = n;
 			EngineHost.RegisterResource("Cars/" + CarPrefab.Name(car), () => CarPrefab.Build(car));
-			EngineHost.RegisterResource("AICars/Car" + car + "AI", () => CarPrefab.BuildAI(car));
+			EngineHost.RegisterResource("AICars/" + CarPrefab.AIName(car), () => CarPrefab.BuildAI(car));
 		}
 		EngineHost.RegisterResource("Efectos/BackFireParticles", BackFireParticlesPrefab.Build);
 	}

@@ -5,8 +5,7 @@
  * per track of a pack (DataManager.currentLevel 0 to 5), each a circuit of its own (RaceTrack) with
  * one of the race modes LevelClass.raceModes selects; the circuit race has a pit lane, the sprint a
  * sub-track. Each race opens with the camera's fly-over, which a key (a tap) ends. The race screen
- * holds GameHud with each level's IRDSStatistics; its result panels are placeholders (GameSceneHud
- * replaces them).
+ * holds GameHud with each level's IRDSStatistics; GameSceneHud adds its HUD and result panels.
  */
 using UnityEngine;
 
@@ -46,17 +45,8 @@ public static class GameSceneRace {
 		GameObject screen = SceneKit.UI("Game", canvas);
 		GameHud hud = screen.AddComponent<GameHud>();
 		hud.statistics = statistics;
-		hud.completePanel = Panel("CompletePanel", screen.transform);
-		hud.failPanel = Panel("FailPanel", screen.transform);
-		hud.continuePanel = Panel("ContinuePanel", screen.transform);
 		screen.SetActive(false);
 		ui.screens[(int)ScreenName.Game] = screen;
-	}
-
-	static GameObject Panel(string name, Transform parent) {
-		GameObject panel = SceneKit.UI(name, parent);
-		panel.SetActive(false);
-		return panel;
 	}
 
 	/// <summary>The race settings every level shares: the player's car and controls, the AI drivers

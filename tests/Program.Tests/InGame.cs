@@ -63,11 +63,8 @@ namespace Program.Tests {
 				float speed = hud.player.GetComponent<IRDSCarControllInput>().GetCarSpeed();
 				Vector3 p = car.position, heading;
 				bool bend, bendAhead = false;
-				float best = 0f, bestDistance = float.MaxValue;
-				for (float s = 0f; s < RaceTrack.Length; s += 0.5f) {
-					float d = (RaceTrack.Point(s, out heading, out bend) - new Vector3(p.x, 0f, p.z)).sqrMagnitude;
-					if (d < bestDistance) { bestDistance = d; best = s; }
-				}
+				float off;
+				float best = Nearest(p, out off);
 				for (float ahead = 0f; ahead < 25f && !bendAhead; ahead += 1f) RaceTrack.Point(best + ahead, out heading, out bendAhead);
 				Vector3 to = RaceTrack.Point(best + 6f + speed * 0.5f, out heading, out bend) - p;
 				Vector3 forward = car.forward;
@@ -81,6 +78,20 @@ namespace Program.Tests {
 			}
 			Input.SetAxis("Horizontal", 0f);
 			Input.SetAxis("Vertical", 0f);
+		}
+
+		/// <summary>Where along the track's centre line (to half a metre) its point nearest p lies, and
+		/// how far p is off it across the ground.</summary>
+		public static float Nearest (Vector3 p, out float off) {
+			Vector3 heading;
+			bool bend;
+			float best = 0f, bestDistance = float.MaxValue;
+			for (float s = 0f; s < RaceTrack.Length; s += 0.5f) {
+				float d = (RaceTrack.Point(s, out heading, out bend) - new Vector3(p.x, 0f, p.z)).sqrMagnitude;
+				if (d < bestDistance) { bestDistance = d; best = s; }
+			}
+			off = Mathf.Sqrt(bestDistance);
+			return best;
 		}
 
 		public static T Awake<T> () where T : Component {

@@ -20,14 +20,9 @@ namespace Program.Tests {
 		}
 
 		static float OffCentre (Vector3 position) {
-			Vector3 heading;
-			bool bend;
-			float best = float.MaxValue;
-			for (float s = 0f; s < RaceTrack.Length; s += 0.5f) {
-				Vector3 point = RaceTrack.Point(s, out heading, out bend);
-				best = Mathf.Min(best, new Vector2(point.x - position.x, point.z - position.z).magnitude);
-			}
-			return best;
+			float off;
+			InGame.Nearest(position, out off);
+			return off;
 		}
 
 		[Theory]
