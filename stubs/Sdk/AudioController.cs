@@ -3,7 +3,7 @@
 // once found); DoesInstanceExist tells whether there is one. It creates none.
 // AudioController: a component (the scene must hold one) that plays nothing. It keeps, by audio id,
 // what is playing (Play adds, Stop removes at once whatever the fade length, PlayMusic replaces the
-// current music track) and the volume set per category. With no AudioController in the scene the
+// current music track); category volumes it ignores. With no AudioController in the scene the
 // static calls do nothing and IsPlaying answers false. No clips, fades, pools or playlists.
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,7 +25,6 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBe
 
 public class AudioController : SingletonMonoBehaviour<AudioController> {
 	readonly HashSet<string> playing = new HashSet<string>();
-	readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 	string currentMusic;
 
 	public static void Play (string audioID) {
@@ -53,8 +52,5 @@ public class AudioController : SingletonMonoBehaviour<AudioController> {
 		return ac != null && ac.playing.Contains(audioID);
 	}
 
-	public static void SetCategoryVolume (string name, float volume) {
-		AudioController ac = Instance;
-		if (ac != null) ac.categoryVolumes[name] = volume;
-	}
+	public static void SetCategoryVolume (string name, float volume) { }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Google Universal Analytics client (GoogleUniversalAnalytics) that
 // SeltetorGoogleAnalytics drives. It sends nothing over the network and writes no offline cache
-// file: every hit it would send (its type and its Measurement Protocol parameters) is appended to
+// file: every hit it would send (its Measurement Protocol parameters) is appended to
 // the public list sentHits, and printed with Debug.Log when the static flag logHits is on (the
 // setting ANALYTICS_LOG_HITS=1).
 // Hits are dropped (not recorded) while analyticsDisabled is set or before initialize. The
@@ -12,9 +12,8 @@ using UnityEngine;
 public class GoogleUniversalAnalytics {
 	public enum HitType { Screenview, Event, Transaction, Exception }
 
-	// One recorded hit: its type and parameters in the order they were added.
+	// One recorded hit: its parameters in the order they were added.
 	public class Hit {
-		public HitType type;
 		public readonly List<KeyValuePair<string, string>> parameters = new List<KeyValuePair<string, string>>();
 
 		public override string ToString () {
@@ -59,7 +58,7 @@ public class GoogleUniversalAnalytics {
 	public void closeOfflineCacheFile () { }
 
 	public void beginHit (HitType type) {
-		pending = new Hit { type = type };
+		pending = new Hit();
 		add("v", "1");
 		add("tid", trackingID);
 		add("cid", clientID);

@@ -1,8 +1,7 @@
 // Stand-in for the plugin's cross-platform billing: UM_InAppPurchaseManager, UM_InAppProduct and the
 // results it hands on (UM_BaseResult, UM_PurchaseResult). It is a store that is never reached and
 // ALWAYS answers unpaid:
-// - Init: the connection fails (OnBillingConnectFinishedAction gets a failed result); IsConnected
-//   stays false.
+// - Init: the connection fails (OnBillingConnectFinishedAction gets a failed result).
 // - Purchase(id): OnPurchaseFlowFinishedAction gets a failed result for that product, at once.
 // - RestorePurchases: nothing is restored; OnRestoreFinishedAction gets a failed result, at once.
 // - GetProductById(id): the product with that id from InAppProducts, added on first ask (the
@@ -25,7 +24,6 @@ public class UM_BaseResult {
 	public UM_BaseResult (bool isSuccess) { this.isSuccess = isSuccess; }
 
 	public bool isSuccess { get; private set; }
-	public bool isFailure { get { return !isSuccess; } }
 }
 
 public class UM_PurchaseResult : UM_BaseResult {
@@ -40,8 +38,6 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager> {
 	public event Action<UM_BaseResult> OnRestoreFinishedAction;
 
 	public readonly List<UM_InAppProduct> InAppProducts = new List<UM_InAppProduct>();
-
-	public bool IsConnected { get { return false; } }
 
 	public void Init () {
 		if (OnBillingConnectFinishedAction != null) OnBillingConnectFinishedAction(new UM_BaseResult(false));

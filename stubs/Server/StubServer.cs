@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -125,55 +124,7 @@ namespace Server {
 			return File.ReadAllText(file).Replace("{server}", BaseAddress);
 		}
 
-		// A blank placeholder image: a 256 x 256 light grey PNG (8-bit RGB), made once.
-		static readonly byte[] BlankPng = MakePng(256, 256, 0xE0);
-
-		static byte[] MakePng (int width, int height, byte grey) {
-			byte[] raw = new byte[height * (1 + width * 3)];
-			for (int y = 0; y < height; y++) {
-				int row = y * (1 + width * 3);
-				raw[row] = 0; // filter type None
-				for (int i = 1; i <= width * 3; i++) raw[row + i] = grey;
-			}
-			MemoryStream packed = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true)) z.Write(raw, 0, raw.Length);
-
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			byte[] header = new byte[13];
-			WriteBigEndian(header, 0, (uint)width);
-			WriteBigEndian(header, 4, (uint)height);
-			header[8] = 8;  // bit depth
-			header[9] = 2;  // colour type RGB
-			WriteChunk(png, "IHDR", header);
-			WriteChunk(png, "IDAT", packed.ToArray());
-			WriteChunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void WriteChunk (Stream s, string type, byte[] data) {
-			byte[] word = new byte[4];
-			WriteBigEndian(word, 0, (uint)data.Length);
-			s.Write(word, 0, 4);
-			byte[] typed = new byte[4 + data.Length];
-			Encoding.ASCII.GetBytes(type, 0, 4, typed, 0);
-			Array.Copy(data, 0, typed, 4, data.Length);
-			s.Write(typed, 0, typed.Length);
-			WriteBigEndian(word, 0, Crc32(typed));
-			s.Write(word, 0, 4);
-		}
-
-		static void WriteBigEndian (byte[] b, int at, uint v) {
-			b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v;
-		}
-
-		static uint Crc32 (byte[] data) {
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in data) {
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-			}
-			return ~crc;
-		}
+		// A blank placeholder image: a 1 x 1 light grey PNG.
+		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGN4AAAA4gDhFXZEAAAAAABJRU5ErkJggg==");
 	}
 }

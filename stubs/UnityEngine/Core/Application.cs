@@ -1,8 +1,7 @@
 // Stand-in for the engine's Application: a mobile player (Android) that is playing; scene loads go
-// to EngineHost's registry at the end of the frame; OpenURL prints the address and records it;
+// to EngineHost's registry at the end of the frame; OpenURL prints the address;
 // Quit asks the host to stop; persistentDataPath is the data folder EngineHost.DataPath names.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine {
@@ -23,20 +22,13 @@ namespace UnityEngine {
 
 		internal static int loadedLevelIndex = -1;
 
-		/// <summary>Every address OpenURL was given, in order (the host and tests read it).</summary>
-		public static readonly List<string> OpenedUrls = new List<string>();
-
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isWebPlayer { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string unityVersion { get { return "5.3.4f1"; } }
-		public static string version { get { return "1.0"; } }
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 
 		public static string persistentDataPath {
 			get {
@@ -46,16 +38,12 @@ namespace UnityEngine {
 		}
 
 		public static int loadedLevel { get { return loadedLevelIndex; } }
-		public static string loadedLevelName { get { return EngineHost.SceneName(loadedLevelIndex); } }
 		public static int levelCount { get { return EngineHost.SceneCount; } }
 
-		public static void LoadLevel (int index) { EngineHost.RequestLoad(index); }
-		public static void LoadLevel (string name) { EngineHost.RequestLoad(EngineHost.SceneIndex(name)); }
 		public static AsyncOperation LoadLevelAsync (int index) { return EngineHost.RequestLoad(index); }
 		public static AsyncOperation LoadLevelAsync (string name) { return EngineHost.RequestLoad(EngineHost.SceneIndex(name)); }
 
 		public static void OpenURL (string url) {
-			OpenedUrls.Add(url);
 			Console.Out.WriteLine("OpenURL: " + url);
 		}
 

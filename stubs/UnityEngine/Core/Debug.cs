@@ -11,14 +11,9 @@ namespace UnityEngine {
 		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log (object message) { Write(LogType.Log, message); }
-		public static void Log (object message, Object context) { Write(LogType.Log, message); }
-		public static void LogFormat (string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning (object message) { Write(LogType.Warning, message); }
-		public static void LogWarning (object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError (object message) { Write(LogType.Error, message); }
-		public static void LogError (object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException (Exception exception) { Write(LogType.Exception, exception); }
-		public static void LogException (Exception exception, Object context) { Write(LogType.Exception, exception); }
 
 		static void Write (LogType type, object message) {
 			string text = message == null ? "Null" : message.ToString();
@@ -28,11 +23,7 @@ namespace UnityEngine {
 			Application.RaiseLog(text, message is Exception ? ((Exception)message).StackTrace : "", type);
 		}
 
-		public static void DrawLine (Vector3 start, Vector3 end) { }
 		public static void DrawLine (Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine (Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay (Vector3 start, Vector3 dir) { }
-		public static void DrawRay (Vector3 start, Vector3 dir, Color color) { }
 		public static void Break () { }
 	}
 }

@@ -62,8 +62,6 @@ namespace UnityEngine {
 			return -1;
 		}
 
-		internal static string SceneName (int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : ""; }
-
 		/// <summary>Registers what Resources.Load answers for a path (a prefab builder, a text asset, ...).</summary>
 		public static void RegisterResource (string path, Func<Object> build) {
 			resourceBuilders[path] = build;
@@ -190,7 +188,6 @@ namespace UnityEngine {
 			pendingLoad = -1;
 			pendingOperation = null;
 			Errors.Clear();
-			Application.OpenedUrls.Clear();
 			QuitRequested = false;
 			Time.Reset();
 			Input.Reset();
@@ -361,7 +358,7 @@ namespace UnityEngine {
 				object result = m.Invoke(c, args);
 				IEnumerator routine = result as IEnumerator;
 				if (routine != null && c is MonoBehaviour && m.ReturnType == typeof(IEnumerator) && IsMessage(m.Name))
-					return StartCoroutine((MonoBehaviour)c, routine, m.Name);
+					return StartCoroutine((MonoBehaviour)c, routine);
 				return result;
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException ?? e);
@@ -410,11 +407,10 @@ namespace UnityEngine {
 
 		// ---- coroutines ----
 
-		internal static Coroutine StartCoroutine (MonoBehaviour owner, IEnumerator routine, string methodName) {
+		internal static Coroutine StartCoroutine (MonoBehaviour owner, IEnumerator routine) {
 			Coroutine co = new Coroutine();
 			co.owner = owner;
 			co.routine = routine;
-			co.methodName = methodName;
 			co.stack.Push(routine);
 			if (!owner.owner.activeInHierarchy) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -495,10 +491,6 @@ namespace UnityEngine {
 			invokes.RemoveAll(e => e.target == target && (method == null || e.method == method));
 		}
 
-		internal static bool IsInvoking (MonoBehaviour target, string method) {
-			return invokes.Exists(e => e.target == target && (method == null || e.method == method));
-		}
-
 		static void RunInvokes () {
 			foreach (InvokeEntry e in invokes.ToArray()) {
 				if (!invokes.Contains(e) || e.time > Time.time + 1e-5f) continue;
@@ -527,7 +519,6 @@ namespace UnityEngine {
 			}
 			foreach (GameObject root in Roots()) if (!root.keepOnLoad) DestroyNow(root);
 			Application.loadedLevelIndex = index;
-			Time.LevelLoaded();
 			deferring++;
 			try {
 				scenes[index].Value();
@@ -546,8 +537,5 @@ namespace UnityEngine {
 	public class AsyncOperation : YieldInstruction {
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; }
-		public int priority { get; set; }
 	}
 }

@@ -68,11 +68,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool active {
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive (bool value) {
 			if (activeFlag == value) return;
 			bool before = activeInHierarchy;
@@ -115,12 +110,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T> () { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component GetComponent (string type) {
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-
 		public Component[] GetComponents (Type type) {
 			List<Component> list = new List<Component>();
 			foreach (Component c in components)
@@ -140,23 +129,11 @@ namespace UnityEngine {
 
 		public T GetComponentInChildren<T> (bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-		public Component GetComponentInChildren (Type type) { return GetComponentInChildren(type, false); }
-
 		public Component GetComponentInChildren (Type type, bool includeInactive) {
 			List<Component> found = new List<Component>();
 			CollectInChildren(transform, type, includeInactive, found, true);
 			return found.Count > 0 ? found[0] : null;
 		}
-
-		public Component[] GetComponentsInChildren (Type type, bool includeInactive) {
-			List<Component> found = new List<Component>();
-			CollectInChildren(transform, type, includeInactive, found, false);
-			Array arr = Array.CreateInstance(type.IsSubclassOf(typeof(Component)) || type == typeof(Component) ? type : typeof(Component), found.Count);
-			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
-			return (Component[])arr;
-		}
-
-		public Component[] GetComponentsInChildren (Type type) { return GetComponentsInChildren(type, false); }
 
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T>(false); }
 
@@ -193,36 +170,13 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T> (bool includeInactive = false) {
-			List<Component> found = new List<Component>();
-			for (Transform t = transform; (object)t != null; t = t.parentTransform) {
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				found.AddRange(t.gameObject.GetComponents(typeof(T)));
-			}
-			return ToArray<T>(found);
-		}
-
 		// ---- messages ----
-
-		public void SendMessage (string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage (string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
 		public void SendMessage (string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage (string methodName, object value, SendMessageOptions options) {
 			if (!EngineHost.SendToObject(this, methodName, value, true) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage (string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			foreach (Transform t in transform.GetComponentsInChildren<Transform>())
-				EngineHost.SendToObject(t.gameObject, methodName, parameter, true);
-		}
-
-		public void SendMessageUpwards (string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			for (Transform t = transform; (object)t != null; t = t.parentTransform)
-				EngineHost.SendToObject(t.gameObject, methodName, value, true);
 		}
 
 		// ---- search ----
@@ -250,21 +204,6 @@ namespace UnityEngine {
 			foreach (GameObject go in EngineHost.AllObjects())
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
-		}
-
-		public static GameObject FindWithTag (string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag (string tag) {
-			foreach (GameObject go in EngineHost.AllObjects())
-				if (go.tagName == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag (string tag) {
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.AllObjects())
-				if (go.tagName == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
 		}
 	}
 }

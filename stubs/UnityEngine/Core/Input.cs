@@ -1,5 +1,5 @@
 // Stand-in for the engine's Input: what the host sets. Axes and buttons by name (0 or false when
-// never set), keys (a press is down for one frame, then up the next), touches and acceleration.
+// never set), keys (a press is down for one frame, then up the next) and acceleration; no touches.
 using System;
 using System.Collections.Generic;
 
@@ -19,11 +19,8 @@ namespace UnityEngine {
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
 	public struct Touch {
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input {
@@ -32,28 +29,20 @@ namespace UnityEngine {
 		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> releaseNext = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly List<Touch> touches = new List<Touch>();
 
 		public static Vector3 acceleration { get; set; }
 		public static bool multiTouchEnabled { get; set; }
 		public static DeviceOrientation deviceOrientation { get; set; }
-		public static Vector3 mousePosition { get; set; }
 
 		public static bool GetKey (KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown (KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp (KeyCode key) { return up.Contains(key); }
-		public static bool GetKey (string name) { return GetKey(Parse(name)); }
-		public static bool GetKeyDown (string name) { return GetKeyDown(Parse(name)); }
-		public static bool GetKeyUp (string name) { return GetKeyUp(Parse(name)); }
 		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		public static float GetAxis (string axisName) {
 			float v;
 			return axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
-
-		public static float GetAxisRaw (string axisName) { return GetAxis(axisName); }
 
 		// A button is an axis whose value is not 0; its down and up are the frame it changes.
 		public static bool GetButton (string buttonName) { return GetAxis(buttonName) != 0f; }
@@ -62,11 +51,8 @@ namespace UnityEngine {
 		static readonly HashSet<string> buttonDown = new HashSet<string>();
 		static readonly HashSet<string> buttonUp = new HashSet<string>();
 
-		public static int touchCount { get { return touches.Count; } }
-		public static Touch GetTouch (int index) { return touches[index]; }
-		public static bool GetMouseButton (int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown (int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp (int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch (int index) { throw new ArgumentOutOfRangeException("index"); }
 
 		public static KeyCode Parse (string name) {
 			KeyCode key;
@@ -109,11 +95,6 @@ namespace UnityEngine {
 			if (!now && was) buttonUp.Add(name);
 		}
 
-		public static void SetTouches (params Touch[] current) {
-			touches.Clear();
-			touches.AddRange(current);
-		}
-
 		internal static void EndFrame () {
 			down.Clear();
 			up.Clear();
@@ -125,7 +106,7 @@ namespace UnityEngine {
 
 		internal static void Reset () {
 			held.Clear(); down.Clear(); up.Clear(); releaseNext.Clear();
-			axes.Clear(); buttonDown.Clear(); buttonUp.Clear(); touches.Clear();
+			axes.Clear(); buttonDown.Clear(); buttonUp.Clear();
 			acceleration = Vector3.zero;
 		}
 	}

@@ -29,7 +29,6 @@ namespace UnityEngine {
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal object waitingOn;
@@ -41,29 +40,12 @@ namespace UnityEngine {
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal bool started;
 
-		public bool useGUILayout { get; set; }
-
 		public static void print (object message) { Debug.Log(message); }
 
-		public Coroutine StartCoroutine (IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-
-		public Coroutine StartCoroutine (string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine (string methodName, object value) {
-			IEnumerator routine = EngineHost.CallMethod(this, methodName, value) as IEnumerator;
-			return routine == null ? null : EngineHost.StartCoroutine(this, routine, methodName);
-		}
+		public Coroutine StartCoroutine (IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
 
 		public void StopCoroutine (IEnumerator routine) {
 			foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) EngineHost.StopCoroutine(c);
-		}
-
-		public void StopCoroutine (Coroutine routine) {
-			if (routine != null) EngineHost.StopCoroutine(routine);
-		}
-
-		public void StopCoroutine (string methodName) {
-			foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) EngineHost.StopCoroutine(c);
 		}
 
 		public void StopAllCoroutines () {
@@ -74,13 +56,7 @@ namespace UnityEngine {
 
 		public void InvokeRepeating (string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
 
-		public void CancelInvoke () { EngineHost.CancelInvoke(this, null); }
-
 		public void CancelInvoke (string methodName) { EngineHost.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking (string methodName) { return EngineHost.IsInvoking(this, methodName); }
-
-		public bool IsInvoking () { return EngineHost.IsInvoking(this, null); }
 	}
 
 	public class ScriptableObject : Object {

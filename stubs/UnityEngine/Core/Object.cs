@@ -7,8 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
-
 	public class Object {
 		static int nextId = 1;
 		internal int instanceId = nextId++;
@@ -19,8 +17,6 @@ namespace UnityEngine {
 			get { return objectName; }
 			set { objectName = value; }
 		}
-
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID () { return instanceId; }
 
@@ -60,8 +56,6 @@ namespace UnityEngine {
 			EngineHost.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate (Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-
 		public static void DontDestroyOnLoad (Object target) {
 			GameObject go = target as GameObject;
 			if ((object)go == null && target is Component) go = ((Component)target).gameObject;
@@ -76,12 +70,6 @@ namespace UnityEngine {
 			return Cloner.Clone(original, null, false, position, rotation);
 		}
 
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation, Transform parent) {
-			return Cloner.Clone(original, parent, true, position, rotation);
-		}
-
-		public static Object Instantiate (Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-
 		public static Object Instantiate (Object original, Transform parent, bool instantiateInWorldSpace) {
 			return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
 		}
@@ -91,8 +79,6 @@ namespace UnityEngine {
 		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation) where T : Object {
 			return (T)Instantiate((Object)original, position, rotation);
 		}
-
-		public static T Instantiate<T> (T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
 		internal Object ShallowCopy () {
 			Object copy = (Object)MemberwiseClone();
@@ -116,8 +102,6 @@ namespace UnityEngine {
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
 		}
-
-		public static T[] FindObjectsOfType<T> () where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 
 		public static Object[] FindSceneObjectsOfType (Type type) { return FindObjectsOfType(type); }
 	}

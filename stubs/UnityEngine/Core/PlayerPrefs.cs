@@ -32,20 +32,12 @@ namespace UnityEngine {
 		}
 
 		public static void SetInt (string key, int value) { Set(key, value); }
-		public static void SetFloat (string key, float value) { Set(key, value); }
 		public static void SetString (string key, string value) { Set(key, value); }
 
-		public static int GetInt (string key) { return GetInt(key, 0); }
 		public static int GetInt (string key, int defaultValue) {
 			JsonElement e;
 			int v;
 			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out v) ? v : defaultValue;
-		}
-
-		public static float GetFloat (string key) { return GetFloat(key, 0f); }
-		public static float GetFloat (string key, float defaultValue) {
-			JsonElement e;
-			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
 		}
 
 		public static string GetString (string key) { return GetString(key, ""); }
@@ -55,15 +47,6 @@ namespace UnityEngine {
 		}
 
 		public static bool HasKey (string key) { return Values.ContainsKey(key); }
-
-		public static void DeleteKey (string key) {
-			if (Values.Remove(key)) Save();
-		}
-
-		public static void DeleteAll () {
-			Values.Clear();
-			Save();
-		}
 
 		public static void Save () {
 			Directory.CreateDirectory(EngineHost.DataPath);

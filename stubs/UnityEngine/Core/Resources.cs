@@ -31,8 +31,6 @@ namespace UnityEngine {
 				|| type == typeof(Material) || type == typeof(Font);
 		}
 
-		public static Object[] LoadAll (string path) { return LoadAll(path, typeof(Object)); }
-
 		public static Object[] LoadAll (string path, Type systemTypeInstance) {
 			List<Object> found = new List<Object>();
 			string prefix = path.TrimEnd('/') + "/";
@@ -47,8 +45,6 @@ namespace UnityEngine {
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
 		}
-
-		public static T[] LoadAll<T> (string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
 
 		public static AsyncOperation UnloadUnusedAssets () { return new AsyncOperation { done = true }; }
 	}

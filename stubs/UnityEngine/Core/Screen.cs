@@ -5,18 +5,13 @@ namespace UnityEngine {
 	public struct Resolution {
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
-
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
 	public static class Screen {
 		public static int width = 1280;
 		public static int height = 720;
 		public static float dpi { get { return 320f; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static ScreenOrientation orientation { get; set; }
-		public static int sleepTimeout { get; set; }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }

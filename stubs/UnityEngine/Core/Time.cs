@@ -3,21 +3,17 @@
 namespace UnityEngine {
 
 	public static class Time {
-		static double now, fixedNow, realNow, levelStart;
+		static double now, fixedNow, realNow;
 		static float frameDelta, unscaledFrameDelta;
 		static bool inFixedStep;
 		static float scale = 1f;
 
 		public static float time { get { return inFixedStep ? (float)fixedNow : (float)now; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
 		public static float unscaledTime { get { return (float)realNow; } }
 		public static float realtimeSinceStartup { get { return (float)realNow; } }
-		public static float fixedTime { get { return (float)fixedNow; } }
-		public static float timeSinceLevelLoad { get { return (float)(now - levelStart); } }
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 		public static int frameCount { get; private set; }
 
 		public static float timeScale {
@@ -42,10 +38,8 @@ namespace UnityEngine {
 
 		internal static void EndFixedStep () { inFixedStep = false; }
 
-		internal static void LevelLoaded () { levelStart = now; }
-
 		internal static void Reset () {
-			now = fixedNow = realNow = levelStart = 0;
+			now = fixedNow = realNow = 0;
 			frameDelta = unscaledFrameDelta = 0f;
 			inFixedStep = false;
 			scale = 1f;

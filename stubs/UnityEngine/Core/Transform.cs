@@ -38,15 +38,13 @@ namespace UnityEngine {
 			old.destroyed = true;
 		}
 
-		public bool hasChanged { get; set; }
-
 		// ---- local ----
 
-		public Vector3 localPosition { get { return localPos; } set { localPos = value; hasChanged = true; changeStamp++; } }
+		public Vector3 localPosition { get { return localPos; } set { localPos = value; changeStamp++; } }
 
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; hasChanged = true; changeStamp++; } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; changeStamp++; } }
 
-		public Vector3 localScale { get { return localScl; } set { localScl = value; hasChanged = true; changeStamp++; } }
+		public Vector3 localScale { get { return localScl; } set { localScl = value; changeStamp++; } }
 
 		public Vector3 localEulerAngles {
 			get { return localRot.eulerAngles; }
@@ -117,26 +115,17 @@ namespace UnityEngine {
 		}
 
 		public Vector3 TransformPoint (Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
-		public Vector3 TransformPoint (float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint (Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
 		public Vector3 InverseTransformPoint (float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection (Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformDirection (float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection (Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection (float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector (Vector3 vector) { return localToWorldMatrix.MultiplyVector(vector); }
-		public Vector3 InverseTransformVector (Vector3 vector) { return worldToLocalMatrix.MultiplyVector(vector); }
 
-		public void Translate (Vector3 translation) { Translate(translation, Space.Self); }
 		public void Translate (float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate (float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 		public void Translate (Vector3 translation, Space relativeTo) {
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
 		}
 
-		public void Rotate (Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate (float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate (float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
 		public void Rotate (Vector3 eulers, Space relativeTo) {
 			Quaternion q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotation = localRot * q;
@@ -145,12 +134,6 @@ namespace UnityEngine {
 		public void Rotate (Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate (Vector3 axis, float angle, Space relativeTo) {
 			Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-			rotation = q * rotation;
-		}
-
-		public void RotateAround (Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
 
@@ -168,8 +151,6 @@ namespace UnityEngine {
 			get { return parentTransform; }
 			set { SetParent(value, true); }
 		}
-
-		public void SetParent (Transform p) { SetParent(p, true); }
 
 		public void SetParent (Transform p, bool worldPositionStays) {
 			if ((object)p == (object)parentTransform) return;
@@ -218,30 +199,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-
-		public Transform FindChild (string name) { return Find(name); }
-
-		public bool IsChildOf (Transform p) {
-			for (Transform t = this; (object)t != null; t = t.parentTransform) if ((object)t == (object)p) return true;
-			return false;
-		}
-
-		public void DetachChildren () {
-			foreach (Transform c in children.ToArray()) c.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex () { return (object)parentTransform == null ? EngineHost.Roots().IndexOf(gameObject) : parentTransform.children.IndexOf(this); }
-
-		public void SetSiblingIndex (int index) {
-			if ((object)parentTransform == null) return;
-			List<Transform> list = parentTransform.children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling () { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling () { if ((object)parentTransform != null) SetSiblingIndex(parentTransform.children.Count); }
 
 		public IEnumerator GetEnumerator () { return children.ToArray().GetEnumerator(); }
 	}

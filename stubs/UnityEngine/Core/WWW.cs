@@ -1,5 +1,5 @@
 // Stand-in for the engine's WWW: a real HTTP GET, done when it is made, so it is complete before the
-// next frame; text, bytes, error and a texture made from the bytes.
+// next frame; text, error and a texture made from the bytes.
 using System;
 using System.Net.Http;
 
@@ -12,7 +12,6 @@ namespace UnityEngine {
 		Texture2D madeTexture;
 
 		public WWW (string url) {
-			this.url = url;
 			try {
 				using (HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult()) {
 					data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
@@ -23,11 +22,8 @@ namespace UnityEngine {
 			}
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		public string error { get { return failure; } }
-		public byte[] bytes { get { return data; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
 		public override bool keepWaiting { get { return false; } }
 
@@ -44,7 +40,5 @@ namespace UnityEngine {
 		public void LoadImageIntoTexture (Texture2D tex) { tex.LoadImage(data); }
 
 		public void Dispose () { }
-
-		public static string EscapeURL (string s) { return Uri.EscapeDataString(s); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Bounds (an axis-aligned box kept as centre and extents) and Ray (origin and a normalised direction).
+// Stand-in for the engine's Bounds: an axis-aligned box kept as centre and extents.
 using System;
 
 namespace UnityEngine {
@@ -24,56 +24,12 @@ namespace UnityEngine {
 			Encapsulate(bounds.center - bounds.extents);
 			Encapsulate(bounds.center + bounds.extents);
 		}
-		public bool Contains (Vector3 point) {
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-		public bool Intersects (Bounds bounds) {
-			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-		public Vector3 ClosestPoint (Vector3 point) { return Vector3.Min(Vector3.Max(point, min), max); }
 
-		// Slab test; distance is where the ray enters the box (0 when it starts inside).
-		public bool IntersectRay (Ray ray, out float distance) {
-			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++) {
-				if (Math.Abs(d[i]) < 1E-12f) {
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-				} else {
-					float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-					if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-					if (t1 > tMin) tMin = t1;
-					if (t2 < tMax) tMax = t2;
-					if (tMin > tMax) { distance = 0f; return false; }
-				}
-			}
-			if (tMax < 0f) { distance = 0f; return false; }
-			distance = tMin > 0f ? tMin : 0f;
-			return true;
-		}
-		public bool IntersectRay (Ray ray) { float d; return IntersectRay(ray, out d); }
-
-		public static bool operator == (Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator != (Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 		public override bool Equals (object other) {
 			if (!(other is Bounds)) return false;
 			Bounds b = (Bounds)other;
 			return m_Center.Equals(b.m_Center) && m_Extents.Equals(b.m_Extents);
 		}
 		public override int GetHashCode () { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
-	}
-
-	[Serializable]
-	public struct Ray {
-		Vector3 m_Origin;
-		Vector3 m_Direction;
-
-		public Ray (Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-		public Vector3 GetPoint (float distance) { return m_Origin + m_Direction * distance; }
 	}
 }

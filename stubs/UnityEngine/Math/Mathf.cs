@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs (float f) { return Math.Abs(f); }
-		public static int Abs (int value) { return Math.Abs(value); }
 		public static float Min (float a, float b) { return a < b ? a : b; }
 		public static int Min (int a, int b) { return a < b ? a : b; }
 		public static float Max (float a, float b) { return a > b ? a : b; }

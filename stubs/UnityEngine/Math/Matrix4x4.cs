@@ -35,7 +35,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity {
 			get {
 				Matrix4x4 m = new Matrix4x4();
@@ -54,15 +53,6 @@ namespace UnityEngine {
 			m.m20 = 2f * (x * z - w * y) * s.x; m.m21 = 2f * (y * z + w * x) * s.y; m.m22 = (1f - 2f * (x * x + y * y)) * s.z; m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public Matrix4x4 transpose {
-			get {
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++) t[r, c] = this[c, r];
-				return t;
-			}
 		}
 
 		// General inverse by cofactors; a singular matrix gives the zero matrix.
@@ -95,11 +85,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public Vector3 MultiplyPoint (Vector3 p) {
-			Vector3 r = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return w == 1f || w == 0f ? r : r / w;
-		}
 		public Vector3 MultiplyPoint3x4 (Vector3 p) {
 			return new Vector3(
 				m00 * p.x + m01 * p.y + m02 * p.z + m03,
@@ -119,13 +104,6 @@ namespace UnityEngine {
 				for (int c = 0; c < 4; c++)
 					m[r, c] = lhs[r, 0] * rhs[0, c] + lhs[r, 1] * rhs[1, c] + lhs[r, 2] * rhs[2, c] + lhs[r, 3] * rhs[3, c];
 			return m;
-		}
-		public static Vector4 operator * (Matrix4x4 lhs, Vector4 v) {
-			return new Vector4(
-				lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
-				lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
-				lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
-				lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
 		}
 		public static bool operator == (Matrix4x4 lhs, Matrix4x4 rhs) {
 			return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1) && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);

@@ -16,8 +16,6 @@ namespace UnityEngine {
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-		public Quaternion normalized { get { return Normalize(this); } }
-		public void Normalize () { this = Normalize(this); }
 		public static Quaternion Normalize (Quaternion q) {
 			float mag = (float)Math.Sqrt(Dot(q, q));
 			if (mag < Mathf.Epsilon) return identity;
@@ -137,33 +135,6 @@ namespace UnityEngine {
 			return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion Slerp (Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Quaternion SlerpUnclamped (Quaternion a, Quaternion b, float t) {
-			double dot = Dot(a, b);
-			double bx = b.x, by = b.y, bz = b.z, bw = b.w;
-			if (dot < 0) { dot = -dot; bx = -bx; by = -by; bz = -bz; bw = -bw; }
-			double wa, wb;
-			if (dot > 0.9995) {
-				wa = 1.0 - t; wb = t;
-			} else {
-				double theta = Math.Acos(dot), sin = Math.Sin(theta);
-				wa = Math.Sin((1.0 - t) * theta) / sin;
-				wb = Math.Sin(t * theta) / sin;
-			}
-			return Normalize(new Quaternion((float)(a.x * wa + bx * wb), (float)(a.y * wa + by * wb), (float)(a.z * wa + bz * wb), (float)(a.w * wa + bw * wb)));
-		}
-		public static Quaternion Lerp (Quaternion a, Quaternion b, float t) {
-			t = Mathf.Clamp01(t);
-			float s = Dot(a, b) < 0f ? -1f : 1f;
-			float u = 1f - t;
-			return Normalize(new Quaternion(a.x * u + b.x * s * t, a.y * u + b.y * s * t, a.z * u + b.z * s * t, a.w * u + b.w * s * t));
-		}
-		public static Quaternion RotateTowards (Quaternion from, Quaternion to, float maxDegreesDelta) {
-			float angle = Angle(from, to);
-			if (angle == 0f) return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
 		// lhs * rhs applies rhs first, then lhs.
 		public static Quaternion operator * (Quaternion lhs, Quaternion rhs) {
 			return new Quaternion(
@@ -182,8 +153,6 @@ namespace UnityEngine {
 				(xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
 				(xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
 		}
-		public static bool operator == (Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 1f - kEpsilon; }
-		public static bool operator != (Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 
 		public override bool Equals (object other) {
 			if (!(other is Quaternion)) return false;

@@ -36,12 +36,5 @@ namespace UnityEngine {
 			}
 		}
 		public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
-		public static Vector2 insideUnitCircle {
-			get {
-				float theta = (float)(rng.NextDouble() * 2.0 * Math.PI);
-				float r = (float)Math.Sqrt(value);
-				return new Vector2(r * (float)Math.Cos(theta), r * (float)Math.Sin(theta));
-			}
-		}
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public float z;
 
 		public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3 (float x, float y) { this.x = x; this.y = y; this.z = 0f; }
 
 		public float this[int index] {
 			get {
@@ -44,8 +43,6 @@ namespace UnityEngine {
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
-		public void Normalize () { this = Normalize(this); }
-		public void Scale (Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
 		public static Vector3 Normalize (Vector3 value) {
 			float mag = value.magnitude;
@@ -62,12 +59,6 @@ namespace UnityEngine {
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) {
 			t = Mathf.Clamp01(t);
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-		}
-		public static Vector3 MoveTowards (Vector3 current, Vector3 target, float maxDistanceDelta) {
-			Vector3 d = target - current;
-			float dist = d.magnitude;
-			if (dist <= maxDistanceDelta || dist == 0f) return target;
-			return current + d / dist * maxDistanceDelta;
 		}
 		// Directions are interpolated by angle, lengths linearly; t is clamped to 0..1.
 		public static Vector3 Slerp (Vector3 a, Vector3 b, float t) {
@@ -92,17 +83,6 @@ namespace UnityEngine {
 			if (denominator < 1E-15f) return 0f;
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-		public static Vector3 Project (Vector3 vector, Vector3 onNormal) {
-			float sqrMag = Dot(onNormal, onNormal);
-			if (sqrMag < Mathf.Epsilon) return zero;
-			return onNormal * Dot(vector, onNormal) / sqrMag;
-		}
-		public static Vector3 ProjectOnPlane (Vector3 vector, Vector3 planeNormal) { return vector - Project(vector, planeNormal); }
-		public static Vector3 Reflect (Vector3 inDirection, Vector3 inNormal) { return -2f * Dot(inNormal, inDirection) * inNormal + inDirection; }
-		public static Vector3 ClampMagnitude (Vector3 vector, float maxLength) {
-			if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-			return vector;
 		}
 
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's colliders and physic materials (frictions combined by frictionCombine): Collider (enabled, isTrigger, the
-// attached Rigidbody on the object or a parent, world bounds, material), BoxCollider, SphereCollider,
+// attached Rigidbody on the object or a parent, world bounds, shared material), BoxCollider, SphereCollider,
 // CapsuleCollider, MeshCollider (its mesh's bounds as a box) and WheelCollider (no shape of its own:
 // it is found by type, and touches and blocks nothing). Each shape follows its transform's position,
 // rotation and lossy scale.
@@ -24,7 +24,6 @@ namespace UnityEngine {
 		bool colliderEnabled = true;
 		bool trigger;
 		PhysicMaterial shared;
-		bool materialInstanced;
 
 		public Collider () { Physics.colliders.Add(this); }
 
@@ -32,30 +31,7 @@ namespace UnityEngine {
 
 		public bool isTrigger { get { return trigger; } set { trigger = value; } }
 
-		public PhysicMaterial sharedMaterial {
-			get { return shared; }
-			set { shared = value; materialInstanced = false; }
-		}
-
-		/// <summary>This collider's own copy of its material, made on first use, as the engine does.</summary>
-		public PhysicMaterial material {
-			get {
-				if (!materialInstanced || shared == null) {
-					PhysicMaterial copy = new PhysicMaterial();
-					if (shared != null) {
-						copy.dynamicFriction = shared.dynamicFriction;
-						copy.staticFriction = shared.staticFriction;
-						copy.bounciness = shared.bounciness;
-						copy.frictionCombine = shared.frictionCombine;
-						copy.name = shared.name + " (Instance)";
-					}
-					shared = copy;
-					materialInstanced = true;
-				}
-				return shared;
-			}
-			set { sharedMaterial = value; }
-		}
+		public PhysicMaterial sharedMaterial { get { return shared; } set { shared = value; } }
 
 		/// <summary>The Rigidbody on this object or the nearest parent holding one.</summary>
 		public Rigidbody attachedRigidbody {
@@ -80,11 +56,6 @@ namespace UnityEngine {
 				b.SetMinMax(s.min, s.max);
 				return b;
 			}
-		}
-
-		public Vector3 ClosestPointOnBounds (Vector3 position) {
-			Bounds b = bounds;
-			return Vector3.Min(Vector3.Max(position, b.min), b.max);
 		}
 
 		internal bool live { get { return !destroyed && colliderEnabled && (object)owner != null && owner.activeInHierarchy; } }
@@ -136,7 +107,6 @@ namespace UnityEngine {
 		Vector3 sphereCenter = Vector3.zero;
 		float sphereRadius = 0.5f;
 
-		public Vector3 center { get { return sphereCenter; } set { sphereCenter = value; shapeStamp = -1; } }
 		public float radius { get { return sphereRadius; } set { sphereRadius = value; shapeStamp = -1; } }
 
 		internal override bool GetShape (out Shape s) {
@@ -153,12 +123,6 @@ namespace UnityEngine {
 		float capsuleRadius = 0.5f;
 		float capsuleHeight = 2f;
 		int capsuleDirection = 1;
-
-		public Vector3 center { get { return capsuleCenter; } set { capsuleCenter = value; shapeStamp = -1; } }
-		public float radius { get { return capsuleRadius; } set { capsuleRadius = value; shapeStamp = -1; } }
-		public float height { get { return capsuleHeight; } set { capsuleHeight = value; shapeStamp = -1; } }
-		/// <summary>The axis of the capsule: 0 X, 1 Y, 2 Z.</summary>
-		public int direction { get { return capsuleDirection; } set { capsuleDirection = value; shapeStamp = -1; } }
 
 		internal override bool GetShape (out Shape s) {
 			Transform t = transform;
@@ -177,10 +141,8 @@ namespace UnityEngine {
 	/// <summary>Collides and is hit as the box of its mesh's bounds.</summary>
 	public class MeshCollider : Collider {
 		Mesh mesh;
-		bool isConvex;
 
 		public Mesh sharedMesh { get { return mesh; } set { mesh = value; shapeStamp = -1; } }
-		public bool convex { get { return isConvex; } set { isConvex = value; } }
 
 		internal override bool GetShape (out Shape s) {
 			if (mesh == null) {

@@ -58,19 +58,7 @@ namespace UnityEngine {
 			points = contacts;
 		}
 
-		/// <summary>The collider hit.</summary>
-		public Collider collider { get { return otherCollider; } }
 		public Rigidbody rigidbody { get { return otherCollider == null ? null : otherCollider.attachedRigidbody; } }
-		public GameObject gameObject { get { return otherCollider == null ? null : otherCollider.gameObject; } }
-
-		/// <summary>The Transform of the Rigidbody hit, else of the collider.</summary>
-		public Transform transform {
-			get {
-				Rigidbody rb = rigidbody;
-				if (rb != null) return rb.transform;
-				return otherCollider == null ? null : otherCollider.transform;
-			}
-		}
 
 		public Vector3 relativeVelocity { get { return velocity; } }
 		public ContactPoint[] contacts { get { return points; } }

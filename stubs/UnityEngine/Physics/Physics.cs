@@ -9,9 +9,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 	public static partial class Physics {
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		static Vector3 gravityValue = new Vector3(0f, -9.81f, 0f);
 
@@ -24,35 +22,8 @@ namespace UnityEngine {
 
 		// ---- queries ----
 
-		public static bool Raycast (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Cast(origin, direction, 0f, maxDistance, layerMask, null, out hit);
-		}
-
-		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Cast(origin, direction, 0f, maxDistance, layerMask, null, out hitInfo);
-		}
-
-		public static bool Raycast (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, null, out hit);
-		}
-
-		public static bool Raycast (Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, null, out hitInfo);
-		}
-
 		public static RaycastHit[] RaycastAll (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			return CastAll(origin, direction, 0f, maxDistance, layerMask);
-		}
-
-		public static RaycastHit[] RaycastAll (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return CastAll(ray.origin, ray.direction, 0f, maxDistance, layerMask);
-		}
-
-		public static bool Linecast (Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Linecast(start, end, out hit, layerMask);
 		}
 
 		public static bool Linecast (Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) {

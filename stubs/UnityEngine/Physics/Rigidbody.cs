@@ -29,8 +29,7 @@ namespace UnityEngine {
 		[NonSerialized] internal Vector3 vel;
 		[NonSerialized] internal Vector3 angVel;
 		[NonSerialized] Vector3 force, torque;
-		[NonSerialized] bool movePending, rotatePending;
-		[NonSerialized] Vector3 moveTarget;
+		[NonSerialized] bool rotatePending;
 		[NonSerialized] Quaternion rotateTarget;
 		[NonSerialized] float maxAngular = 7f;
 		// Set by scripts (not kept by copies, as in the engine); else computed from the colliders.
@@ -56,11 +55,6 @@ namespace UnityEngine {
 
 		/// <summary>In radians per second, world space.</summary>
 		public Vector3 angularVelocity { get { return angVel; } set { angVel = value; } }
-
-		public Vector3 position {
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
 
 		public Quaternion rotation {
 			get { return transform.rotation; }
@@ -104,10 +98,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public void AddRelativeForce (Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-
-		public void AddRelativeForce (Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-
 		public void AddTorque (Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 
 		/// <summary>Acceleration and VelocityChange ignore the inertia tensor, as they ignore mass.</summary>
@@ -123,8 +113,6 @@ namespace UnityEngine {
 
 		public void AddRelativeTorque (Vector3 torque) { AddTorque(transform.TransformDirection(torque), ForceMode.Force); }
 
-		public void AddRelativeTorque (Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-
 		public void AddForceAtPosition (Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
 
 		public void AddForceAtPosition (Vector3 force, Vector3 position, ForceMode mode) {
@@ -139,21 +127,13 @@ namespace UnityEngine {
 			return vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass);
 		}
 
-		public Vector3 GetRelativePointVelocity (Vector3 relativePoint) {
-			return GetPointVelocity(transform.TransformPoint(relativePoint));
-		}
-
 		// ---- moves, done in the next step ----
-
-		public void MovePosition (Vector3 position) { moveTarget = position; movePending = true; }
 
 		public void MoveRotation (Quaternion rot) { rotateTarget = rot; rotatePending = true; }
 
 		// ---- the step ----
 
 		internal bool live { get { return !destroyed && (object)owner != null && owner.activeInHierarchy; } }
-
-		internal bool isDynamic { get { return !kinematic && live; } }
 
 		/// <summary>Multiplies by the world inertia tensor (inverse: divides by it).</summary>
 		Vector3 WorldInertia (Vector3 v, bool inverse) {
@@ -178,9 +158,8 @@ namespace UnityEngine {
 
 		internal void Integrate (float dt) {
 			Transform t = transform;
-			if (movePending) t.position = moveTarget;
 			if (rotatePending) t.rotation = rotateTarget;
-			movePending = rotatePending = false;
+			rotatePending = false;
 			if (kinematic) {
 				force = torque = Vector3.zero;
 				return;

@@ -1,9 +1,8 @@
 // Stand-in for the engine's Camera: it draws nothing, but keeps its settings and projects points as
 // the engine documents: the camera looks along its transform's forward (+z) from its position;
-// viewport space is (0,0) bottom-left to (1,1) top-right of the camera's rect, screen space is in
+// viewport space is (0,0) bottom-left to (1,1) top-right of the screen, screen space is in
 // pixels of the Screen, and z is the distance in world units along the view direction. Perspective
-// uses the vertical field of view and the aspect (Screen.width / Screen.height unless set);
-// orthographic uses orthographicSize as half the view's height.
+// uses the vertical field of view and the aspect (Screen.width / Screen.height unless set).
 using System;
 using System.Collections.Generic;
 
@@ -14,11 +13,7 @@ namespace UnityEngine {
 		static readonly List<Camera> awake = new List<Camera>();
 
 		float fov = 60f;
-		float near = 0.3f;
-		bool ortho;
-		float orthoSize = 5f;
 		float aspectSet = -1f;
-		Rect viewportRect = new Rect(0f, 0f, 1f, 1f);
 		float[] cullDistances = new float[32];
 
 		void Awake () { if (!awake.Contains(this)) awake.Add(this); }
@@ -39,26 +34,13 @@ namespace UnityEngine {
 		public static Camera current { get { return null; } }
 
 		public float fieldOfView { get { return fov; } set { fov = value; } }
-		public float nearClipPlane { get { return near; } set { near = value; } }
-		public bool orthographic { get { return ortho; } set { ortho = value; } }
-		public float orthographicSize { get { return orthoSize; } set { orthoSize = value; } }
 
 		public float aspect {
 			get { return aspectSet > 0f ? aspectSet : (float)Screen.width / Screen.height; }
 			set { aspectSet = value; }
 		}
 
-		public Rect rect {
-			get { return viewportRect; }
-			set { viewportRect = value; }
-		}
-
-		public Rect pixelRect {
-			get {
-				Rect r = viewportRect;
-				return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height);
-			}
-		}
+		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 
 		public float[] layerCullDistances {
 			get { return (float[])cullDistances.Clone(); }
@@ -70,9 +52,9 @@ namespace UnityEngine {
 
 		// ---- projection ----
 
-		// Half the view's width and height at one unit of depth (perspective) or in all (orthographic).
+		// Half the view's width and height at one unit of depth.
 		Vector2 HalfExtent () {
-			float h = ortho ? orthoSize : Mathf.Tan(fov * 0.5f * Mathf.Deg2Rad);
+			float h = Mathf.Tan(fov * 0.5f * Mathf.Deg2Rad);
 			return new Vector2(h * aspect, h);
 		}
 
@@ -80,16 +62,7 @@ namespace UnityEngine {
 			Transform t = transform;
 			Vector3 v = Quaternion.Inverse(t.rotation) * (position - t.position);
 			Vector2 half = HalfExtent();
-			float scale = ortho ? 1f : v.z;
-			return new Vector3(0.5f + 0.5f * v.x / (half.x * scale), 0.5f + 0.5f * v.y / (half.y * scale), v.z);
-		}
-
-		public Vector3 ViewportToWorldPoint (Vector3 position) {
-			Vector2 half = HalfExtent();
-			float scale = ortho ? 1f : position.z;
-			Vector3 v = new Vector3((2f * position.x - 1f) * half.x * scale, (2f * position.y - 1f) * half.y * scale, position.z);
-			Transform t = transform;
-			return t.position + t.rotation * v;
+			return new Vector3(0.5f + 0.5f * v.x / (half.x * v.z), 0.5f + 0.5f * v.y / (half.y * v.z), v.z);
 		}
 
 		public Vector3 ViewportToScreenPoint (Vector3 position) {
@@ -97,22 +70,6 @@ namespace UnityEngine {
 			return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
 		}
 
-		public Vector3 ScreenToViewportPoint (Vector3 position) {
-			Rect p = pixelRect;
-			return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
-		}
-
 		public Vector3 WorldToScreenPoint (Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-		public Vector3 ScreenToWorldPoint (Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-		/// <summary>A ray from the near plane through that viewport point (z ignored).</summary>
-		public Ray ViewportPointToRay (Vector3 position) {
-			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, near));
-			Transform t = transform;
-			return new Ray(origin, ortho ? t.forward : origin - t.position);
-		}
-
-		public Ray ScreenPointToRay (Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
 }

@@ -46,24 +46,11 @@ namespace UnityEngine {
 
 		public Vector3 size { get { return terrainSize; } set { terrainSize = value; } }
 
-		/// <summary>Setting it starts a flat heightmap of that many samples a side.</summary>
-		public int heightmapResolution {
-			get { return heightRes; }
-			set { heightRes = Mathf.Max(1, value); heights = new float[heightRes, heightRes]; }
-		}
-
 		public int heightmapWidth { get { return heightRes; } }
 		public int heightmapHeight { get { return heightRes; } }
 
-		/// <summary>Setting it starts an alphamap of that many texels a side, the first layer full.</summary>
-		public int alphamapResolution {
-			get { return alphaRes; }
-			set { alphaRes = Mathf.Max(1, value); alphas = Blank(alphaRes, layers); }
-		}
-
 		public int alphamapWidth { get { return alphaRes; } }
 		public int alphamapHeight { get { return alphaRes; } }
-		public int alphamapLayers { get { return layers; } }
 
 		static void CheckRegion (int xBase, int yBase, int width, int height, int res) {
 			if (xBase < 0 || yBase < 0 || width < 0 || height < 0 || xBase + width > res || yBase + height > res)

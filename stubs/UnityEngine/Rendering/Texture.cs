@@ -1,6 +1,6 @@
 // Stand-in for the engine's Texture, Texture2D, TextureFormat and Sprite: images that draw nothing.
-// A Texture2D keeps its size and, after LoadImage, the encoded bytes, whose size it reads from the
-// PNG or JPEG header; a Sprite is a rectangle of a texture.
+// A Texture2D keeps its size, after LoadImage the size it reads from the PNG or JPEG header; a
+// Sprite keeps nothing of its texture.
 using System;
 
 namespace UnityEngine {
@@ -17,9 +17,6 @@ namespace UnityEngine {
 	}
 
 	public class Texture2D : Texture {
-		internal TextureFormat texFormat = TextureFormat.RGBA32;
-		internal byte[] encoded;
-
 		Texture2D () { }
 
 		public Texture2D (int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -27,20 +24,16 @@ namespace UnityEngine {
 		public Texture2D (int width, int height, TextureFormat format, bool mipmap) {
 			texWidth = width;
 			texHeight = height;
-			texFormat = format;
 		}
 
-		/// <summary>Reads the size from PNG data (then ARGB32) or JPEG data (then RGB24) and keeps the
-		/// bytes; false, and the texture unchanged, when the data is neither.</summary>
+		/// <summary>Reads the size from PNG or JPEG data; false, and the texture unchanged, when the
+		/// data is neither.</summary>
 		public bool LoadImage (byte[] data) {
 			int w, h;
 			if (data == null) return false;
-			if (ReadPng(data, out w, out h)) texFormat = TextureFormat.ARGB32;
-			else if (ReadJpeg(data, out w, out h)) texFormat = TextureFormat.RGB24;
-			else return false;
+			if (!ReadPng(data, out w, out h) && !ReadJpeg(data, out w, out h)) return false;
 			texWidth = w;
 			texHeight = h;
-			encoded = (byte[])data.Clone();
 			return true;
 		}
 
@@ -88,21 +81,11 @@ namespace UnityEngine {
 	}
 
 	public sealed class Sprite : Object {
-		Texture2D spriteTexture;
-		Rect spriteRect;
-
 		Sprite () { }
 
-		/// <summary>A sprite of that rectangle of the texture (the pivot only places it when drawn).</summary>
 		public static Sprite Create (Texture2D texture, Rect rect, Vector2 pivot) {
 			if ((object)texture == null) throw new ArgumentNullException("texture");
-			Sprite s = new Sprite();
-			s.spriteTexture = texture;
-			s.spriteRect = rect;
-			return s;
+			return new Sprite();
 		}
-
-		public Texture2D texture { get { return spriteTexture; } }
-		public Rect rect { get { return spriteRect; } }
 	}
 }

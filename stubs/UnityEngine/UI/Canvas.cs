@@ -5,19 +5,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine {
 
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour {
-		RenderMode mode;
 		float scale = 1f;
-
-		public RenderMode renderMode {
-			get { return mode; }
-			set { mode = value; Drive(); }
-		}
-
-		public Camera worldCamera { get; set; }
 
 		public float scaleFactor {
 			get { return scale; }
@@ -26,8 +16,6 @@ namespace UnityEngine {
 				Drive();
 			}
 		}
-
-		public int sortingOrder { get; set; }
 
 		public bool isRootCanvas {
 			get {
@@ -46,7 +34,7 @@ namespace UnityEngine {
 		void OnEnable () { Drive(); }
 
 		internal void Drive () {
-			if (destroyed || (object)owner == null || owner.isPrefab || mode == RenderMode.WorldSpace || !isRootCanvas) return;
+			if (destroyed || (object)owner == null || owner.isPrefab || !isRootCanvas) return;
 			RectTransform rt = transform as RectTransform;
 			if ((object)rt != null) rt.DriveAsScreen(Screen.width, Screen.height, scale);
 		}

@@ -52,7 +52,6 @@ namespace UnityEngine {
 			set { textMaterial = value; }
 		}
 
-		public Color color { get; set; } = Color.white;
 		public Font font { get; set; }
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }

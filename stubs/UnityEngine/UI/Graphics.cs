@@ -1,5 +1,5 @@
 // Stand-in for the UI's graphics (UnityEngine.UI Graphic, MaskableGraphic, Text, Image): they keep
-// their colour, material, text, sprite and fill state and draw nothing.
+// their colour, text, sprite and fill state and draw nothing.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
@@ -7,39 +7,16 @@ namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour {
 		Color m_Color = Color.white;
-		Material m_Material;
-		bool m_RaycastTarget = true;
 
 		public virtual Color color {
 			get { return m_Color; }
 			set { m_Color = value; }
 		}
 
-		/// <summary>The material set, else a default one made on first use.</summary>
-		public virtual Material material {
-			get {
-				if (m_Material == null) m_Material = UIMaterials.Blank();
-				return m_Material;
-			}
-			set { m_Material = value; UpdateMaterial(); }
-		}
-
-		public virtual bool raycastTarget {
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
-		}
-
 		protected virtual void UpdateMaterial () { }
 	}
 
-	public abstract class MaskableGraphic : Graphic {
-		bool m_Maskable = true;
-
-		public bool maskable {
-			get { return m_Maskable; }
-			set { m_Maskable = value; }
-		}
-	}
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic {
 		string m_Text = "";
@@ -78,7 +55,6 @@ namespace UnityEngine.UI {
 		public enum Type { Simple, Sliced, Tiled, Filled }
 
 		Sprite m_Sprite;
-		Sprite m_OverrideSprite;
 		Type m_Type;
 		float m_FillAmount = 1f;
 		bool m_FillClockwise = true;
@@ -86,12 +62,6 @@ namespace UnityEngine.UI {
 		public Sprite sprite {
 			get { return m_Sprite; }
 			set { m_Sprite = value; }
-		}
-
-		/// <summary>Shown instead of sprite while set; reads back the sprite otherwise.</summary>
-		public Sprite overrideSprite {
-			get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
-			set { m_OverrideSprite = value; }
 		}
 
 		public Type type {

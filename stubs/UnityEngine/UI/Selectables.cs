@@ -1,9 +1,8 @@
 // Stand-in for the UI's controls (UnityEngine.UI Selectable, Button, Toggle, ToggleGroup, Slider).
-// A Selectable takes pointer down and up (down selects it in the current EventSystem); a Button
+// A Selectable takes pointer down and up (and does nothing with them); a Button
 // invokes onClick on a click, a Toggle flips isOn and invokes onValueChanged, both only while
-// active and interactable; a Slider keeps its value within minValue..maxValue (whole numbers when
-// asked) and invokes onValueChanged when the value changes; dragging it sets the value from where
-// the pointer lies across its rectangle.
+// active and interactable; a Slider keeps its value within 0..1 and invokes onValueChanged when the
+// value changes; dragging it sets the value from where the pointer lies across its rectangle.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -21,10 +20,7 @@ namespace UnityEngine.UI {
 
 		public virtual bool IsInteractable () { return m_Interactable; }
 
-		public virtual void OnPointerDown (PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left) return;
-			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-		}
+		public virtual void OnPointerDown (PointerEventData eventData) { }
 
 		public virtual void OnPointerUp (PointerEventData eventData) { }
 	}
@@ -118,9 +114,6 @@ namespace UnityEngine.UI {
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
-		float m_MinValue;
-		float m_MaxValue = 1f;
-		bool m_WholeNumbers;
 		float m_Value;
 		SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -129,42 +122,20 @@ namespace UnityEngine.UI {
 			set { m_OnValueChanged = value; }
 		}
 
-		public float minValue {
-			get { return m_MinValue; }
-			set { m_MinValue = value; Set(m_Value); }
-		}
-
-		public float maxValue {
-			get { return m_MaxValue; }
-			set { m_MaxValue = value; Set(m_Value); }
-		}
-
-		public bool wholeNumbers {
-			get { return m_WholeNumbers; }
-			set { m_WholeNumbers = value; Set(m_Value); }
-		}
-
 		public virtual float value {
-			get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; }
+			get { return m_Value; }
 			set { Set(value); }
-		}
-
-		/// <summary>The value as a fraction of the way from minValue to maxValue.</summary>
-		public float normalizedValue {
-			get { return m_MaxValue == m_MinValue ? 0f : Mathf.Clamp01((value - m_MinValue) / (m_MaxValue - m_MinValue)); }
-			set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Mathf.Clamp01(value); }
 		}
 
 		public virtual void OnDrag (PointerEventData eventData) {
 			if (!IsInteractable()) return;
 			RectTransform rt = (RectTransform)transform;
 			Rect r = rt.rect;
-			if (r.width > 0f) normalizedValue = (rt.InverseTransformPoint(eventData.position).x - r.xMin) / r.width;
+			if (r.width > 0f) value = (rt.InverseTransformPoint(eventData.position).x - r.xMin) / r.width;
 		}
 
 		void Set (float input) {
-			float v = m_MinValue <= m_MaxValue ? Mathf.Clamp(input, m_MinValue, m_MaxValue) : Mathf.Clamp(input, m_MaxValue, m_MinValue);
-			if (m_WholeNumbers) v = (float)Math.Round(v);
+			float v = Mathf.Clamp01(input);
 			if (v == m_Value) return;
 			m_Value = v;
 			m_OnValueChanged.Invoke(v);

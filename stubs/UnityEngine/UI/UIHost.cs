@@ -18,12 +18,7 @@ namespace UnityEngine {
 			if (data == null) return false;
 			Down(target, data);
 			Up(target, data);
-			data.clickCount = 1;
-			data.clickTime = Time.unscaledTime;
-			bool clicked = ExecuteHierarchy<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick(d)) != null;
-			data.eligibleForClick = false;
-			data.pointerPress = null;
-			return clicked;
+			return ExecuteHierarchy<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick(d)) != null;
 		}
 
 		/// <summary>Pointer down only; true when something took it.</summary>
@@ -35,9 +30,7 @@ namespace UnityEngine {
 		/// <summary>Pointer up only; true when something took it.</summary>
 		public static bool Release (GameObject target) {
 			PointerEventData data = Pointer(target);
-			if (data == null) return false;
-			data.pointerPress = FindHandler<IPointerDownHandler>(target) ?? FindHandler<IPointerClickHandler>(target);
-			return Up(target, data) != null;
+			return data != null && Up(target, data) != null;
 		}
 
 		/// <summary>A drag from the object's centre by delta screen pixels: begin, one drag, a frame held, end, sent to
@@ -47,19 +40,12 @@ namespace UnityEngine {
 			if (data == null) return false;
 			GameObject dragged = FindHandler<IDragHandler>(target);
 			if (dragged == null) return false;
-			data.pointerDrag = dragged;
-			data.eligibleForClick = false;
 			Execute<IBeginDragHandler>(dragged, data, (h, d) => h.OnBeginDrag(d));
-			data.dragging = true;
 			data.position = data.pressPosition + delta;
-			data.delta = delta;
 			Execute<IDragHandler>(dragged, data, (h, d) => h.OnDrag(d));
 			// The pointer is held for one frame before it lets go, as a finger does.
 			EngineHost.Frame();
-			data.delta = Vector2.zero;
 			Execute<IEndDragHandler>(dragged, data, (h, d) => h.OnEndDrag(d));
-			data.dragging = false;
-			data.pointerDrag = null;
 			return true;
 		}
 
@@ -87,12 +73,9 @@ namespace UnityEngine {
 		static PointerEventData Pointer (GameObject target) {
 			if (target == null || !target.activeInHierarchy) return null;
 			Canvas.ForceUpdateCanvases();
-			PointerEventData data = new PointerEventData(EventSystem.current);
+			PointerEventData data = new PointerEventData();
 			data.button = PointerEventData.InputButton.Left;
-			data.pointerId = -1;
 			data.position = data.pressPosition = ScreenPoint(target);
-			data.rawPointerPress = target;
-			data.eligibleForClick = true;
 			return data;
 		}
 
@@ -107,9 +90,7 @@ namespace UnityEngine {
 		}
 
 		static GameObject Down (GameObject target, PointerEventData data) {
-			GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown(d));
-			data.pointerPress = pressed ?? FindHandler<IPointerClickHandler>(target);
-			return pressed;
+			return ExecuteHierarchy<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown(d));
 		}
 
 		static GameObject Up (GameObject target, PointerEventData data) {
