@@ -33,6 +33,7 @@ public class GameController : CustomUnitySingleton<GameController> {
     private void Update() {
         if (DataManager.Instance.persistentObject.steerType == 1) {
             curAc = UnityEngine.Vector3.Lerp(curAc, UnityEngine.Input.acceleration - zeroAc, UnityEngine.Time.deltaTime / smooth);
+            curAc = UnityEngine.Input.acceleration - zeroAc;
             // Doubles the sideways tilt and clamps it to -1 to 1.
             GetAxisH = UnityEngine.Mathf.Clamp(curAc.x * sensH, -1f, 1f);
             // Tilt below 0.12 counts as zero. Above it the value is rescaled, so 0.56 becomes

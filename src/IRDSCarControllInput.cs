@@ -965,7 +965,7 @@ public class IRDSCarControllInput : MonoBehaviour
                         {
                             absTriggered = true;
 
-                            actualBrake = 0;
+                            brake = 0;
                         }
                     }
                 }

@@ -621,20 +621,20 @@ public class IRDSPlaceCars : MonoBehaviour
 											{
 												foreach (string a in loadedStettings.shaderColorPropertyName)
 												{
-													if (loadedStettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0)
+													if (loadedStettings.selectedCarColor.Length != 0)
 													{
 														if (x.shader.name.ToString() == shad.name.ToString())
 														{
-															m.materials[rendererIndex].SetColor(a, loadedStettings.otherPlayers[playerCounts - 1].selectedCarColor[0]);
+															m.materials[rendererIndex].SetColor(a, loadedStettings.selectedCarColor[0]);
 														}
 													}
 												}
 											}
-											else if (loadedStettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0)
+											else if (loadedStettings.selectedCarColor.Length != 0)
 											{
 												if (x.shader.name.ToString() == shad.name.ToString())
 												{
-													m.materials[rendererIndex].SetColor("_Color", loadedStettings.otherPlayers[playerCounts - 1].selectedCarColor[0]);
+													m.materials[rendererIndex].SetColor("_Color", loadedStettings.selectedCarColor[0]);
 												}
 											}
 										}
