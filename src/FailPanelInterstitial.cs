@@ -59,9 +59,9 @@ public class FailPanelInterstitial : BaseUIButtonScript {
 				{ "Link", link }
 			});		
 
-			// The car number is the granted reward's index plus 2; with reward index 1, selectedCar
-			// becomes "Car3Level0".
-			DataManager.Instance.persistentObject.currentCar = rewardIndex + 2;
+			// A car reward (as activateReward grants one) makes its car, the reward's index plus 2, the
+			// current car; with reward index 1, selectedCar becomes "Car3Level0". Diamonds keep the car.
+			if (rewardIndex < rewardObjects.gameObjects.Length - 1) DataManager.Instance.persistentObject.currentCar = rewardIndex + 2;
 			CustomUnitySingleton<IRDSLevelLoadVariables>.Instance.selectedCar = "Car" + DataManager.Instance.persistentObject.currentCar.ToString () + "Level0";
 			CustomUnitySingleton<UserInterface>.Instance.goToPanel(CustomUnitySingleton<UserInterface>.Instance.rewardCompletePanel);
 			// The link opens only after the panel is hidden and the reward panel shown.

@@ -64,7 +64,7 @@ public class LevelButton : MonoBehaviour
 		if (PersistentLocalSingleton<GlobalAdManager>.Instance.hasVideo ("video")) {
             if (localIndex > 0)
             {
-                unlockButton.SetActive(PersistentLocalSingleton<GlobalAdManager>.Instance.hasVideo("video") && DataManager.Instance.isLevelActive(DataManager.Instance.currentPack, localIndex - 1) && (!DataManager.Instance.isLevelActive(DataManager.Instance.currentPack, localIndex + 1)));
+                unlockButton.SetActive(PersistentLocalSingleton<GlobalAdManager>.Instance.hasVideo("video") && DataManager.Instance.isLevelActive(DataManager.Instance.currentPack, localIndex - 1) && (!DataManager.Instance.isLevelActive(DataManager.Instance.currentPack, localIndex)));
             }
             else if(localIndex == 0 && DataManager.Instance.currentPack > 0) {
                 unlockButton.SetActive(PersistentLocalSingleton<GlobalAdManager>.Instance.hasVideo("video"));

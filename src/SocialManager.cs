@@ -10,7 +10,7 @@ public class SocialManager : PersistentLocalSingleton<SocialManager>
 	
     // Use this for initialization
     protected override void CustomStart () {
-	
+		SPFacebook.OnInitCompleteAction += OnPluginFacebookInit;
 	}
 
 	private System.Action onFacebookInit;

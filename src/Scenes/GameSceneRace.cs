@@ -35,10 +35,8 @@ public static class GameSceneRace {
 			level.raceModes = modes[i];
 			level.startCounter = 3;
 			level.numberOfLaps = 2;
-			level.numberOfOpponents = 5;
 			level.minAiDifficulty = 1;
 			level.maxAiDifficulty = 1;
-			level.playerPosition = 5;
 			container.levels[i] = level;
 		}
 

@@ -18,6 +18,7 @@ public static class PreloaderScene {
 		localData.appName = "Pebble Road Racers";
 		localData.appNameTitle = "PEBBLE ROAD RACERS";
 		localData.bundleId = "com.example.pebbleroadracers";
+		localData.shortBundleIdentifier = "pebbleroadracers";
 		localData.bundleVersion = "1.0";
 		localData.bundleVersionCode = 1;
 		SceneKit.Add<DataManager>("DataManager", managers);
@@ -34,7 +35,8 @@ public static class PreloaderScene {
 		Transition transition = SceneKit.UI("Transition", transitionCanvas, typeof(Transition)).GetComponent<Transition>();
 		transition.backGameObject = SceneKit.UI("Back", transition.transform, typeof(Image));
 		transition.titleGameObject = SceneKit.Label("Title", transition.transform, "PEBBLE ROAD RACERS").gameObject;
-		transition.loadGameObject = SceneKit.Label("Load", transition.transform, "Loading").gameObject;
+		transition.loadLabel = SceneKit.Label("Load", transition.transform, "Loading");
+		transition.loadGameObject = transition.loadLabel.gameObject;
 		transitionManager.transition = transition;
 
 		Transform canvas = SceneKit.Canvas("Canvas").transform;

@@ -229,7 +229,7 @@ public static class RaceTrack {
 	/// through.</summary>
 	static void Pits (Transform level, IRDSWPManager wpManager, List<Transform> waypoints, Surfaces surfaces) {
 		const float lane = Radius - 9f;
-		const int boxes = 8, segments = 30;
+		const int boxes = 9, segments = 30;
 		Vector3 entry = waypoints[Nearest(waypoints, new Vector3(Radius, 0f, -52f))].localPosition;
 		Vector3 exit = waypoints[Nearest(waypoints, new Vector3(Radius, 0f, 36f))].localPosition;
 		Transform boxContainer = SceneKit.Node("WaypointsPit", level).transform;

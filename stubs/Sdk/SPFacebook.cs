@@ -1,16 +1,22 @@
-// Stand-in for the social plugin's SPFacebook, answering as Facebook does on a device that is
-// offline: Init completes at once (IsInited becomes true); Login fails, so IsLoggedIn stays false.
-// It raises no events (the callers subscribe to none), holds no user, token or friends, and posts
-// nothing.
+// Stand-in for the social plugin's SPFacebook, answering as Facebook does for a player who signs
+// in: Init completes at once (IsInited becomes true) and raises OnInitCompleteAction; Login signs
+// in at once (IsLoggedIn becomes true) and raises nothing. It holds no user, token or friends, and
+// posts nothing.
+using System;
+
 public class SPFacebook : SA_Singleton<SPFacebook> {
-	bool inited;
+	public static event Action OnInitCompleteAction;
+
+	bool inited, loggedIn;
 
 	public bool IsInited { get { return inited; } }
 
-	public bool IsLoggedIn { get { return false; } }
+	public bool IsLoggedIn { get { return loggedIn; } }
 
-	public void Init () { inited = true; }
+	public void Init () {
+		inited = true;
+		if (OnInitCompleteAction != null) OnInitCompleteAction();
+	}
 
-	// Offline: the sign-in does not go through.
-	public void Login () { }
+	public void Login () { loggedIn = true; }
 }

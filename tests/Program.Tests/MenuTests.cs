@@ -64,6 +64,8 @@ namespace Program.Tests {
 			Assert.Contains("element01/Locked/Text:  Locked ", parts[0]);
 			Assert.Contains("element01/Title: 02", parts[1]);
 			Assert.DoesNotContain("element01/Locked", parts[1]);
+			Assert.DoesNotContain("element01/Unlock", parts[1]);
+			Assert.Contains("element02/Unlock/Text:  Unlock with a video ", parts[1]);
 			Assert.Contains("Canvas/Garage/Start/Text:  Start ", parts[1]);
 		}
 
@@ -131,10 +133,11 @@ namespace Program.Tests {
 		public void SocialAndWebButtonsShareAndOpenLinks () {
 			GameProcess game = new GameProcess();
 			game.Settings["ANALYTICS_LOG_HITS"] = "1";
-			string output = game.Run(Title, "click Canvas/Menu/MenuPanel/Facebook", "click Canvas/Menu/MenuPanel/Twitter",
+			string output = game.Run(Title, "click Canvas/Menu/MenuPanel/Facebook", "click Canvas/Menu/MenuPanel/Facebook", "click Canvas/Menu/MenuPanel/Twitter",
 				"click Canvas/Menu/MenuPanel/RateUs", "click Canvas/Menu/MenuPanel/Help", "wait 0.5", "show");
-			Assert.Contains("ec=SocialAction&ea=Action&el=facebook_click", output);
-			Assert.Contains("Twitter: Play this awesome game: PEBBLE ROAD RACERS", output);
+			Assert.Contains("ec=SocialAction&ea=Action&el=facebook_login", output);
+			Assert.Contains("OpenURL: fb://page/", output);
+			Assert.Contains("Twitter: Play this awesome game: PEBBLE ROAD RACERS   #pebbleroadracers\n", output.Replace("\r", ""));
 			Assert.Contains("OpenURL: https://android-store.example/app/com.example.pebbleroadracers", output);
 			Assert.Contains("Canvas/Menu/Tutorial/Title:  Help ", output);
 		}

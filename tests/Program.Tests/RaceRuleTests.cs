@@ -1,4 +1,4 @@
-// Races run in the test process (J19, J21, J22, J23, J24, J25): the whole game started as the start
+// Races run in the test process (J13, J19, J21, J22, J23, J24, J25): the whole game started as the start
 // does it, a level started from its screen, the player's car driven through the keyboard axes.
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,6 +42,21 @@ namespace Program.Tests {
 			PersistentObjectData saved = DataManager.Instance.persistentObject;
 			Assert.Equal(place < 4 ? 4 - place : 0, saved.starsLevels[level]);
 			Assert.Equal(place < 4, DataManager.Instance.isLevelActive(0, level + 1));
+			Assert.Empty(EngineHost.Errors);
+		}
+
+		[Fact]
+		public void OnceBothFreeCarsAreTakenTheFailPanelGivesDiamondsAndTheGarageKeepsThePlayersCar () {
+			GameHud hud = Race(2, 2);
+			PersistentObjectData saved = DataManager.Instance.persistentObject;
+			saved.crosspromotionRewards[0] = saved.crosspromotionRewards[1] = true;
+			int diamonds = saved.diamonds;
+			hud.failPanel.SetActive(true);
+			UIHost.Click(hud.failPanel.GetComponentInChildren<FailPanelInterstitial>().gameObject);
+			CustomUnitySingleton<UserInterface>.Instance.changeScreen(ScreenName.Garage);
+			EngineHost.Wait(2f);
+			Assert.Equal(diamonds + 2000, saved.diamonds);
+			Assert.Equal(0, saved.currentCar);
 			Assert.Empty(EngineHost.Errors);
 		}
 

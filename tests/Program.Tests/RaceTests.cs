@@ -27,7 +27,7 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void SixNamedCarsGridAndTheCountdownHoldsThePlayerUntilRace () {
+		public void EightNamedCarsGridAndTheCountdownHoldsThePlayerUntilRace () {
 			string output = Race("press " + Throttle, "wait 0.5", "show", "wait 1", "show", "wait 1", "show", "wait 1", "show", "wait 3", "show");
 			string[] counts = { "3", "2", "1", "Race!" };
 			int at = 0;
@@ -35,8 +35,8 @@ namespace Program.Tests {
 				at = output.IndexOf("Level0/InitialCounter: " + count, at);
 				Assert.True(at >= 0, count);
 			}
-			foreach (string driver in new[] { "Alba", "Bruno", "Carla", "Dario", "Elena", "Player" }) Assert.Contains(".  " + driver + "  Lap 1/2", output);
-			Assert.DoesNotContain("Driver#6", output);
+			foreach (string driver in new[] { "Alba", "Bruno", "Carla", "Dario", "Elena", "Fabio", "Gala", "Player" }) Assert.Contains(".  " + driver + "  Lap 1/2", output);
+			Assert.DoesNotContain("Driver#8", output);
 			int[] speeds = Speeds(output);
 			Assert.Equal(new[] { 0, 0, 0 }, new[] { speeds[0], speeds[1], speeds[2] });
 			Assert.True(speeds[4] > 20, "speed " + speeds[4]);
@@ -56,26 +56,35 @@ namespace Program.Tests {
 		[Fact]
 		public void TheMinimapHasABlipForEveryCarAndTheMarkersTellTheDistances () {
 			string output = Race("wait 1", "tree", "show");
-			Assert.Equal(5, Regex.Matches(output, "OpponentBlip\\(Clone\\) \\[Image, Blip\\]").Count);
+			Assert.Equal(7, Regex.Matches(output, "OpponentBlip\\(Clone\\) \\[Image, Blip\\]").Count);
 			Assert.Single(Regex.Matches(output, "PlayerBlip\\(Clone\\) \\[Image, Blip\\]"));
-			Assert.Equal(5, Regex.Matches(output, "Canvas/Game/Markers/MarkerTag\\(Clone\\)/Text: \\d+m").Count);
-			Assert.Contains("Level0/Statistics/Position: 6/6", output);
+			Assert.Equal(7, Regex.Matches(output, "Canvas/Game/Markers/MarkerTag\\(Clone\\)/Text: \\d+m").Count);
+			Assert.Contains("Level0/Statistics/Position: 8/8", output);
 		}
 
 		[Fact]
-		public void FinishingSixthShowsTheFailPanelWhoseNextLevelButtonStartsTheNextLevel () {
-			// Level 03 (last man standing) after two levels unlocked by videos; the player stays put.
+		public void FinishingLastShowsTheFailPanelWhoseFreeCarIsRacedNextAndWhoseNextLevelButtonStartsTheNextLevel () {
+			// Level 03 (last man standing) after two levels unlocked by videos; the player stays put,
+			// takes the free car and goes on to the next level.
 			GameProcess game = new GameProcess();
 			string output = game.Run("wait 4", "click Canvas/Menu/MenuPanel/Play", "wait 1",
 				"click " + Levels + "Packs/Table/element00", "wait 1", "click " + Levels + "Levels/Table/element01/Unlock", "wait 1",
 				"click " + Levels + "Packs/Table/element00", "wait 1", "click " + Levels + "Levels/Table/element02/Unlock", "wait 1",
 				"click " + Levels + "Packs/Table/element00", "wait 1", "click " + Levels + "Levels/Table/element02", "wait 2",
 				"click Canvas/Garage/Start", "wait 2", "key Return", "wait 90", "show",
-				"click Canvas/Game/Fail/NextLevel", "wait 3", "key Return", "wait 2", "show", "quit");
-			Assert.Contains("Canvas/Game/Fail/Place: You finished 6 th", output);
+				"click Canvas/Game/Fail/Interstitial", "click Canvas/Game/Fail/NextLevel", "wait 3", "key Return", "wait 2", "show", "quit");
+			Assert.Contains("Canvas/Game/Fail/Place: You finished 8 th", output);
 			string next = output.Substring(output.LastIndexOf("Canvas/Game/Fps"));
 			Assert.Contains("Level3/Statistics/Laps: 1/2", next);
 			Assert.DoesNotContain("Canvas/Game/Fail/", next);
+
+			// The next session's garage shows the free car, GreenGecko, in one model, and races it.
+			output = game.Run("wait 6", "click ZenmerexGames_ownha(Clone)/Close", "click Canvas/Menu/MenuPanel/Play", "wait 1",
+				"click " + Levels + "Packs/Table/element00", "wait 1", "click " + Levels + "Levels/Table/element00", "wait 2", "tree",
+				"click Canvas/Garage/Start", "wait 2", "tree");
+			Assert.Contains("  GreenGecko [CarSkinElement", output);
+			Assert.Single(Regex.Matches(output, " Level\\d \\[MeshFilter, MeshRenderer\\]"));
+			Assert.Contains("Car2Level0(Clone) [Rigidbody", output);
 		}
 
 		[Fact]

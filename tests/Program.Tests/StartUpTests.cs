@@ -8,9 +8,10 @@ namespace Program.Tests {
 
 		[Fact]
 		public void ThePreloaderGoesToGameSceneBehindTheLoadingScreen () {
-			string output = new GameProcess().Run("wait 0.5", "show", "wait 5", "tree", "show");
+			string output = new GameProcess().Run("wait 0.5", "show", "wait 0.2", "show", "wait 5", "tree", "show");
 			string[] parts = output.Split(new[] { "Managers [" }, System.StringSplitOptions.None);
-			Assert.Contains("TransitionCanvas/Transition/Load: Loading", parts[0]);
+			Assert.Contains("TransitionCanvas/Transition/Load: Loading   .", parts[0]);
+			Assert.Contains("TransitionCanvas/Transition/Load: Loading  ..", parts[0]);
 			Assert.Contains("Canvas [Canvas, CanvasScaler, UserInterface", parts[1]);
 			Assert.Contains("  DataManager [DataManager]", parts[1]);
 			Assert.DoesNotContain("Logo", parts[1]);
