@@ -89,14 +89,16 @@ namespace Program.Tests {
 
 		[Fact]
 		public void ACargoHitStopsTheRaceAndAWatchedVideoContinuesIt () {
-			// Full throttle straight on: the start straight ends in the barrier beyond the top bend.
-			string output = Race("press " + Throttle, "wait 15", "show", "click Canvas/Game/Continue/Ads", "wait 2", "show");
+			// Full throttle straight on: the start straight ends in the barrier beyond the top bend; the
+			// brake then backs the car away from it.
+			string output = Race("press " + Throttle, "wait 15", "show", "click Canvas/Game/Continue/Ads", "wait 2", "release " + Throttle,
+				"press Canvas/Game/Controls/LeftButtons/Brake", "wait 4", "show");
 			string[] shows = output.Split(new[] { "Canvas/Game/Fps" }, System.StringSplitOptions.None);
 			Assert.Contains("Canvas/Game/Continue/Title: Cargo Dropped", shows[1]);
 			Assert.Contains("Canvas/Game/Continue/Ads/Text: Continue (watch a video)", shows[1]);
 			Assert.DoesNotContain("Canvas/Game/Continue/", shows[2]);
 			int[] speeds = Speeds(output);
-			Assert.True(speeds[1] > 0, "the throttle drives again");
+			Assert.True(speeds[1] > 0, "the car drives again");
 		}
 	}
 }
