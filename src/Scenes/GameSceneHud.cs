@@ -1,7 +1,8 @@
 /*
  * Builds the race screen's HUD on GameHud's screen, which it stretches over the canvas:
  * GameController with the four control sets (buttons or tilt, on the left or on the right side;
- * each set's IsPressedButtons steer, throttle, brake and nitro), the steering wheel and the knob;
+ * each set's IsPressedButtons steer, throttle, brake and nitro), the steering wheel, the knob and
+ * the camera's view and target buttons;
  * NewMinimap with one map a level (each a MapBlip of that level's map area) and its blips;
  * UITrakerManager with the markers, which come with the label IRDSPlaceCars puts on each car (set
  * on the race settings); the
@@ -68,6 +69,9 @@ public static class GameSceneHud {
 		UICustomKnob knob = SceneKit.UI("Knob", controls.transform, typeof(Image), typeof(UICustomKnob)).GetComponent<UICustomKnob>();
 		knob.circularBar = knob.GetComponent<Image>();
 		knob.knobObject = SceneKit.UI("Handle", knob.transform, typeof(Image)).transform;
+		// The running level's camera: its next view, and the next car to follow.
+		SceneKit.Button("CameraView", controls.transform, "View", () => IRDSStatistics.instance.GetCarCamera().changeView());
+		SceneKit.Button("CameraTarget", controls.transform, "Target", () => IRDSStatistics.instance.GetCarCamera().changeTarget());
 		return controls;
 	}
 
@@ -204,7 +208,8 @@ public static class GameSceneHud {
 	}
 
 	// Tips, one page each, paged by a swipe or by the next and previous buttons (ScrollSnap on the
-	// view; the pages side by side from the view's left edge).
+	// view; the pages side by side from the view's left edge, the content the view stretched by all
+	// pages but one, as ScrollSnap measures it).
 	private static void BuildTips(Transform panel) {
 		string[] tips = { "Brake before the bends", "Save the nitro for the straights", "Steer with buttons or by tilting: see Settings" };
 		GameObject view = SceneKit.UI("Tips", panel, typeof(Image), typeof(ScrollRect));
@@ -213,9 +218,8 @@ public static class GameSceneHud {
 		ScrollRect scroll = view.GetComponent<ScrollRect>();
 		scroll.vertical = false;
 		RectTransform pages = SceneKit.UI("Pages", view.transform).GetComponent<RectTransform>();
-		pages.anchorMin = pages.anchorMax = pages.pivot = new Vector2(0f, 0.5f);
-		pages.sizeDelta = new Vector2(300f * tips.Length, 60f);
-		pages.anchoredPosition = Vector2.zero;
+		Stretch(pages.gameObject);
+		pages.offsetMax = new Vector2(300f * (tips.Length - 1), 0f);
 		for (int i = 0; i < tips.Length; i++) {
 			RectTransform page = SceneKit.Label("Page" + i, pages, tips[i]).GetComponent<RectTransform>();
 			page.anchorMin = page.anchorMax = page.pivot = new Vector2(0f, 0.5f);

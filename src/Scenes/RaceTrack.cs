@@ -2,13 +2,14 @@
  * Builds one race of GameScene: a small closed circuit (a stadium of two straights joined by two
  * left-hand half circles) as the root object of its level, with the level's LevelClass and
  * IRDSManager on it. Under it: the grass and the track surface (box colliders with their physic
- * materials), a barrier beyond the top bend, the "RacingLine" waypoints (tagged by curve, with
- * their speed limits), "trackLimitLeft" and "trackLimitRight", four checkpoint gates, the
- * IRDSWPManager with IRDSPlaceCars and the grid, the race line renderer, IRDSStatistics and its
- * texts, the camera with IRDSCarCamera and the countdown (IRDSInitialCounter), IRDSCarGUI with its
- * texts, IRDSSkidmarks with the surfaces' particles, EndRaceForceStop and RestartRace; when asked, a
- * pit lane along the start straight and a sub-track round the bottom bend. The track data is left
- * to be processed when the race starts (IRDSWPManager.dataNotProcessed).
+ * materials), a barrier beyond the top bend, walls round the grass, the "RacingLine" waypoints
+ * (tagged by curve, with their speed limits), "trackLimitLeft" and "trackLimitRight", four
+ * checkpoint gates, the IRDSWPManager with IRDSPlaceCars and the grid, the race line renderer,
+ * IRDSStatistics and its texts, the camera with IRDSCarCamera and the countdown
+ * (IRDSInitialCounter), IRDSCarGUI with its texts and gauges, IRDSSkidmarks with the surfaces'
+ * particles, EndRaceForceStop and RestartRace; when asked, a pit lane along the start straight and
+ * a sub-track round the bottom bend. The track data is left to be processed when the race starts
+ * (IRDSWPManager.dataNotProcessed).
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -130,6 +131,25 @@ public static class RaceTrack {
 		carGui.digitalSpeed = true;
 		carGui.GearfontSize = 40;
 		carGui.speedfontSize = 40;
+		// In screen fractions from the bottom left: speed and gear at the bottom right, the rpm bar
+		// under them, the fuel bar at the right edge, the tyres at the bottom left.
+		carGui.speedOffSetX = 0.9f;
+		carGui.speedOffSetY = 0.2f;
+		carGui.gearOffSetX = 0.92f;
+		carGui.gearOffSetY = 0.22f;
+		carGui.analogTachoBar = true;
+		carGui.dialPos = new Vector2(0.9f, 0.05f);
+		carGui.dialRpmWidth = 300f;
+		carGui.dialRpmHeight = 20f;
+		carGui.analogBarFuel = true;
+		carGui.dialFuelPos = new Vector2(0.98f, 0.3f);
+		carGui.dialFuelWidth = 20f;
+		carGui.dialFuelHeight = 100f;
+		carGui.tireGui = true;
+		carGui.tireTexture = new Texture2D(64, 64);
+		carGui.Tire = new GUITexture[4];
+		carGui.tireSize = 0.5f;
+		carGui.tirePos = new Vector2(0.02f, 0.1f);
 		manager.carGui = carGui;
 
 		Skidmarks(level, surfaces);
@@ -139,7 +159,8 @@ public static class RaceTrack {
 	}
 
 	/// <summary>The grass under everything, the track's boxes (one a straight, short ones round the
-	/// bends), and a barrier beyond the top bend, in line with the right straight.</summary>
+	/// bends), a barrier beyond the top bend, in line with the right straight, and the walls round
+	/// the grass.</summary>
 	static void Ground (Transform level, Surfaces surfaces) {
 		BoxCollider grass = SceneKit.Add<BoxCollider>("Grass", level);
 		grass.transform.localPosition = new Vector3(0f, -0.55f, 0f);
@@ -165,6 +186,13 @@ public static class RaceTrack {
 		BoxCollider barrier = SceneKit.Add<BoxCollider>("Barrier", level);
 		barrier.transform.localPosition = new Vector3(Radius, 1f, HalfStraight + Radius + 12f);
 		barrier.size = new Vector3(40f, 2f, 2f);
+		// Walls round the grass, so that no car drives off the ground.
+		for (int k = 0; k < 4; k++) {
+			float side = k % 2 == 0 ? 0.5f : -0.5f;
+			BoxCollider wall = SceneKit.Add<BoxCollider>("Wall" + k, level);
+			wall.transform.localPosition = k < 2 ? new Vector3(side * (grass.size.x + 2f), 1f, 0f) : new Vector3(0f, 1f, side * (grass.size.z + 2f));
+			wall.size = k < 2 ? new Vector3(2f, 2f, grass.size.z + 4f) : new Vector3(grass.size.x + 4f, 2f, 2f);
+		}
 	}
 
 	/// <summary>A line of points every Spacing metres along the track, offset sideways, each facing
@@ -359,12 +387,23 @@ public static class RaceTrack {
 		statistics.showDriverLaps = true;
 		statistics.showDriverLapTime = true;
 		statistics.statsFontSize = 20;
+		// In screen fractions from the bottom left: the standings at the top left, position, lap and
+		// lap time at the top right, the map under them, the race's messages in the middle.
+		statistics.statsOffSetX = 0.02f;
+		statistics.statsOffSetY = 1f;
+		statistics.positionLabelPos = new Vector2(0.8f, 0.98f);
+		statistics.positionPos = new Vector2(0.9f, 0.98f);
+		statistics.lapsLabelPos = new Vector2(0.8f, 0.92f);
+		statistics.lapsPos = new Vector2(0.9f, 0.92f);
+		statistics.lapTimeOffSet = new Vector2(0.8f, 0.86f);
+		statistics.mapOffSetX = 1f;
+		statistics.mapOffSetY = 0.5f;
 		statistics.terrainSize = new Vector2(2f * Radius + 120f, 2f * (HalfStraight + Radius) + 120f);
 		statistics.newLabels = new IRDSStatistics.IRDSLabels[] {
-			Label(statistics.transform, "WrongWay", "Wrong way!", l => l.displayOnWrangway = true),
-			Label(statistics.transform, "CheckPointTimer", "", l => l.displayCheckPointTimer = true),
-			Label(statistics.transform, "LastManTimer", "", l => l.displayLastManTimer = true),
-			Label(statistics.transform, "SpeedTrap", "", l => l.displaySpeedTrap = true)
+			Label(statistics.transform, "WrongWay", "Wrong way!", 0.6f, l => l.displayOnWrangway = true),
+			Label(statistics.transform, "CheckPointTimer", "", 0.7f, l => l.displayCheckPointTimer = true),
+			Label(statistics.transform, "LastManTimer", "", 0.7f, l => l.displayLastManTimer = true),
+			Label(statistics.transform, "SpeedTrap", "", 0.65f, l => l.displaySpeedTrap = true)
 		};
 		return statistics;
 	}
@@ -375,9 +414,10 @@ public static class RaceTrack {
 		return label;
 	}
 
-	static IRDSStatistics.IRDSLabels Label (Transform parent, string name, string text, System.Action<IRDSStatistics.IRDSLabels> kind) {
+	static IRDSStatistics.IRDSLabels Label (Transform parent, string name, string text, float y, System.Action<IRDSStatistics.IRDSLabels> kind) {
 		IRDSStatistics.IRDSLabels label = new IRDSStatistics.IRDSLabels();
 		label.guitext = Text(parent, name, text);
+		label.position = new Vector2(0.45f, y);
 		kind(label);
 		return label;
 	}

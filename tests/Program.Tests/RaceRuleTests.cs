@@ -109,18 +109,69 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void TheCameraFollowsThePlayerThenTheCarItIsTurnedTo () {
+		public void TheCameraFollowsThePlayerAndItsButtonsChangeTheViewAndTheCarItFollows () {
 			GameHud hud = Race(0, 5);
 			IRDSCarCamera camera = hud.statistics[0].GetCarCamera();
 			Assert.Equal(hud.player.transform, camera.target.root);
 			Input.SetAxis("Vertical", 1f);
 			EngineHost.Wait(3f);
 			Assert.True(Vector3.Distance(camera.transform.position, hud.player.transform.position) < 15f);
-			camera.changeTarget();
+			float distance = camera.distance;
+			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraView"));
+			Assert.NotEqual(distance, camera.distance);
+			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraTarget"));
 			Transform other = camera.target.root;
 			Assert.NotEqual(hud.player.transform, other);
 			EngineHost.Wait(3f);
 			Assert.True(Vector3.Distance(camera.transform.position, other.position) < 15f);
+		}
+
+		[Fact]
+		public void ACarDrivenOffTheGrassStopsAtTheWallRoundIt () {
+			GameHud hud = Race(0, 0);
+			Input.SetAxis("Vertical", 1f);
+			Input.SetAxis("Horizontal", 1f);
+			EngineHost.Wait(1f);
+			Input.SetAxis("Horizontal", 0f);
+			EngineHost.Wait(20f);
+			Vector3 p = hud.player.transform.position;
+			Assert.True(p.y > -1f && Mathf.Abs(p.x) < RaceTrack.Radius + 60f && Mathf.Abs(p.z) < RaceTrack.HalfStraight + RaceTrack.Radius + 60f, p.ToString());
+			Assert.True(hud.player.GetComponent<Rigidbody>().velocity.magnitude < 1f);
+		}
+
+		[Fact]
+		public void TheHudShowsRpmFuelAndTyresAndItsTextsLieOnTheScreen () {
+			Race(0, 5);
+			Input.SetAxis("Vertical", 1f);
+			EngineHost.Wait(2f);
+			Transform level = CustomUnitySingleton<LevelContainer>.Instance.activeLevel.transform;
+			IRDSCarGUI gui = level.GetComponentInChildren<IRDSCarGUI>();
+			Assert.True(gui.tachoBar.enabled && gui.tachoBar.pixelInset.width > 0f);
+			Assert.True(gui.fuelBar.enabled && gui.fuelBar.pixelInset.height > 0f);
+			Assert.All(gui.Tire, tyre => Assert.True(tyre.enabled && tyre.color.g > 0f));
+			// The screen with its right and top edges.
+			Rect screen = new Rect(0f, 0f, Screen.width + 0.5f, Screen.height + 0.5f);
+			foreach (GUIText text in level.GetComponentsInChildren<GUIText>()) {
+				if (text.enabled) Assert.True(screen.Contains(text.pixelOffset), text.name + " at " + text.pixelOffset);
+			}
+			foreach (GUITexture texture in level.GetComponentsInChildren<GUITexture>()) {
+				Rect inset = texture.pixelInset;
+				if (texture.enabled) Assert.True(screen.Contains(inset.min) && screen.Contains(inset.max), texture.name + " from " + inset.min + " to " + inset.max);
+			}
+		}
+
+		[Fact]
+		public void TheFailPanelsTipsPageForwardAndBack () {
+			GameHud hud = Race(2, 3);
+			for (float t = 0f; t < 120f && !hud.failPanel.activeSelf; t += 1f) EngineHost.Wait(1f);
+			UnityEngine.UI.Extensions.ScrollSnap tips = hud.failPanel.GetComponentInChildren<UnityEngine.UI.Extensions.ScrollSnap>();
+			List<int> pages = new List<int> { tips.CurrentScreen() };
+			foreach (string button in new[] { "NextTip", "NextTip", "PreviousTip", "PreviousTip" }) {
+				UIHost.Click(hud.failPanel.transform.Find(button).gameObject);
+				EngineHost.Wait(2f);
+				pages.Add(tips.CurrentScreen());
+			}
+			Assert.Equal(new[] { 0, 1, 2, 1, 0 }, pages);
 		}
 
 		[Fact]
