@@ -3,9 +3,10 @@
  * IRDSManager holds a new player car, it takes the player's car and the AI cars, starts the
  * minimap, gives UITrakerManager the player and goes to Start. It moves to Game when
  * IRDSStatistics lets the race start (canRace, once the countdown ends), and to End when the
- * player's car ends the race, a result is taken or the continue panel shows. In Game it polls the
- * level's mUpdate for the result and hands GameController's steer, throttle, brake, handbrake and
- * nitro to the player's car; in Start and End it holds the car on its brakes.
+ * player's car ends the race, a result is taken or the continue panel shows, and back to Game
+ * once the continue panel's video has been watched (continueRace). In Game it polls the level's
+ * mUpdate for the result and hands GameController's steer, throttle, brake, handbrake and nitro to
+ * the player's car; in Start and End it holds the car on its brakes.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -73,6 +74,19 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 
 	public void clickAbandonLevel () {
 		endRace();
+	}
+
+	/// <summary>
+	/// Once the continue panel's video has been watched: the panel goes and the race goes on.
+	/// </summary>
+	public void continueRace () {
+		continuePanel.SetActive(false);
+		currentState = ParkingState.Game;
+		CustomUnitySingleton<NewMinimap>.Instance.InitMinimap();
+	}
+
+	public void retryLevel () {
+		CustomUnitySingleton<LevelContainer>.Instance.setActiveLevel(DataManager.Instance.currentLevel, DataManager.Instance.currentTrack);
 	}
 
 	/// <summary>

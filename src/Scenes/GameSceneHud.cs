@@ -150,11 +150,7 @@ public static class GameSceneHud {
 		LoadingAnimation loading = null;
 		GameObject ads = Action("Ads", panel.transform, "Continue (watch a video)", () => {
 			loading.StartAnimation();
-			PersistentLocalSingleton<GlobalAdManager>.Instance.showVideoAds(() => {
-				panel.SetActive(false);
-				CustomUnitySingleton<GameHud>.Instance.currentState = GameHud.ParkingState.Game;
-				CustomUnitySingleton<NewMinimap>.Instance.InitMinimap();
-			}, "video");
+			PersistentLocalSingleton<GlobalAdManager>.Instance.showVideoAds(CustomUnitySingleton<GameHud>.Instance.continueRace, "video");
 		});
 		loading = SceneKit.UI("Loading", ads.transform, typeof(LoadingAnimation)).GetComponent<LoadingAnimation>();
 		loading.points = new GameObject[] { Point(loading.transform), Point(loading.transform), Point(loading.transform) };
@@ -178,8 +174,8 @@ public static class GameSceneHud {
 		return panel;
 	}
 
-	// Next level (when asked for), retry and menu, each hiding the panel first; returns the
-	// next-level button's object.
+	// Next level (when asked for), retry and menu, each hiding the panel (menu once it has asked
+	// for the menu's screen); returns the next-level button's object.
 	private static GameObject ResultButtons(GameObject panel, bool next) {
 		GameObject nextButton = null;
 		if (next) {
@@ -190,12 +186,12 @@ public static class GameSceneHud {
 		}
 		Action("Retry", panel.transform, "Retry", () => {
 			panel.SetActive(false);
-			CustomUnitySingleton<LevelContainer>.Instance.setActiveLevel(DataManager.Instance.currentLevel, DataManager.Instance.currentTrack);
+			CustomUnitySingleton<GameHud>.Instance.retryLevel();
 		});
-		Action("Menu", panel.transform, "Menu", () => {
-			panel.SetActive(false);
-			CustomUnitySingleton<UserInterface>.Instance.changeScreen(ScreenName.Menu);
-		});
+		ClickToScreen menu = SceneKit.UI("Menu", panel.transform, typeof(Image), typeof(ButtonSound), typeof(ClickToScreen)).GetComponent<ClickToScreen>();
+		SceneKit.Label("Text", menu.transform, "Menu");
+		menu.screen = ScreenName.Menu;
+		menu.onClickAction = button => panel.SetActive(false);
 		return nextButton;
 	}
 
