@@ -5,8 +5,8 @@
  * IRDSStatistics lets the race start (canRace, once the countdown ends), and to End when the
  * player's car ends the race, a result is taken or the continue panel shows, and back to Game
  * once the continue panel's video has been watched (continueRace). In Game it polls the level's
- * mUpdate for the result and hands GameController's steer, throttle, brake, handbrake and nitro to
- * the player's car; in Start and End it holds the car on its brakes.
+ * mUpdate for the result; it hands GameController's steer, throttle, brake, handbrake and nitro to
+ * the player's car, which GameController holds on its brake in Start and End.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -157,27 +157,15 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 		}
 	}
 
-	/// <summary>
-	/// In Game the player's controls go to the car; in Start and End the car is held: no throttle,
-	/// no steering or nitro, brake and handbrake on.
-	/// </summary>
 	private void drive () {
 		if (playerInput == null) {
 			return;
 		}
-		if (currentState == ParkingState.Game) {
-			GameController controller = CustomUnitySingleton<GameController>.Instance;
-			playerInput.setSteerInput(controller.steer);
-			playerInput.setThrottleInput(controller.throttle);
-			playerInput.setBrakeInput(controller.brake);
-			playerInput.setHandBrakeInput(controller.handBrake);
-			playerInput.activateNitro = controller.nos;
-		} else {
-			playerInput.setSteerInput(0f);
-			playerInput.setThrottleInput(0f);
-			playerInput.setBrakeInput(1f);
-			playerInput.setHandBrakeInput(1f);
-			playerInput.activateNitro = false;
-		}
+		GameController controller = CustomUnitySingleton<GameController>.Instance;
+		playerInput.setSteerInput(controller.steer);
+		playerInput.setThrottleInput(controller.throttle);
+		playerInput.setBrakeInput(controller.brake);
+		playerInput.setHandBrakeInput(controller.handBrake);
+		playerInput.activateNitro = controller.nos;
 	}
 }

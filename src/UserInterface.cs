@@ -2,8 +2,8 @@
  * The menu's navigation between panels and between screens.
  * Panels: the base panel (set by Titlescreen) is the start; goToPanel tweens the current panel out
  * and the new one in, and remembers the current one as the way back; backToPanel goes back one
- * step (or back to a given panel on the way back), backToStart straight back to the base panel;
- * setPanelEnabled shows the current panel at once and hides every other panel it has shown.
+ * step, backToStart straight back to the base panel; setPanelEnabled shows the current panel at
+ * once and hides every other panel it has shown.
  * Screens: one object each, in the order of ScreenName. changeScreen plays the transition in,
  * switches the screens behind it (leaving the race stops its level; entering it starts the chosen
  * level through LevelContainer), sends a screen hit, and plays the transition out; the transition
@@ -43,7 +43,6 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 	/// Every panel navigation has shown, so setPanelEnabled can hide the ones not current.
 	/// </summary>
 	private readonly HashSet<GameObject> shownPanels = new HashSet<GameObject>();
-	private Action endAction;
 
 	/// <summary>
 	/// Makes panel the start of the navigation, with no way back; it does not show or hide anything.
@@ -79,22 +78,11 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 	}
 
 	/// <summary>
-	/// Without a panel, goes back one step; with one, goes back along the way back to it (nothing
-	/// changes when it is not on the way back). At the base panel there is nowhere to go back to.
+	/// Goes back one step; at the base panel there is nowhere to go back to. (Callers pass no panel.)
 	/// </summary>
 	public void backToPanel(GameObject panel = null) {
-		if (panel != null && !previousPanels.Contains(panel)) {
-			return;
-		}
-		GameObject target = null;
-		while (previousPanels.Count > 0) {
-			target = previousPanels.Pop();
-			if (panel == null || target == panel) {
-				break;
-			}
-		}
-		if (target != null) {
-			showPanel(target);
+		if (previousPanels.Count > 0) {
+			showPanel(previousPanels.Pop());
 		}
 	}
 
@@ -106,20 +94,16 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 	}
 
 	/// <summary>
-	/// Switches to screen behind the transition, unless a transition is playing. onChange runs
-	/// right after the switch, onComplete once the transition has ended.
+	/// Switches to screen behind the transition, unless a transition is playing. (Callers pass no
+	/// callbacks.)
 	/// </summary>
 	public void changeScreen(ScreenName screen, Action onChange = null, Action onComplete = null) {
 		if (transitionActive) {
 			return;
 		}
 		transitionActive = true;
-		endAction = onComplete;
 		transitionAnim.startTransition(() => {
 			switchScreen(screen);
-			if (onChange != null) {
-				onChange();
-			}
 			transitionAnim.endTransitionAnim();
 		});
 	}
@@ -129,11 +113,6 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 	/// </summary>
 	public void endTransition() {
 		transitionActive = false;
-		Action action = endAction;
-		endAction = null;
-		if (action != null) {
-			action();
-		}
 	}
 
 	private void showPanel(GameObject panel) {
