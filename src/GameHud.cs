@@ -3,9 +3,10 @@
  * IRDSManager holds a new player car, it takes the player's car and the AI cars, starts the
  * minimap, gives UITrakerManager the player and goes to Start. It moves to Game when
  * IRDSStatistics lets the race start (canRace, once the countdown ends), and to End when the
- * player's car ends the race, a result is taken or the continue panel shows. In Game it polls the
- * level's mUpdate for the result and hands GameController's steer, throttle, brake, handbrake and
- * nitro to the player's car; in Start and End it holds the car on its brakes.
+ * player's car ends the race, a result is taken or the continue panel shows, and back to Game
+ * once the continue panel's video has been watched (continueRace). In Game it polls the level's
+ * mUpdate for the result; it hands GameController's steer, throttle, brake, handbrake and nitro to
+ * the player's car, which GameController holds on its brake in Start and End.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -76,6 +77,19 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 	}
 
 	/// <summary>
+	/// Once the continue panel's video has been watched: the panel goes and the race goes on.
+	/// </summary>
+	public void continueRace () {
+		continuePanel.SetActive(false);
+		currentState = ParkingState.Game;
+		CustomUnitySingleton<NewMinimap>.Instance.InitMinimap();
+	}
+
+	public void retryLevel () {
+		CustomUnitySingleton<LevelContainer>.Instance.setActiveLevel(DataManager.Instance.currentLevel, DataManager.Instance.currentTrack);
+	}
+
+	/// <summary>
 	/// Ends the run and shows the continue panel, whose title HitContinuePanel takes from reason.
 	/// </summary>
 	public void setContinueFailPanel (int reason) {
@@ -143,27 +157,15 @@ public class GameHud : CustomUnitySingleton<GameHud> {
 		}
 	}
 
-	/// <summary>
-	/// In Game the player's controls go to the car; in Start and End the car is held: no throttle,
-	/// no steering or nitro, brake and handbrake on.
-	/// </summary>
 	private void drive () {
 		if (playerInput == null) {
 			return;
 		}
-		if (currentState == ParkingState.Game) {
-			GameController controller = CustomUnitySingleton<GameController>.Instance;
-			playerInput.setSteerInput(controller.steer);
-			playerInput.setThrottleInput(controller.throttle);
-			playerInput.setBrakeInput(controller.brake);
-			playerInput.setHandBrakeInput(controller.handBrake);
-			playerInput.activateNitro = controller.nos;
-		} else {
-			playerInput.setSteerInput(0f);
-			playerInput.setThrottleInput(0f);
-			playerInput.setBrakeInput(1f);
-			playerInput.setHandBrakeInput(1f);
-			playerInput.activateNitro = false;
-		}
+		GameController controller = CustomUnitySingleton<GameController>.Instance;
+		playerInput.setSteerInput(controller.steer);
+		playerInput.setThrottleInput(controller.throttle);
+		playerInput.setBrakeInput(controller.brake);
+		playerInput.setHandBrakeInput(controller.handBrake);
+		playerInput.activateNitro = controller.nos;
 	}
 }
