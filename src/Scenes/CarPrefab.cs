@@ -1,6 +1,6 @@
 /*
  * Builds the car prefabs that IRDSPlaceCars loads: the player's from "Cars", named as
- * IRDSLevelLoadVariables gives them ("Car{n}Level0"), the AI drivers' from "AICars": a Rigidbody body with its box collider and a dentable body mesh,
+ * IRDSLevelLoadVariables gives them ("Car{n}Level0"), the AI drivers' from "AICars" (and "SimpleAICars"): a Rigidbody body with its box collider and a dentable body mesh,
  * the cabin's collider (the car's middle, which picks up a capture-the-flag flag),
  * four IRDSWheel (the front ones steer) with their models (whose bounds give the AI the front axle's
  * middle), the racing system's scripts on the root
@@ -52,11 +52,10 @@ public static class CarPrefab {
 		return car;
 	}
 
-	/// <summary>The same car in the racing system's simple-physics mode (IRDSSimplePhysics pushes the
-	/// body, which slides on slick colliders, and the wheels only show): not under "Cars", for a
-	/// caller to place through IRDSPlaceCars' runtime add.</summary>
-	public static GameObject BuildSimplePhysics (int n) {
-		return EngineHost.BuildPrefab(() => Make(n, true));
+	/// <summary>An AI driver's car in the racing system's simple-physics mode (IRDSSimplePhysics pushes the
+	/// body, which slides on slick colliders, and the wheels only show), under "SimpleAICars", a folder the races load beside "AICars".</summary>
+	public static Object BuildSimplePhysics (int n) {
+		return Make(n, true);
 	}
 
 	static GameObject Make (int n, bool simplePhysics) {
@@ -131,8 +130,10 @@ public static class CarPrefab {
 		car.AddComponent<AutoStartEngine>();
 		car.AddComponent<CarSelfRighting>();
 		if (simplePhysics) {
-			car.name = Name(n) + "Simple";
+			car.name = AIName(n) + "Simple";
 			car.AddComponent<IRDSSimplePhysics>();
+			// The fuel's weight hangs at the centre of mass, so it does not tip the body: no wheel holds this car level.
+			drivetrain.fuelTank = centerOfMass.gameObject;
 			PhysicMaterial slick = new PhysicMaterial("Slick");
 			slick.dynamicFriction = slick.staticFriction = 0f;
 			slick.frictionCombine = PhysicMaterialCombine.Minimum;

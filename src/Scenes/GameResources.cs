@@ -12,6 +12,7 @@ public static class GameResources {
 			EngineHost.RegisterResource("Cars/" + CarPrefab.Name(car), () => CarPrefab.Build(car));
 			EngineHost.RegisterResource("AICars/" + CarPrefab.AIName(car), () => CarPrefab.BuildAI(car));
 		}
+		EngineHost.RegisterResource("SimpleAICars/" + CarPrefab.AIName(0) + "Simple", () => CarPrefab.BuildSimplePhysics(0));
 		EngineHost.RegisterResource("Efectos/BackFireParticles", BackFireParticlesPrefab.Build);
 	}
 }

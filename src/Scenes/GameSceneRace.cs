@@ -55,7 +55,7 @@ public static class GameSceneRace {
 	static void Settings(IRDSLevelLoadVariables settings) {
 		settings.playerName = "Player";
 		settings.selectedCar = CarPrefab.Name(0);
-		settings.carsFolders = new string[] { "AICars" };
+		settings.carsFolders = new string[] { "AICars", "SimpleAICars" };
 		settings.driversNames = new string[] { "Alba", "Bruno", "Carla", "Dario", "Elena", "Fabio", "Gala" };
 		settings.automaticGearShifting = true;
 		settings.randomGrid = false;

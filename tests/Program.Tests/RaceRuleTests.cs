@@ -48,6 +48,8 @@ namespace Program.Tests {
 		[Fact]
 		public void AICarsLapTheTrackOnItsSurfaceAndOvertake () {
 			GameHud hud = Race(0, 5);
+			// The racing system draws them from both folders, the simple-physics car among them.
+			Assert.Contains(hud.opponents, car => car.GetComponent<IRDSSimplePhysics>() != null);
 			Dictionary<GameObject, int> places = new Dictionary<GameObject, int>();
 			HashSet<GameObject> overtook = new HashSet<GameObject>();
 			for (float t = 0f; t < 75f; t += 0.5f) {
@@ -55,6 +57,7 @@ namespace Program.Tests {
 				foreach (GameObject car in hud.opponents) {
 					if (car.GetComponent<IRDSCarControllerAI>().GetEndRace()) continue;
 					Assert.True(OffCentre(car.transform.position) < RaceTrack.Width * 0.5f + 1f, car.name + " left the track at " + car.transform.position);
+					Assert.True(car.transform.up.y > 0.95f, car.name + " tilted to " + car.transform.up);
 					int place = car.GetComponent<IRDSCarControllerAI>().racePosition;
 					if (places.ContainsKey(car) && place < places[car]) overtook.Add(car);
 					places[car] = place;
