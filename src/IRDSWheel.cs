@@ -14,32 +14,39 @@
 using System;
 using UnityEngine;
 
-public class IRDSWheel : MonoBehaviour {
-
+public class IRDSWheel : MonoBehaviour
+{
 	/// <summary>How IRDSCarVisuals places the wheel model (the physics is the same for all).</summary>
-	public enum SuspensionType { Old, Basic, MacPherson, Double_Whishbone }
+	public enum SuspensionType
+	{
+		Old, Basic, MacPherson, Double_Whishbone
+	}
 
 	/// <summary>A straight suspension: the wheel moves along the car's up axis.</summary>
 	[Serializable]
-	public class BasicSuspension {
+	public class BasicSuspension
+	{
 		[NonSerialized] internal Vector3 origin;
 
 		/// <summary>The wheel centre in the car's frame (its parent's) for a compression from 0 to 1.</summary>
-		public Vector3 GetWheelPosition (float compression, float suspensionTravel) {
+		public Vector3 GetWheelPosition(float compression, float suspensionTravel)
+		{
 			return origin + Vector3.up * (compression * suspensionTravel);
 		}
 	}
 
 	/// <summary>A strut with a lower arm: the hub swings inwards on the arm's arc and the strut tilts.</summary>
 	[Serializable]
-	public class MacPhersonSuspension {
+	public class MacPhersonSuspension
+	{
 		const float ArmLength = 0.35f, StrutLength = 0.55f;
 
 		/// <summary>The strut's tilt about the car's forward axis, from the last GetWheelPosition.</summary>
 		public Quaternion mountrot = Quaternion.identity;
 
 		/// <summary>x and z: the wheel centre in the car's frame; y: its offset below the wheel's mount.</summary>
-		public Vector3 GetWheelPosition (float compression, float suspensionTravel, Vector3 wheelLocalPosition, bool isLeft) {
+		public Vector3 GetWheelPosition(float compression, float suspensionTravel, Vector3 wheelLocalPosition, bool isLeft)
+		{
 			float y = (compression - 1f) * suspensionTravel;
 			float inward = Arc(ArmLength, y + suspensionTravel * 0.5f);
 			float side = isLeft ? 1f : -1f;
@@ -50,14 +57,16 @@ public class IRDSWheel : MonoBehaviour {
 
 	/// <summary>Two wishbones: the shorter upper one pulls the top of the wheel inwards as it moves.</summary>
 	[Serializable]
-	public class WishBoneSuspension {
+	public class WishBoneSuspension
+	{
 		const float LowerArm = 0.4f, UpperArm = 0.28f, KnuckleHeight = 0.3f;
 
 		/// <summary>The knuckle's tilt about the car's forward axis, from the last GetWheelPosition.</summary>
 		public Quaternion mountrot = Quaternion.identity;
 
 		/// <summary>x and z: the wheel centre in the car's frame; y: its offset below the wheel's mount.</summary>
-		public Vector3 GetWheelPosition (float compression, Vector3 wheelLocalPosition, float suspensionTravel, bool isLeft) {
+		public Vector3 GetWheelPosition(float compression, Vector3 wheelLocalPosition, float suspensionTravel, bool isLeft)
+		{
 			float y = (compression - 1f) * suspensionTravel;
 			float lower = Arc(LowerArm, y + suspensionTravel * 0.5f);
 			float upper = Arc(UpperArm, y + suspensionTravel * 0.5f);
@@ -68,7 +77,8 @@ public class IRDSWheel : MonoBehaviour {
 	}
 
 	/// <summary>How far an arm of that length pulls its end inwards when it swings by height.</summary>
-	static float Arc (float length, float height) {
+	static float Arc(float length, float height)
+	{
 		return length - Mathf.Sqrt(Mathf.Max(length * length - height * height, 0f));
 	}
 
@@ -150,7 +160,13 @@ public class IRDSWheel : MonoBehaviour {
 	[HideInInspector] public bool isFront;
 	[HideInInspector] public bool isLeft;
 
-	public bool oldSuspension { get { return suspensionType == SuspensionType.Old; } }
+	public bool oldSuspension
+	{
+		get
+		{
+			return suspensionType == SuspensionType.Old;
+		}
+	}
 
 	const float LowSpeed = 1f;            // m/s: the least speed slips are measured against
 	const float RestCompression = 0.5f;   // compression under the static load
@@ -176,22 +192,32 @@ public class IRDSWheel : MonoBehaviour {
 	/// <summary>The wheel's inertia with its tyre's grip over the last step, kg m² (for the drivetrain's clutch).</summary>
 	[NonSerialized] internal float effectiveInertia;
 
-	void Awake () {
+	void Awake()
+	{
 		Setup();
 	}
 
-	void Start () {
+	void Start()
+	{
 		Setup();
-		if (springRate == 0f) SetSuspension();
+		if (springRate == 0f)
+		{
+			SetSuspension();
+		}
 		skid = FindObjectOfType(typeof(IRDSSkidmarks)) as IRDSSkidmarks;
 	}
 
 	/// <summary>Finds the car's body and the wheel's place on it (again in Start, for a wheel put in place
 	/// after it was added).</summary>
-	void Setup () {
+	void Setup()
+	{
 		body = null;
-		for (Transform t = transform; t != null && body == null; t = t.parent) body = t.GetComponent<Rigidbody>();
-		if (body != null) {
+		for (Transform t = transform; t != null && body == null; t = t.parent)
+		{
+			body = t.GetComponent<Rigidbody>();
+		}
+		if (body != null)
+		{
 			bodyTransform = body.transform;
 			Vector3 local = bodyTransform.InverseTransformPoint(transform.position);
 			isFront = local.z > 0f;
@@ -200,51 +226,90 @@ public class IRDSWheel : MonoBehaviour {
 		originalB2 = Coef(b, 2);
 		tireAngles = transform.localEulerAngles;
 		wheelLocalPosition = transform.localPosition + transform.localRotation * (Vector3.down * suspensionTravel);
-		if (basicSuspension != null) basicSuspension.origin = wheelLocalPosition;
+		if (basicSuspension != null)
+		{
+			basicSuspension.origin = wheelLocalPosition;
+		}
 		Coefficients(Load(massFraction * (body != null ? body.mass : 1000f) * 9.81f));
 	}
 
 	/// <summary>Sizes the spring and damper for this wheel's share of the car's weight (an even share
 	/// among the car's wheels when massFraction is not a share).</summary>
-	public void SetSuspension () {
-		if (body == null) Setup();
+	public void SetSuspension()
+	{
+		if (body == null)
+		{
+			Setup();
+		}
 		float mass = body != null ? body.mass : 1000f;
-		if (!(massFraction > 0f && massFraction <= 1f)) {
+		if (!(massFraction > 0f && massFraction <= 1f))
+		{
 			massFraction = 1f / Mathf.Max(1, body != null ? body.GetComponentsInChildren<IRDSWheel>().Length : 4);
 		}
 		springRate = massFraction * mass * -Physics.gravity.y / (RestCompression * Mathf.Max(suspensionTravel, 0.01f));
 		damperRate = 2f * DampingRatio * Mathf.Sqrt(springRate * massFraction * mass);
 	}
 
-	public RaycastHit GetHit () { return hit; }
+	public RaycastHit GetHit()
+	{
+		return hit;
+	}
 
-	public RaycastHit GetRayHit () { return hit; }
+	public RaycastHit GetRayHit()
+	{
+		return hit;
+	}
 
 	/// <summary>N.</summary>
-	public float GetNormalForce () { return normalForce; }
+	public float GetNormalForce()
+	{
+		return normalForce;
+	}
 
-	public bool GetOnGround () { return onGround; }
+	public bool GetOnGround()
+	{
+		return onGround;
+	}
 
-	public float GetMaxSteeringAngle () { return maxSteeringAngle; }
+	public float GetMaxSteeringAngle()
+	{
+		return maxSteeringAngle;
+	}
 
-	public void SetMaxSteeringAngle (float angle) { maxSteeringAngle = angle; }
+	public void SetMaxSteeringAngle(float angle)
+	{
+		maxSteeringAngle = angle;
+	}
 
-	public Transform GetIRDSWheelTransform () { return transform; }
+	public Transform GetIRDSWheelTransform()
+	{
+		return transform;
+	}
 
 	/// <summary>The transform that carries the model's camber: the wheel's own.</summary>
-	public Transform GetCamberTransform () { return transform; }
+	public Transform GetCamberTransform()
+	{
+		return transform;
+	}
 
-	void FixedUpdate () {
-		if (body == null) return;
+	void FixedUpdate()
+	{
+		if (body == null)
+		{
+			return;
+		}
 		float dt = Time.fixedDeltaTime;
 		Vector3 up = bodyTransform.up;
 		Vector3 heading = Quaternion.AngleAxis(steering * maxSteeringAngle, up) * bodyTransform.forward;
 		Vector3 mount = transform.position;
 		float brakeTorque = brake * brakeFrictionTorque + (isFront ? 0f : handbrake * brakeFrictionTorque * HandbrakeFactor);
 		onGround = FindGround(mount, up);
-		if (onGround) {
+		if (onGround)
+		{
 			Contact(up, heading, brakeTorque, dt);
-		} else {
+		}
+		else
+		{
 			hit = new RaycastHit();
 			compression = 0f;
 			normalForce = Fx = Fy = 0f;
@@ -261,13 +326,18 @@ public class IRDSWheel : MonoBehaviour {
 	}
 
 	/// <summary>The nearest solid collider under the wheel that is not part of the car.</summary>
-	bool FindGround (Vector3 mount, Vector3 up) {
+	bool FindGround(Vector3 mount, Vector3 up)
+	{
 		RaycastHit[] hits = Physics.RaycastAll(mount + up * radius, -up, suspensionTravel + 2f * radius);
 		bool found = false;
 		float best = float.MaxValue;
-		for (int i = 0; i < hits.Length; i++) {
+		for (int i = 0; i < hits.Length; i++)
+		{
 			Collider c = hits[i].collider;
-			if (c == null || c.isTrigger || c.attachedRigidbody == body || hits[i].distance >= best) continue;
+			if (c == null || c.isTrigger || c.attachedRigidbody == body || hits[i].distance >= best)
+			{
+				continue;
+			}
 			best = hits[i].distance;
 			hit = hits[i];
 			found = true;
@@ -275,13 +345,17 @@ public class IRDSWheel : MonoBehaviour {
 		return found;
 	}
 
-	void Contact (Vector3 up, Vector3 heading, float brakeTorque, float dt) {
+	void Contact(Vector3 up, Vector3 heading, float brakeTorque, float dt)
+	{
 		// Suspension: the hub sits suspensionTravel × (1 - compression) below the mount.
 		float raw = 1f - (hit.distance - 2f * radius) / Mathf.Max(suspensionTravel, 0.01f);
 		compression = Mathf.Clamp01(raw);
 		Rigidbody ground = hit.rigidbody;
 		Vector3 velocity = body.GetPointVelocity(hit.point);
-		if (ground != null) velocity -= ground.GetPointVelocity(hit.point);
+		if (ground != null)
+		{
+			velocity -= ground.GetPointVelocity(hit.point);
+		}
 		float spring = springRate * suspensionTravel * (compression + BumpStop * Mathf.Max(raw - 1f, 0f));
 		normalForce = Mathf.Max(0f, spring - damperRate * Vector3.Dot(velocity, up) + suspensionForceInput);
 		SortMaterial();
@@ -323,34 +397,48 @@ public class IRDSWheel : MonoBehaviour {
 		TyreForces(slipRatio, slipAngle, grip, out Fx, out Fy);
 		Vector3 force = up * normalForce + forward * Fx + right * Fy;
 		body.AddForceAtPosition(force, hit.point);
-		if (ground != null && !ground.isKinematic) ground.AddForceAtPosition(-force, hit.point);
+		if (ground != null && !ground.isKinematic)
+		{
+			ground.AddForceAtPosition(-force, hit.point);
+		}
 	}
 
 	/// <summary>The mass a force along direction at point meets, the body's turning included.</summary>
-	float EffectiveMass (Vector3 point, Vector3 direction) {
+	float EffectiveMass(Vector3 point, Vector3 direction)
+	{
 		Vector3 arm = Quaternion.Inverse(bodyTransform.rotation * body.inertiaTensorRotation) * Vector3.Cross(point - body.worldCenterOfMass, direction);
 		Vector3 moments = body.inertiaTensor;
 		float turning = 0f;
-		for (int i = 0; i < 3; i++) if (moments[i] > 0f) turning += arm[i] * arm[i] / moments[i];
+		for (int i = 0; i < 3; i++)
+		{
+			if (moments[i] > 0f)
+			{
+				turning += arm[i] * arm[i] / moments[i];
+			}
+		}
 		return 1f / (1f / body.mass + turning);
 	}
 
 	/// <summary>A friction torque: slows the wheel by up to that much, never past standstill.</summary>
-	static float Brake (float w, float dw) {
+	static float Brake(float w, float dw)
+	{
 		return Mathf.Abs(w) <= dw ? 0f : w - Mathf.Sign(w) * dw;
 	}
 
 	/// <summary>Load in kN, kept within the range the coefficients are made for.</summary>
-	static float Load (float newtons) {
+	static float Load(float newtons)
+	{
 		return Mathf.Clamp(newtons * 0.001f, 0.05f, 15f);
 	}
 
-	static float Coef (float[] c, int i) {
+	static float Coef(float[] c, int i)
+	{
 		return c != null && i < c.Length ? c[i] : 0f;
 	}
 
 	/// <summary>The magic formula's B, C, D, E for both directions at a load, and where each peaks.</summary>
-	void Coefficients (float load) {
+	void Coefficients(float load)
+	{
 		Cx = Coef(b, 0);
 		Dx = Mathf.Max(load * (Coef(b, 1) * load + Coef(b, 2)), 0f);
 		float stiff = (Coef(b, 3) * load * load + Coef(b, 4) * load) * Mathf.Exp(-Coef(b, 5) * load);
@@ -367,30 +455,48 @@ public class IRDSWheel : MonoBehaviour {
 	}
 
 	/// <summary>y = D sin(C atan(Bx - E(Bx - atan Bx))).</summary>
-	static float MagicFormula (float x, float B, float C, float D, float E) {
+	static float MagicFormula(float x, float B, float C, float D, float E)
+	{
 		float bx = B * x;
 		return D * Mathf.Sin(C * Mathf.Atan(bx - E * (bx - Mathf.Atan(bx))));
 	}
 
 	/// <summary>The x where the magic formula peaks: where C atan(...) reaches 90 degrees.</summary>
-	static float Peak (float B, float C, float E) {
-		if (B <= 0f) return 0f;
-		if (C <= 1f) return 3f / B;
+	static float Peak(float B, float C, float E)
+	{
+		if (B <= 0f)
+		{
+			return 0f;
+		}
+		if (C <= 1f)
+		{
+			return 3f / B;
+		}
 		float target = Mathf.Tan(Mathf.PI * 0.5f / C);
 		float lo = 0f, hi = 100f;
-		for (int i = 0; i < 24; i++) {
+		for (int i = 0; i < 24; i++)
+		{
 			float mid = (lo + hi) * 0.5f;
-			if (mid - E * (mid - Mathf.Atan(mid)) < target) lo = mid; else hi = mid;
+			if (mid - E * (mid - Mathf.Atan(mid)) < target)
+			{
+				lo = mid;
+			}
+			else
+			{
+				hi = mid;
+			}
 		}
 		return (lo + hi) * 0.5f / B;
 	}
 
 	/// <summary>Combined slip: each direction's curve read at the total slip measured in peaks, its share
 	/// of the force by its share of the slip.</summary>
-	void TyreForces (float kappa, float alpha, float grip, out float fx, out float fy) {
+	void TyreForces(float kappa, float alpha, float grip, out float fx, out float fy)
+	{
 		float sx = kappa / maxSlip, sy = alpha / maxAngle;
 		float total = Mathf.Sqrt(sx * sx + sy * sy);
-		if (total < 1e-6f) {
+		if (total < 1e-6f)
+		{
 			fx = fy = 0f;
 			return;
 		}
@@ -399,42 +505,63 @@ public class IRDSWheel : MonoBehaviour {
 	}
 
 	/// <summary>Cold tyres grip a little less, overheated ones less again.</summary>
-	float TemperatureGrip () {
+	float TemperatureGrip()
+	{
 		return Mathf.Clamp(0.95f + 0.05f * Mathf.Clamp01(tyreTemp) - 0.1f * tyreHot, 0.8f, 1f);
 	}
 
-	void Temperature (float dt) {
+	void Temperature(float dt)
+	{
 		float heat = onGround ? 0.005f * slipVelo + 0.0006f * Mathf.Abs(longSpeed) : 0f;
 		tyreTemp = Mathf.Clamp(tyreTemp + dt * (heat - 0.02f * tyreTemp), 0f, 2f);
 		tyreHot = Mathf.Max(tyreTemp - 1f, 0f);
-		if (wear && onGround && b != null && b.Length > 2 && originalB2 > 0f) {
+		if (wear && onGround && b != null && b.Length > 2 && originalB2 > 0f)
+		{
 			b[2] = Mathf.Max(b[2] - originalB2 * WearPerMetre * (1f + tyreHot) * slipVelo * dt, originalB2 * MinWear);
 		}
 	}
 
 	/// <summary>materialFriction and materialIndex from the collider under the wheel.</summary>
-	void SortMaterial () {
+	void SortMaterial()
+	{
 		Collider c = hit.collider;
 		PhysicMaterial m = c.sharedMaterial;
 		materialFriction = m != null ? m.dynamicFriction : 1f;
-		if (c != lastCollider) {
+		if (c != lastCollider)
+		{
 			lastCollider = c;
-			if (skid == null) skid = FindObjectOfType(typeof(IRDSSkidmarks)) as IRDSSkidmarks;
+			if (skid == null)
+			{
+				skid = FindObjectOfType(typeof(IRDSSkidmarks)) as IRDSSkidmarks;
+			}
 		}
-		if (skid == null) {
+		if (skid == null)
+		{
 			materialIndex = -1;
-		} else if (m == null) {
+		}
+		else if (m == null)
+		{
 			materialIndex = -5;
-		} else if (skid.grassSandPhysicMaterial != null && m == skid.grassSandPhysicMaterial.physicsMaterials) {
+		}
+		else if (skid.grassSandPhysicMaterial != null && m == skid.grassSandPhysicMaterial.physicsMaterials)
+		{
 			materialIndex = -4;
-		} else if (skid.grassPhysicMaterial != null && m == skid.grassPhysicMaterial.physicsMaterials) {
+		}
+		else if (skid.grassPhysicMaterial != null && m == skid.grassPhysicMaterial.physicsMaterials)
+		{
 			materialIndex = -2;
-		} else if (skid.sandPhysicMaterial != null && m == skid.sandPhysicMaterial.physicsMaterials) {
+		}
+		else if (skid.sandPhysicMaterial != null && m == skid.sandPhysicMaterial.physicsMaterials)
+		{
 			materialIndex = -3;
-		} else {
+		}
+		else
+		{
 			materialIndex = (skid.trackPhysicMaterial != null && m == skid.trackPhysicMaterial.physicsMaterials) || m.dynamicFriction == 1f ? -1 : -5;
-			for (int i = 0; skid.physicsMaterials != null && i < skid.physicsMaterials.Count; i++) {
-				if (skid.physicsMaterials[i].physicsMaterials == m) {
+			for (int i = 0; skid.physicsMaterials != null && i < skid.physicsMaterials.Count; i++)
+			{
+				if (skid.physicsMaterials[i].physicsMaterials == m)
+				{
 					materialIndex = i;
 					break;
 				}
