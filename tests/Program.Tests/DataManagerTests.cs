@@ -1,5 +1,5 @@
 // DataManager's rules over the saved record (J2, J8, J13, J23): stars, unlocks, selection,
-// rewards, reset and the first purchase.
+// rewards and reset (the first purchase: StoreTests).
 using UnityEngine;
 using Xunit;
 
@@ -69,19 +69,5 @@ namespace Program.Tests {
 			Assert.Equal(1, data.persistentObject.steerType);
 		}
 
-		[Fact]
-		public void OnlyTheFirstPurchaseMarksThePlayerASpender () {
-			InGame.Awake<AnalyticsManager>();
-			SeltetorGoogleAnalytics analytics = InGame.Awake<SeltetorGoogleAnalytics>();
-			GoogleUniversalAnalytics gua = GoogleUniversalAnalytics.Instance;
-			typeof(SeltetorGoogleAnalytics).GetField("gua", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(analytics, gua);
-			gua.initialize(analytics, "UA-TEST", "client", "bundle", "1.0", false, "");
-			int before = gua.sentHits.Count;
-			data.onPurchase();
-			data.onPurchase();
-			Assert.True(data.persistentObject.analyticsUserType);
-			Assert.Single(gua.sentHits.GetRange(before, gua.sentHits.Count - before));
-			Assert.Contains("ec=Spender", gua.sentHits[before].ToString());
-		}
 	}
 }

@@ -47,6 +47,11 @@ namespace Program.Tests {
 		/// <summary>The player's save file, as BaseDataManager wrote it.</summary>
 		public string SaveFile { get { return File.ReadAllText(Path.Combine(DataPath, "SaveData.cjc")); } }
 
+		/// <summary>A whole-number field of the save file.</summary>
+		public int Saved (string field) {
+			return int.Parse(System.Text.RegularExpressions.Regex.Match(SaveFile, "<" + field + ">(-?\\d+)</" + field + ">").Groups[1].Value);
+		}
+
 		static string FindRoot ([System.Runtime.CompilerServices.CallerFilePath] string here = "") {
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", ".."));
 		}

@@ -34,8 +34,10 @@ namespace Program.Tests {
 		public void TheExitPanelAsksAndQuits () {
 			string output = new GameProcess().Run(Title, "click Canvas/Menu/MenuPanel/Exit", "wait 1", "show",
 				"click Canvas/Menu/ExitPanel/No", "wait 1", "click Canvas/Menu/MenuPanel/Exit", "wait 1",
-				"click Canvas/Menu/ExitPanel/Yes", "wait 1", "show");
+				"click Canvas/Menu/ExitPanel/Yes", "wait 1", "tree");
 			Assert.Equal("1", Count(output, "Canvas/Menu/ExitPanel/Title:  Quit the game? "));
+			// The program has quit: the tree asked for after Yes is never printed.
+			Assert.DoesNotContain("Canvas [Canvas", output);
 		}
 
 		[Fact]
@@ -76,10 +78,6 @@ namespace Program.Tests {
 			Assert.DoesNotContain("  Garage [", output);
 		}
 
-		static int Saved (GameProcess game, string field) {
-			return int.Parse(Regex.Match(game.SaveFile, "<" + field + ">(-?\\d+)</" + field + ">").Groups[1].Value);
-		}
-
 		[Fact]
 		public void TheStoreFailsUnpaidPurchasesAndGivesThreeVideosThenAWait () {
 			GameProcess game = new GameProcess();
@@ -91,7 +89,7 @@ namespace Program.Tests {
 			Assert.Contains("PurchaseFailed(Clone)/Panel/Message", output);
 			Assert.Equal("3", Count(output, "Receive reward!"));
 			Assert.Contains("Canvas/Menu/Store/Diamonds/element00/Price: WAIT FOR: ", output);
-			Assert.Equal(150 + 3 * 25, Saved(game, "diamonds"));
+			Assert.Equal(150 + 3 * 25, game.Saved("diamonds"));
 		}
 
 		[Fact]
@@ -100,10 +98,10 @@ namespace Program.Tests {
 			game.Run(Title, "click Canvas/Menu/MenuPanel/Settings", "wait 1", "click Canvas/Menu/Settings/Music",
 				"click Canvas/Menu/Settings/Steering/Tilt", "click Canvas/Menu/Settings/Position/Right",
 				"drag Canvas/Menu/Settings/Sensitivity 1000 0", "quit");
-			Assert.Equal(0, Saved(game, "musicVolume"));
-			Assert.Equal(1, Saved(game, "soundVolume"));
-			Assert.Equal(1, Saved(game, "steerType"));
-			Assert.Equal(1, Saved(game, "steerPosition"));
+			Assert.Equal(0, game.Saved("musicVolume"));
+			Assert.Equal(1, game.Saved("soundVolume"));
+			Assert.Equal(1, game.Saved("steerType"));
+			Assert.Equal(1, game.Saved("steerPosition"));
 			Assert.Contains("<steerSensitivity>1</steerSensitivity>", game.SaveFile);
 		}
 

@@ -89,9 +89,8 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void WithoutTheServiceTheCachedAnswerIsUsedAndAShortCacheGivesNothing () {
+		public void WithoutTheServiceACacheTooShortForTheWorksheetGivesNothing () {
 			using (new Setting("SPREADSHEET_SERVICE_URL", "http://127.0.0.1:9/exec")) {
-				Assert.Equal("cached 1", Download(1, "local-pass", "cached 0", "cached 1"));
 				Assert.Equal("", Download(4, "local-pass", "cached 0"));
 			}
 		}

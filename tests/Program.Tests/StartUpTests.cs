@@ -1,5 +1,4 @@
 // The start and the persistent services, run from the start as the player does (J1, J2, J5).
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Program.Tests {
@@ -17,20 +16,16 @@ namespace Program.Tests {
 			Assert.DoesNotContain("TransitionCanvas/Transition", parts[1]);
 		}
 
-		static int Saved (GameProcess game, string field) {
-			return int.Parse(Regex.Match(game.SaveFile, "<" + field + ">(-?\\d+)</" + field + ">").Groups[1].Value);
-		}
-
 		[Fact]
 		public void AFreshPlayerGetsTheStoreSettingsAndEachStartCountsASession () {
 			GameProcess game = new GameProcess();
 			game.Run("wait 5", "quit");
-			Assert.Equal(1, Saved(game, "sessionNumber"));
-			Assert.Equal(2500, Saved(game, "coins"));
-			Assert.Equal(150, Saved(game, "diamonds"));
+			Assert.Equal(1, game.Saved("sessionNumber"));
+			Assert.Equal(2500, game.Saved("coins"));
+			Assert.Equal(150, game.Saved("diamonds"));
 			game.Run("wait 5", "quit");
-			Assert.Equal(2, Saved(game, "sessionNumber"));
-			Assert.Equal(2500, Saved(game, "coins"));
+			Assert.Equal(2, game.Saved("sessionNumber"));
+			Assert.Equal(2500, game.Saved("coins"));
 		}
 
 		[Fact]

@@ -1,6 +1,8 @@
 // What a paid purchase does (J10). The billing stand-in always answers unpaid; only this test pays,
-// by handing StoreManager a paid result for the purchase it started.
+// by turning the answer the stand-in's purchase-finished event carries to StoreManager paid.
+using System;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -13,26 +15,28 @@ namespace Program.Tests {
 			InGame.Reset();
 			LocalDataManager local = InGame.Asleep<LocalDataManager>();
 			local.localData = new LocalDataObject();
+			local.isDataLoaded = true;
 			InGame.SetInstance<LocalDataManager>(local);
 			BaseDataManager data = InGame.Asleep<DataManager>();
 			data.persistentObject = new PersistentObjectData();
 			InGame.SetInstance<BaseDataManager>(data);
 			InGame.Awake<AnalyticsManager>();
-			SeltetorGoogleAnalytics analytics = InGame.Awake<SeltetorGoogleAnalytics>();
+			InGame.Awake<SeltetorGoogleAnalytics>();
+			StoreManager store = InGame.Awake<StoreManager>();
+			EngineHost.Frame();
+			UM_InAppPurchaseManager billing = SA_Singleton<UM_InAppPurchaseManager>.Instance;
+			FieldInfo finished = typeof(UM_InAppPurchaseManager).GetField("OnPurchaseFlowFinishedAction", BindingFlags.Instance | BindingFlags.NonPublic);
+			Action<UM_PurchaseResult> handlers = (Action<UM_PurchaseResult>)finished.GetValue(billing);
+			finished.SetValue(billing, (Action<UM_PurchaseResult>)(r => handlers(new UM_PurchaseResult(r.product, true))));
 			GoogleUniversalAnalytics gua = GoogleUniversalAnalytics.Instance;
-			typeof(SeltetorGoogleAnalytics).GetField("gua", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(analytics, gua);
-			gua.initialize(analytics, "UA-TEST", "client", "bundle", "1.0", false, "");
 			int before = gua.sentHits.Count;
-			StoreManager store = InGame.Asleep<StoreManager>();
-			MethodInfo finished = typeof(StoreManager).GetMethod("onPurchaseFlowFinished", BindingFlags.Instance | BindingFlags.NonPublic);
-			for (int i = 0; i < 2; i++) {
-				store.buyDiamondPack(1, 3000);
-				finished.Invoke(store, new object[] { new UM_PurchaseResult(new UM_InAppProduct("pack"), true) });
-			}
+			store.buyDiamondPack(1, 3000);
+			store.buyDiamondPack(1, 3000);
 			Assert.Equal(6000, data.persistentObject.diamonds);
+			Assert.True(data.persistentObject.analyticsUserType);
 			string hits = string.Join("\n", gua.sentHits.GetRange(before, gua.sentHits.Count - before));
-			Assert.Single(System.Text.RegularExpressions.Regex.Matches(hits, "ec=Spender"));
-			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(hits, "t=transaction").Count);
+			Assert.Single(Regex.Matches(hits, "ec=Spender"));
+			Assert.Equal(2, Regex.Matches(hits, "t=transaction").Count);
 			Assert.Contains("tr=4.99", hits);
 		}
 	}
