@@ -62,7 +62,7 @@ namespace Program.Tests {
 
 		[Fact]
 		public void AICarsLapTheTrackOnItsSurfaceAndOvertake () {
-			GameHud hud = Race(0, 5);
+			GameHud hud = Race(0, 7);
 			Dictionary<GameObject, int> places = new Dictionary<GameObject, int>();
 			HashSet<GameObject> overtook = new HashSet<GameObject>();
 			for (float t = 0f; t < 75f; t += 0.5f) {
