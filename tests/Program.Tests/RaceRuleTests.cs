@@ -62,7 +62,7 @@ namespace Program.Tests {
 
 		[Fact]
 		public void AICarsLapTheTrackOnItsSurfaceAndOvertake () {
-			GameHud hud = Race(0, 5);
+			GameHud hud = Race(0, 7);
 			// The racing system draws them from both folders, the simple-physics car among them.
 			Assert.Contains(hud.opponents, car => car.GetComponent<IRDSSimplePhysics>() != null);
 			Dictionary<GameObject, int> places = new Dictionary<GameObject, int>();
