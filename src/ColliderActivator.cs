@@ -47,6 +47,16 @@ public class ColliderActivator : UnityEngine.MonoBehaviour {
         base.CancelInvoke("MeasureDist");
         base.StopAllCoroutines();
     }
+    private void MeasureDist() {
+        distance = UnityEngine.Vector3.Distance(UnityEngine.Camera.main.transform.position, base.transform.position);
+        if (distance < activateRange && !activated) {
+            activated = true;
+            base.StartCoroutine(SwitchColliders(true));
+        } else if (distance > activateRange && activated) {
+            activated = false;
+            base.StartCoroutine(SwitchColliders(false));
+        }
+    }
     private void OnDrawGizmosSelected() {
         UnityEngine.Gizmos.color = UnityEngine.Color.cyan;
         UnityEngine.Gizmos.DrawWireSphere(base.transform.position, activateRange);

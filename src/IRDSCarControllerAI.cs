@@ -4371,6 +4371,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
     void getOpponents()
     {
         OpponentsVar = new List<IRDSCarControllerAI>();
+        opponentsQty = 0;
         if (navigateToWaypoints.GetManager().OpponentsVar.Count != 0)
         {
             foreach (IRDSCarControllerAI opponents in navigateToWaypoints.GetManager().OpponentsVar)

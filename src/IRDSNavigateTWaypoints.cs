@@ -243,6 +243,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         currentWaypointPit = 0;
                         currentWaypoint = IRDSWPManager.pitExit;
                         previousWaypointSteer = IRDSWPManager.pitExit;
+                        currentWaypointLaps = IRDSWPManager.pitExit;
                         int newWaypointPositionSideways = 0;
                         int newPreviousWaypoint = 0;
                         if (IRDSWPManager.pitExit < IRDSWPManager.pitEntrance)

@@ -449,6 +449,8 @@ public class IRDSStatistics : MonoBehaviour {
     /// to force an update on the in game standings.
     public static void ForceStandingsUpdate()
     {
+        // Due at once, not at the next nextActionTime tick, so a car that ends its race reads its final place.
+        _instance.startTime = -Mathf.Infinity;
         _instance.Update();
     }
     
@@ -886,6 +888,10 @@ public class IRDSStatistics : MonoBehaviour {
                 if (x.GetEndRace() && y.GetEndRace())
                 {
                     return x.GetTotalTime().CompareTo(y.GetTotalTime());
+                }
+                if (x.GetEndRace() != y.GetEndRace())
+                {
+                    return y.GetEndRace().CompareTo(x.GetEndRace());
                 }
                 return x.GetPosition().CompareTo(y.GetPosition());
              }

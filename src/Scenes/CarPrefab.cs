@@ -127,7 +127,8 @@ public static class CarPrefab {
 		damage.optionalTransformList = new Transform[] { frontBumper, rearBumper };
 		damage.minForce = 1f;
 		damage.demolutionRange = 1.2f;
-		car.AddComponent<EVP.VehicleController>();
+		// Above what the cars reach on these tracks (m/s), for LevelClass.OpponentsImprov to tune.
+		car.AddComponent<EVP.VehicleController>().maxSpeedForward = 60f;
 		car.AddComponent<AutoStartEngine>();
 		car.AddComponent<CarSelfRighting>();
 		if (simplePhysics) {

@@ -86,26 +86,65 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void TheTyresGripLessOnGrassSoTheCarAcceleratesSlowerThere () {
+		public void TheTyresGripLessOnGrassAndTheOffroadStripDragsSoTheCarAcceleratesSlowerThere () {
 			GameHud hud = Race(0, 0);
 			Transform car = hud.player.transform;
 			Rigidbody body = car.GetComponent<Rigidbody>();
 			IRDSCarControllInput input = car.GetComponent<IRDSCarControllInput>();
-			float[] speeds = new float[2];
-			for (int run = 0; run < 2; run++) {
+			Transform offroad = hud.statistics[0].transform.root.Find("Props/Offroad");
+			float[] speeds = new float[3];
+			for (int run = 0; run < 3; run++) {
 				Input.SetAxis("Vertical", 1f);
 				EngineHost.Wait(2.5f);
 				speeds[run] = input.GetCarSpeed();
 				foreach (IRDSWheel wheel in car.GetComponentsInChildren<IRDSWheel>()) Assert.Equal(run == 0 ? -1 : -2, wheel.materialIndex);
-				// Then from a standstill in the infield, on the grass, heading the same way.
+				// Then from a standstill on the grass, heading the same way: in the infield, then on
+				// the off-road strip.
 				Input.SetAxis("Vertical", 0f);
-				car.position = new Vector3(0f, car.position.y + 0.2f, -20f);
+				car.position = new Vector3(run == 0 ? 0f : offroad.position.x, car.position.y + 0.2f, -20f);
 				car.rotation = Quaternion.identity;
 				body.velocity = body.angularVelocity = Vector3.zero;
 				foreach (IRDSWheel wheel in car.GetComponentsInChildren<IRDSWheel>()) wheel.angularVelocity = 0f;
 				EngineHost.Wait(0.5f);
 			}
 			Assert.True(speeds[1] < speeds[0] * 0.9f, speeds[0] + " on the track, " + speeds[1] + " on grass");
+			Assert.True(speeds[2] < speeds[1] * 0.9f, speeds[1] + " on grass, " + speeds[2] + " off-road");
+		}
+
+		[Fact]
+		public void TheConesCollideNearTheCameraOnly () {
+			GameHud hud = Race(0, 0);
+			Transform cones = hud.statistics[0].transform.root.Find("Props/Cones");
+			Collider cone = cones.GetComponentInChildren<Collider>();
+			Assert.True(cone.enabled);
+			cones.position += Vector3.right * 1000f;
+			EngineHost.Wait(0.5f);
+			Assert.False(cone.enabled);
+			cones.position -= Vector3.right * 1000f;
+			EngineHost.Wait(0.5f);
+			Assert.True(cone.enabled);
+		}
+
+		[Fact]
+		public void CrossingTheLineLastAtACrawlShowsThatPlaceAndTheFailPanel () {
+			GameHud hud = Race(0, 5);
+			IRDSCarControllerAI player = hud.player.GetComponent<IRDSCarControllerAI>();
+			Transform car = hud.player.transform;
+			// Slowly to the last lap's final straight, the others long finished, then at a crawl up the
+			// right side over the line, past where their positions froze.
+			while (hud.currentState == GameHud.ParkingState.Game && (player.GetLap() < 2 || car.position.x > 0f)) InGame.Drive(0.5f, 6f);
+			while (hud.currentState == GameHud.ParkingState.Game && (car.position.z < -60f || car.position.x < 0f)) InGame.Drive(0.5f, 6f);
+			while (hud.currentState == GameHud.ParkingState.Game) {
+				float speed = player.GetCarInputs().GetCarSpeed();
+				Vector3 to = new Vector3(RaceTrack.Radius, 0f, car.position.z + 8f) - car.position;
+				Input.SetAxis("Horizontal", Mathf.Clamp(Vector3.Angle(car.forward, to) * Mathf.Sign(Vector3.Cross(car.forward, to).y) / 20f, -1f, 1f));
+				Input.SetAxis("Vertical", speed > 3f ? -1f : speed > 1.5f ? 0f : 0.4f);
+				EngineHost.Wait(0.1f);
+			}
+			int last = hud.opponents.Length + 1;
+			Assert.Equal(last, hud.statistics[0].GetCurrentCarPosition());
+			Assert.True(hud.failPanel.activeSelf);
+			Assert.Equal("You finished " + last + " th", hud.failPanel.GetComponentInChildren<FailPanel>(true).placeLabel.text);
 		}
 
 		[Fact]
@@ -161,6 +200,11 @@ namespace Program.Tests {
 				pitted = pitter.isPitting;
 			}
 			Assert.True(pitted);
+			// Out of the pits it races on: the lap crossed in the pit lane counts once.
+			for (float t = 0f; t < 30f && pitter.GetComponent<IRDSNavigateTWaypoints>().onPits; t += 0.5f) EngineHost.Wait(0.5f);
+			EngineHost.Wait(2f);
+			Assert.False(pitter.GetEndRace());
+			Assert.Equal(2, pitter.GetLap());
 
 			IRDSPlaceCars place = Object.FindObjectOfType<IRDSPlaceCars>();
 			IRDSCarControllerAI added = place.AddNewAICar(Resources.Load("AICars/Car1AI"), Color.red, "Extra");
@@ -177,6 +221,10 @@ namespace Program.Tests {
 			Input.PressKey(KeyCode.R);
 			EngineHost.Wait(0.5f);
 			Assert.True(Vector3.Distance(grid, hud.player.transform.position) < 2f);
+			// Y regrids in find order and restarts the racing system, the AI cars' DAC with it.
+			Input.PressKey(KeyCode.Y);
+			EngineHost.Wait(1f);
+			Assert.Empty(EngineHost.Errors);
 		}
 
 		[Fact]
