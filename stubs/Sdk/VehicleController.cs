@@ -1,6 +1,6 @@
 // Stand-in for the vehicle physics kit's EVP.VehicleController: only the three tuning fields the
 // game sets, worked on the car's Rigidbody in the fixed step (the IRDS classes do the driving):
-// while the car stands on the ground, defaultGroundDrag slows it as a Rigidbody's drag does, and
+// while the car stands on the ground, defaultGroundDrag slows it by that many m/s each second, and
 // its forward speed (m/s) is capped at maxSpeedForward. defaultGroundGrip is held only: the IRDS
 // wheels give the car its grip.
 using UnityEngine;
@@ -13,7 +13,7 @@ namespace EVP {
 
 		void FixedUpdate () {
 			Rigidbody body = GetComponent<Rigidbody>();
-			if (defaultGroundDrag > 0f && OnGround()) body.velocity *= Mathf.Clamp01(1f - defaultGroundDrag * Time.fixedDeltaTime);
+			if (defaultGroundDrag > 0f && OnGround()) body.velocity -= body.velocity.normalized * Mathf.Min(body.velocity.magnitude, defaultGroundDrag * Time.fixedDeltaTime);
 			float forward = Vector3.Dot(body.velocity, transform.forward);
 			if (forward > maxSpeedForward) body.velocity -= transform.forward * (forward - maxSpeedForward);
 		}
