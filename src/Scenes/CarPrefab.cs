@@ -132,13 +132,19 @@ public static class CarPrefab {
 		if (simplePhysics) {
 			car.name = AIName(n) + "Simple";
 			car.AddComponent<IRDSSimplePhysics>();
-			// The fuel's weight hangs at the centre of mass, so it does not tip the body: no wheel holds this car level.
+			// The fuel's weight hangs at the centre of mass, so it does not tip the body (its wheels only show).
 			drivetrain.fuelTank = centerOfMass.gameObject;
 			PhysicMaterial slick = new PhysicMaterial("Slick");
 			slick.dynamicFriction = slick.staticFriction = 0f;
 			slick.frictionCombine = PhysicMaterialCombine.Minimum;
 			shell.GetComponent<BoxCollider>().sharedMaterial = slick;
 			cabin.sharedMaterial = slick;
+			// It rides on slick balls in the wheels' places, so its body clears the joins of the ground's pieces.
+			foreach (IRDSWheel wheel in wheels) {
+				SphereCollider ball = wheel.gameObject.AddComponent<SphereCollider>();
+				ball.radius = 0.45f;
+				ball.sharedMaterial = slick;
+			}
 		}
 		return car;
 	}

@@ -65,7 +65,7 @@ namespace Program.Tests {
 				bool bend, bendAhead = false;
 				float off;
 				float best = Nearest(p, out off);
-				for (float ahead = 0f; ahead < 25f && !bendAhead; ahead += 1f) RaceTrack.Point(best + ahead, out heading, out bendAhead);
+				for (float ahead = 0f; ahead < 40f && !bendAhead; ahead += 1f) RaceTrack.Point(best + ahead, out heading, out bendAhead);
 				Vector3 to = RaceTrack.Point(best + 6f + speed * 0.5f, out heading, out bend) - p;
 				Vector3 forward = car.forward;
 				float angle = Vector3.Angle(new Vector3(forward.x, 0f, forward.z), new Vector3(to.x, 0f, to.z)) * Mathf.Sign(Vector3.Cross(forward, to).y);

@@ -265,7 +265,13 @@ namespace UnityEngine {
 			if (dist > 1e-6f) {
 				depth = r.radius - dist;
 				if (depth <= 0f) return false;
-				n = diff / dist;
+				// Off an edge or a corner, the face p stands furthest out from gives the normal, so a
+				// ball rolling over the seam of two boxes is not thrown by the next box's edge.
+				float most = float.NegativeInfinity;
+				for (int i = 0; i < 3; i++) {
+					float u = Vector3.Dot(p - box.center, box.Axis(i));
+					if (Math.Abs(u) - box.Ext(i) > most) { most = Math.Abs(u) - box.Ext(i); n = u < 0f ? -box.Axis(i) : box.Axis(i); }
+				}
 				points.Add(q);
 				return true;
 			}
