@@ -19,12 +19,6 @@ namespace Program.Tests {
 			return Hud;
 		}
 
-		static float OffCentre (Vector3 position) {
-			float off;
-			InGame.Nearest(position, out off);
-			return off;
-		}
-
 		[Theory]
 		[InlineData(0)]
 		[InlineData(1)]
@@ -56,8 +50,15 @@ namespace Program.Tests {
 				EngineHost.Wait(0.5f);
 				foreach (GameObject car in hud.opponents) {
 					if (car.GetComponent<IRDSCarControllerAI>().GetEndRace()) continue;
-					Assert.True(OffCentre(car.transform.position) < RaceTrack.Width * 0.5f + 1f, car.name + " left the track at " + car.transform.position);
+					float off;
+					float along = InGame.Nearest(car.transform.position, out off);
+					Assert.True(off < RaceTrack.Width * 0.5f + 1f, car.name + " left the track at " + car.transform.position);
 					Assert.True(car.transform.up.y > 0.95f, car.name + " tilted to " + car.transform.up);
+					// Round the bends no faster than the tyres' grip allows (about g on a radius's circle).
+					Vector3 heading;
+					bool bend;
+					RaceTrack.Point(along, out heading, out bend);
+					Assert.True(!bend || car.GetComponent<IRDSCarControllInput>().GetCarSpeed() < Mathf.Sqrt(-Physics.gravity.y * RaceTrack.Radius) * 1.1f, car.name + " too fast in a bend");
 					int place = car.GetComponent<IRDSCarControllerAI>().racePosition;
 					if (places.ContainsKey(car) && place < places[car]) overtook.Add(car);
 					places[car] = place;
