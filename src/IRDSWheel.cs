@@ -197,7 +197,8 @@ public class IRDSWheel : MonoBehaviour
 		Setup();
 		// The grip at the wheel's share of the car's weight, until the tyre touches the ground (never, on
 		// a car in the racing system's simple physics, which turns its wheels off): the AI reads it.
-		if (body != null) {
+		if (body != null)
+		{
 			float load = body.mass * -Physics.gravity.y * 0.25f;
 			Coefficients(Load(load));
 			friction = Dy / load;
