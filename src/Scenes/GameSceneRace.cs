@@ -69,6 +69,9 @@ public static class GameSceneRace {
 			new Color32(20, 20, 20, 255), new Color32(160, 40, 200, 255), new Color32(250, 120, 20, 255)
 		};
 		settings.driverSettings = new DriversSettings[] { Driver(0), Driver(1), Driver(2), Driver(3) };
+		// The ESC of the car's own inputs, as the AI cars have it: at 1 it brakes the outer rear wheel
+		// harder than its tyre holds, so the wheel locks and the car spins in the bends.
+		settings.esc = 0.5f;
 		IRDSControlAsigment controls = new IRDSControlAsigment();
 		// The player's car takes its inputs from GameHud (GameController's buttons, tilt and keys),
 		// so IRDSPlayerControls leaves them alone.
@@ -78,11 +81,15 @@ public static class GameSceneRace {
 	}
 
 	/// <summary>Skill level 0 (slowest) to 3: braking later and cornering faster, within the grip
-	/// the cars' tyres have; shifting up a little below the rev limit.</summary>
+	/// the cars' tyres have; shifting up a little below the rev limit. Level 1, the first pack's, leaves
+	/// a player room to win: it corners well within the grip, and its DAC (on in that pack only) keeps
+	/// it up to 25 m behind the player rather than ahead.</summary>
 	static DriversSettings Driver(int level) {
 		DriversSettings driver = new DriversSettings();
-		driver.CorneringSpeedFactorMin = 0.8f + 0.05f * level;
-		driver.CorneringSpeedFactorMax = 0.85f + 0.05f * level;
+		driver.CorneringSpeedFactorMin = 0.45f + 0.15f * level;
+		driver.CorneringSpeedFactorMax = 0.5f + 0.15f * level;
+		driver.trgtDistFromPlayerMin = 0f;
+		driver.trgtDistFromPlayerMax = 25f;
 		driver.AggressivenessOnBrakeMin = 0.9f + 0.1f * level;
 		driver.AggressivenessOnBrakeMax = 1.0f + 0.1f * level;
 		driver.subTrackChoosedMode = IRDSCarControllerAI.SubTrackChooseModes.Randomly;

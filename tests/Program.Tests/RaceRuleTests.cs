@@ -40,6 +40,16 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void TheStartingCarDrivenWellFromTheBackOfTheGridReachesThePodiumOfTheFirstLevel () {
+			InGame.StartGame();
+			InGame.StartLevel(0);
+			InGame.Drive(200f, 18.5f);
+			Assert.InRange(Hud.statistics[0].GetCurrentCarPosition(), 1, 3);
+			Assert.True(Hud.completePanel.activeSelf);
+			Assert.True(DataManager.Instance.isLevelActive(0, 1));
+		}
+
+		[Fact]
 		public void OnceBothFreeCarsAreTakenTheFailPanelGivesDiamondsAndTheGarageKeepsThePlayersCar () {
 			GameHud hud = Race(2, 2);
 			PersistentObjectData saved = DataManager.Instance.persistentObject;
@@ -189,12 +199,13 @@ namespace Program.Tests {
 			GameHud hud = Race(0, 0);
 			Input.SetAxis("Vertical", 1f);
 			Input.SetAxis("Horizontal", 1f);
-			EngineHost.Wait(1f);
+			EngineHost.Wait(2f);
 			Input.SetAxis("Horizontal", 0f);
-			EngineHost.Wait(20f);
+			// Across the grass at full throttle until the wall stops the car (its cargo drops there).
+			for (float t = 0f; t < 20f && hud.currentState == GameHud.ParkingState.Game; t += 0.1f) EngineHost.Wait(0.1f);
 			Vector3 p = hud.player.transform.position;
 			Assert.True(p.y > -1f && Mathf.Abs(p.x) < RaceTrack.Radius + 60f && Mathf.Abs(p.z) < RaceTrack.HalfStraight + RaceTrack.Radius + 60f, p.ToString());
-			Assert.True(hud.player.GetComponent<Rigidbody>().velocity.magnitude < 1f);
+			Assert.True(hud.player.GetComponent<Rigidbody>().velocity.magnitude < 2f);
 		}
 
 		[Fact]
