@@ -167,6 +167,16 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void ACheckpointTimeOutStaysLastInTheStandingsAsTheFailPanelSays () {
+			GameHud hud = Race(3, 3);
+			// Left on the grid until the time runs out, then until the others have finished.
+			while (hud.currentState == GameHud.ParkingState.Game) EngineHost.Wait(1f);
+			foreach (GameObject car in hud.opponents) while (!car.GetComponent<IRDSCarControllerAI>().GetEndRace()) EngineHost.Wait(1f);
+			Assert.Equal("You finished 4 th", hud.failPanel.GetComponentInChildren<FailPanel>(true).placeLabel.text);
+			Assert.Equal(4, hud.statistics[3].GetCurrentCarPosition());
+		}
+
+		[Fact]
 		public void TheCameraFollowsThePlayerAndItsButtonsChangeTheViewAndTheCarItFollows () {
 			GameHud hud = Race(0, 5);
 			IRDSCarCamera camera = hud.statistics[0].GetCarCamera();
