@@ -2,7 +2,7 @@
  * Builds the race screen's HUD on GameHud's screen, which it stretches over the canvas:
  * GameController with the four control sets (buttons or tilt, on the left or on the right side;
  * each set's IsPressedButtons steer, throttle, brake and nitro), the steering wheel, the knob and
- * the camera's view and target buttons;
+ * the camera's view button;
  * NewMinimap with one map a level (each a MapBlip of that level's map area) and its blips;
  * UITrakerManager with the markers, which come with the label IRDSPlaceCars puts on each car (set
  * on the race settings); the
@@ -69,9 +69,8 @@ public static class GameSceneHud {
 		UICustomKnob knob = SceneKit.UI("Knob", controls.transform, typeof(Image), typeof(UICustomKnob)).GetComponent<UICustomKnob>();
 		knob.circularBar = knob.GetComponent<Image>();
 		knob.knobObject = SceneKit.UI("Handle", knob.transform, typeof(Image)).transform;
-		// The running level's camera: its next view, and the next car to follow.
+		// The running level's camera: its next view.
 		SceneKit.Button("CameraView", controls.transform, "View", () => IRDSStatistics.instance.GetCarCamera().changeView());
-		SceneKit.Button("CameraTarget", controls.transform, "Target", () => IRDSStatistics.instance.GetCarCamera().changeTarget());
 		return controls;
 	}
 

@@ -177,7 +177,7 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void TheCameraFollowsThePlayerAndItsButtonsChangeTheViewAndTheCarItFollows () {
+		public void TheCameraFollowsThePlayerAndItsButtonChangesTheView () {
 			GameHud hud = Race(0, 5);
 			IRDSCarCamera camera = hud.statistics[0].GetCarCamera();
 			Assert.Equal(hud.player.transform, camera.target.root);
@@ -187,11 +187,9 @@ namespace Program.Tests {
 			float distance = camera.distance;
 			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraView"));
 			Assert.NotEqual(distance, camera.distance);
-			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraTarget"));
-			Transform other = camera.target.root;
-			Assert.NotEqual(hud.player.transform, other);
-			EngineHost.Wait(3f);
-			Assert.True(Vector3.Distance(camera.transform.position, other.position) < 15f);
+			InGame.Drive(30f);
+			Assert.Equal(hud.player.transform, camera.target.root);
+			Assert.True(Vector3.Distance(camera.transform.position, hud.player.transform.position) < 15f);
 		}
 
 		[Fact]
