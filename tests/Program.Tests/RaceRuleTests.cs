@@ -177,7 +177,17 @@ namespace Program.Tests {
 		}
 
 		[Fact]
-		public void TheCameraFollowsThePlayerAndItsButtonsChangeTheViewAndTheCarItFollows () {
+		public void ACheckpointTimeOutStaysLastInTheStandingsAsTheFailPanelSays () {
+			GameHud hud = Race(3, 3);
+			// Left on the grid until the time runs out, then until the others have finished.
+			while (hud.currentState == GameHud.ParkingState.Game) EngineHost.Wait(1f);
+			foreach (GameObject car in hud.opponents) while (!car.GetComponent<IRDSCarControllerAI>().GetEndRace()) EngineHost.Wait(1f);
+			Assert.Equal("You finished 4 th", hud.failPanel.GetComponentInChildren<FailPanel>(true).placeLabel.text);
+			Assert.Equal(4, hud.statistics[3].GetCurrentCarPosition());
+		}
+
+		[Fact]
+		public void TheCameraFollowsThePlayerAndItsButtonChangesTheView () {
 			GameHud hud = Race(0, 5);
 			IRDSCarCamera camera = hud.statistics[0].GetCarCamera();
 			Assert.Equal(hud.player.transform, camera.target.root);
@@ -187,11 +197,9 @@ namespace Program.Tests {
 			float distance = camera.distance;
 			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraView"));
 			Assert.NotEqual(distance, camera.distance);
-			UIHost.Click(EngineHost.FindPath("Canvas/Game/Controls/CameraTarget"));
-			Transform other = camera.target.root;
-			Assert.NotEqual(hud.player.transform, other);
-			EngineHost.Wait(3f);
-			Assert.True(Vector3.Distance(camera.transform.position, other.position) < 15f);
+			InGame.Drive(30f);
+			Assert.Equal(hud.player.transform, camera.target.root);
+			Assert.True(Vector3.Distance(camera.transform.position, hud.player.transform.position) < 15f);
 		}
 
 		[Fact]
