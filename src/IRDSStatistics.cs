@@ -886,8 +886,9 @@ public class IRDSStatistics : MonoBehaviour {
                     return x.GetPosition().CompareTo(y.GetPosition());
             default:
                 // A checkpoint time-out ends the race with the player still at the wheel (a finish hands the car over): it ranks behind every car.
-                if ((x.GetEndRace() && x.GetCarInputs().carPilot) != (y.GetEndRace() && y.GetCarInputs().carPilot))
-                    return (x.GetEndRace() && x.GetCarInputs().carPilot).CompareTo(y.GetEndRace() && y.GetCarInputs().carPilot);
+                bool xTimedOut = x.GetEndRace() && x.GetCarInputs().carPilot, yTimedOut = y.GetEndRace() && y.GetCarInputs().carPilot;
+                if (xTimedOut != yTimedOut)
+                    return xTimedOut.CompareTo(yTimedOut);
                 if (x.GetEndRace() && y.GetEndRace())
                 {
                     return x.GetTotalTime().CompareTo(y.GetTotalTime());
