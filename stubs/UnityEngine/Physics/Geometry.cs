@@ -269,8 +269,8 @@ namespace UnityEngine {
 				// ball rolling over the seam of two boxes is not thrown by the next box's edge.
 				float most = float.NegativeInfinity;
 				for (int i = 0; i < 3; i++) {
-					float u = Vector3.Dot(p - box.center, box.Axis(i));
-					if (Math.Abs(u) - box.Ext(i) > most) { most = Math.Abs(u) - box.Ext(i); n = u < 0f ? -box.Axis(i) : box.Axis(i); }
+					float u = Vector3.Dot(p - box.center, box.Axis(i)), beyond = Math.Abs(u) - box.Ext(i);
+					if (beyond > most) { most = beyond; n = u < 0f ? -box.Axis(i) : box.Axis(i); }
 				}
 				points.Add(q);
 				return true;
