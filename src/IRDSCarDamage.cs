@@ -497,20 +497,21 @@ public class IRDSCarDamage : MonoBehaviour
   bool repaired = false;
 
   Vector3 fixlocalEulerAngles = thisTransform.localEulerAngles;
-  if(fixlocalEulerAngles.x > 180){
+  if(fixlocalEulerAngles.x - orgTransformAngle.x > 180){
    fixlocalEulerAngles.x += -360;
   }
-  if(fixlocalEulerAngles.y > 180){
+  if(fixlocalEulerAngles.y - orgTransformAngle.y > 180){
    fixlocalEulerAngles.y += -360;
   }
-  if(fixlocalEulerAngles.z > 180){
+  if(fixlocalEulerAngles.z - orgTransformAngle.z > 180){
    fixlocalEulerAngles.z += -360;
   }
   thisTransform.localPosition = Vector3.Slerp(thisTransform.localPosition,orgTransformPosition,repairDelta);
-  thisTransform.localEulerAngles = Vector3.Slerp(fixlocalEulerAngles,orgTransformAngle,repairDelta);
+  fixlocalEulerAngles = Vector3.Slerp(fixlocalEulerAngles,orgTransformAngle,repairDelta);
+  thisTransform.localEulerAngles = fixlocalEulerAngles;
 
   Vector3 moveDelta = thisTransform.localPosition-orgTransformPosition;
-  Vector3 angleDelta = thisTransform.localEulerAngles-orgTransformAngle;
+  Vector3 angleDelta = fixlocalEulerAngles-orgTransformAngle;
   if(moveDelta.magnitude > repairDelta || angleDelta.magnitude > repairDelta){
    repaired = true;
   }else{

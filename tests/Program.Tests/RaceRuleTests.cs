@@ -278,6 +278,25 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void ARepairAfterAWallHitPutsTheBumperBackAndClearsTheDamage () {
+			GameHud hud = Race(0, 0);
+			IRDSCarDamage damage = hud.player.GetComponent<IRDSCarDamage>();
+			Transform bumper = hud.player.transform.Find("FrontBumper");
+			Vector3 place = bumper.localPosition;
+			Input.SetAxis("Vertical", 1f);
+			for (float t = 0f; t < 20f && bumper.localPosition == place; t += 0.1f) EngineHost.Wait(0.1f);
+			Input.SetAxis("Vertical", 0f);
+			EngineHost.Wait(1f);
+			Assert.NotEqual(place, bumper.localPosition);
+			damage.SetRepair(true);
+			EngineHost.Wait(5f);
+			Assert.False(damage.GetRepair());
+			Assert.Equal(0f, damage.totalDamage);
+			Assert.Equal(place, bumper.localPosition);
+			Assert.Equal(Vector3.zero, bumper.localEulerAngles);
+		}
+
+		[Fact]
 		public void AnAICarSentToThePitsStopsInItsBoxAndCarsAreAddedRemovedAndRegridded () {
 			GameHud hud = Race(0, 5);
 			Vector3 grid = hud.player.transform.position;
