@@ -185,6 +185,7 @@ public class IRDSCarDamage : MonoBehaviour
     originalColliders[i] = new Vertices();
     if (meshColliders[i] != null && meshColliders[i].sharedMesh != null){
      originalColliders[i].position = meshColliders[i].sharedMesh.vertices;
+     meshColliders[i].sharedMesh = Instantiate(meshColliders[i].sharedMesh);
     }
    }
   }
@@ -226,6 +227,9 @@ public class IRDSCarDamage : MonoBehaviour
     }
     for (int i=0;i<meshColliders.Length;i++)
     {
+     if (meshColliders[i] == null || meshColliders[i].sharedMesh == null){
+      continue;
+     }
      Mesh mesh = new Mesh();
      mesh.vertices = meshColliders[i].sharedMesh.vertices;
      mesh.triangles = meshColliders[i].sharedMesh.triangles;
@@ -233,10 +237,14 @@ public class IRDSCarDamage : MonoBehaviour
      if (repaired) {
       repairedAnyC = true;
      }
+     Destroy(meshColliders[i].sharedMesh);
      meshColliders[i].sharedMesh = mesh;
     }
     for (int i=0;i<transforms.Length;i++)
     {
+     if (transforms[i] == null){
+      continue;
+     }
      bool repaired = onTransformRepair(transforms[i],originalTransformsPosition[i],originalTransformsRotation[i]);
      if (repaired) {
       repairedThis = true;
@@ -366,11 +374,12 @@ public class IRDSCarDamage : MonoBehaviour
     if(meshColliders != null){
      for (int i=0;i<meshColliders.Length;i++)
      {
-      if (meshColliders[i] != null){
+      if (meshColliders[i] != null && meshColliders[i].sharedMesh != null){
        Mesh mesh = new Mesh();
        mesh.vertices = meshColliders[i].sharedMesh.vertices;
        mesh.triangles = meshColliders[i].sharedMesh.triangles;
        OnMeshForce(mesh,meshColliders[i].transform,pointColl,colForce,originalColliders[i].position);
+       Destroy(meshColliders[i].sharedMesh);
        meshColliders[i].sharedMesh = mesh;
       }
      }
