@@ -459,7 +459,7 @@ public class IRDSCarDamage : MonoBehaviour
   if(!repaired){
    Vector3 localForce = thisTransform.InverseTransformDirection(force);
    for (int j = 0; j < originPos.Length; j++) {
-    if(originPos[j].thisCollider.GetType().ToString() == "WheelCollider"){
+    if(originPos[j].thisCollider.GetType() == typeof(WheelCollider)){
      continue;
     }
     Vector3 localOrigin = thisTransform.InverseTransformPoint(originPos[j].point);
