@@ -125,8 +125,8 @@ public class IRDSSimplePhysics : MonoBehaviour
 		wheelSpinSpeed = engineAngularVelo / ratio;
 		float myWheelSpeed = Mathf.Max(localspeed.z,1) / wheelRadius;
 		
-		if (float.IsInfinity(myWheelSpeed))
-			myWheelSpeed = 0;
+		if (ratio == 0)
+			wheelSpinSpeed = 0;
 		
 		engineWheelSpeedDiff = (wheelSpinSpeed - myWheelSpeed) / Mathf.Max(wheelSpinSpeed, 1);
 		
