@@ -941,7 +941,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		#region Nitro
 		
 		if(!overrideNitroInput){
-			if(Input.GetButtonDown(nitroButton)){
+			if(Input.GetButton(nitroButton)){
 				carInputs.activateNitro = true;				
 			}else{
 				carInputs.activateNitro = false;
