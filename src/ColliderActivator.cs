@@ -1,5 +1,5 @@
 /// <summary>
-/// Manages the colliders under this object. Start caches them in an array and stretches
+/// Manages the colliders under this object. Start caches them in an array and, in play, stretches
 /// activateRange by 10 percent. While enabled, a MeasureDist call repeats every 0.3 seconds, and
 /// disabling cancels it along with any running coroutine. The SwitchColliders coroutine turns the
 /// cached colliders on or off a few at a time, and two context-menu commands switch them all at
@@ -18,8 +18,11 @@ public class ColliderActivator : UnityEngine.MonoBehaviour {
     private void Start() {
         activated = false;
         // Scaled only once, so the default 200 becomes 220. After Start the gizmo shows the
-        // stretched radius.
-        activateRange = activateRange * distanceFactor;
+        // stretched radius. Not in edit mode, where the editor would save the stretched range and
+        // stretch it again at each scene open or script reload.
+        if (UnityEngine.Application.isPlaying) {
+            activateRange = activateRange * distanceFactor;
+        }
         colliders = base.GetComponentsInChildren<UnityEngine.Collider>();
     }
     [UnityEngine.ContextMenu("DisableAllColiders")]
