@@ -808,12 +808,12 @@ public class IRDSSoundController : MonoBehaviour {
                     break;
                 case IRDSAudioVolumeOptions.RpmDependent:
                     if(drivetrain)
-                    extraAudioClips[i].source.volume = masterVolume*extraAudioClips[i].minVol + (extraAudioClips[i].maxVol) * drivetrain.rpm / drivetrain.maxRPM;
+                    extraAudioClips[i].source.volume = masterVolume*(extraAudioClips[i].minVol + (extraAudioClips[i].maxVol) * drivetrain.rpm / drivetrain.maxRPM);
                     break;
                 case IRDSAudioVolumeOptions.SpeedDependent:
                     if (car.GetCarSpeed() > extraAudioClips[i].volMinSpeed)
                     {
-                        extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].minVol + (extraAudioClips[i].maxVol) * car.GetCarSpeed() / extraAudioClips[i].volMaxSpeed;
+                        extraAudioClips[i].source.volume = masterVolume * (extraAudioClips[i].minVol + (extraAudioClips[i].maxVol) * car.GetCarSpeed() / extraAudioClips[i].volMaxSpeed);
                     }
                     else
                     {
