@@ -297,7 +297,7 @@ public class IRDSSoundController : MonoBehaviour {
         
         audio.GetComponent<AudioSource>().loop = loop;
         audio.GetComponent<AudioSource>().volume = volume;
-        if (Application.unityVersion.StartsWith("5"))
+        if (!Application.unityVersion.StartsWith("4"))
             audio.GetComponent<AudioSource>().spatialBlend = 1f;
         if (play) audio.GetComponent<AudioSource>().Play();
         else
