@@ -1116,6 +1116,7 @@ public class IRDSSoundController : MonoBehaviour {
         startingEngine = false;
         turboBlowingOff = false;
         currentCar = false;
+        if(car.GetDrivetrain() != null)
         car.GetDrivetrain().shiftingDownSoundSignal = car.GetDrivetrain().shiftingUpSoundSignal = false;
     }
 
