@@ -476,6 +476,11 @@ public class IRDSSoundController : MonoBehaviour {
         grassSource.volume = 0;
         windSource.volume = 0;
         scratchSource.volume = 0;
+        policeSirenSource.volume = 0;
+        foreach(IRDSAudioClips ac in extraAudioClips)
+        {
+            ac.source.volume = 0;
+        }
        }
 
     void CreateTireBumpSound()
