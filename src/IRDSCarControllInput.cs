@@ -754,6 +754,7 @@ public class IRDSCarControllInput : MonoBehaviour
 
             if (!useSimplePhysics)
             {
+                slipVelo = 0;
                 for (int i = 0; i < wheels.Length; i++)
                 {
                     wheels[i].brake = brake;
