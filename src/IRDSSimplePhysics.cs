@@ -290,7 +290,7 @@ public class IRDSSimplePhysics : MonoBehaviour
 				}
 				
 				//apply force
-				body.AddForce(dir * -flatDir   *   brakeTorque * 10 * body.mass * brake * Time.deltaTime * myFixedFactor);
+				body.AddForce(dir * -flatDir   *   target * 10 * body.mass * Time.deltaTime * myFixedFactor);
 			}
 		}
 		
