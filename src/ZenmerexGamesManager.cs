@@ -184,7 +184,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	{
 		yield return new WaitForSeconds(0.05f);
 		instcanvas.SetActive(false);
-		Destroy(this.gameObject);
+		Destroy(instcanvas);
 	}
 	
 	IEnumerator makeclick()

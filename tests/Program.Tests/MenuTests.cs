@@ -24,10 +24,12 @@ namespace Program.Tests {
 		public void ALaterSessionShowsTheHouseAdWhoseBannerOpensItsLink () {
 			GameProcess game = new GameProcess();
 			Assert.DoesNotContain("ZenmerexGames_ownha", game.Run("wait 6", "tree", "quit"));
-			string output = game.Run("wait 6", "tree", "click ZenmerexGames_ownha(Clone)/Banner", "wait 1", "show");
+			string output = game.Run("wait 6", "tree", "click ZenmerexGames_ownha(Clone)/Banner", "wait 1", "show", "tree");
 			Assert.Contains("ZenmerexGames_ownha(Clone) [Canvas", output);
 			Assert.Contains("OpenURL: https://android-store.example/app/com.example.puddlejump", output);
 			Assert.DoesNotContain("ZenmerexGames_ownha(Clone)/Close/Text", output.Substring(output.IndexOf("OpenURL")));
+			// Closing the ad keeps its manager.
+			Assert.Contains("  ZenmerexGamesManager [ZenmerexGamesManager]", output.Substring(output.IndexOf("OpenURL")));
 		}
 
 		[Fact]
