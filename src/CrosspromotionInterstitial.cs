@@ -54,11 +54,14 @@ public class CrosspromotionInterstitial : BaseUIButtonScript
 		CustomUnitySingletonPersistent<LocalDataManager>.Instance.getLocalData (()=>{
 
 			// Wraps by crossPromotionInterstitialMaxGames, not by the thumb count; with a maximum
-			// of 3, an index of 2 becomes 0.
+			// of 3, an index of 2 becomes 0. An index past the end of the list shows the first game,
+			// as the image and the link do.
 			index=(index+1)%CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotionInterstitialMaxGames;
 			PersistentLocalSingleton<CrosspromotionManager>.Instance.setSpriteImage(image,index);
 
-			title.text=CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs[index].name;
+			title.text=CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs.Count>index?
+				CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs[index].name:
+				CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs[0].name;
 			
 			string gameLink=CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs.Count>index?
 				CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs[index].link.platformValue:

@@ -29,7 +29,9 @@ public class FailPanelInterstitial : BaseUIButtonScript {
 			index = (index + 1) % CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotionInterstitialMaxGames;
 			PersistentLocalSingleton<CrosspromotionManager>.Instance.setSpriteImage (image, index);	
 
-			title.text = CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs [index].name;
+			title.text = CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs.Count > index 
+				? CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs [index].name 
+				: CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs [0].name;
 			// Falls back to the first thumb's link when the index is past the end of the list.
 			string link = CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs.Count > index 
 				? CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotion.thumbs[index].link.platformValue 

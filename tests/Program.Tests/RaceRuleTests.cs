@@ -65,6 +65,25 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void WithMoreGamesToShowThanThumbsThePromotionPanelsShowTheFirstGamePastTheLast () {
+			InGame.StartGame();
+			CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.crossPromotionInterstitialMaxGames = 5;
+			List<string> names = new List<string>();
+			for (int i = 0; i < 4; i++) {
+				UIHost.Click(EngineHost.FindPath("Canvas/Menu/MenuPanel/FeaturedGame"));
+				EngineHost.Wait(1f);
+				names.Add(EngineHost.FindPath("Canvas/Menu/Crosspromotion/Name").GetComponent<UnityEngine.UI.Text>().text);
+				UIHost.Click(EngineHost.FindPath("Canvas/Menu/Crosspromotion/Close"));
+				EngineHost.Wait(1f);
+			}
+			CustomUnitySingleton<LevelContainer>.Instance.levels[2].numberOfOpponents = 0;
+			InGame.StartLevel(2);
+			Hud.failPanel.SetActive(true);
+			names.Add(Hud.failPanel.transform.Find("Interstitial/Name").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(new[] { "Puddle Jump", "Lantern Keeper", "Cloud Orchard", "Puddle Jump", "Puddle Jump" }, names);
+		}
+
+		[Fact]
 		public void AICarsLapTheTrackOnItsSurfaceAndOvertake () {
 			GameHud hud = Race(0, 7);
 			// The racing system draws them from both folders, the simple-physics car among them.
