@@ -213,16 +213,17 @@ public static class GoogleSpreadsheetUtils
                 GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
 
-                array = (new LocalDataObject.LocalItemsSettings.ItemPrices[containers.container.Length]);
+                LocalDataObject.LocalItemsSettings.ItemPrices[] prices = (new LocalDataObject.LocalItemsSettings.ItemPrices[containers.container.Length]);
                 for (int i = 0; i < containers.container.Length; i++)
                 {
-                    array[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
+                    prices[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
                     {
                         name = containers.container[i].key,
                         priceCoins = int.Parse(containers.container[i].value1),
                         priceDiamonds = int.Parse(containers.container[i].value2)
                     };
                 }
+                array = prices;
             }
             catch (Exception ex)
             {

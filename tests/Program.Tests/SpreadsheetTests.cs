@@ -28,6 +28,14 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void APriceThatIsNotANumberLeavesTheLocalPricesAsTheyWere () {
+			LocalDataObject.LocalItemsSettings.ItemPrices[] prices = new LocalDataObject.LocalItemsSettings().carSkinsPrices;
+			GoogleSpreadsheetUtils.parseLocalPrices(ref prices, "[{\"key\":\"RedRunner\",\"value1\":\"0\",\"value2\":\"0\"},"
+				+ "{\"key\":\"BlueComet\",\"value1\":\"5000\",\"value2\":\"fifty\"}]");
+			Assert.Empty(prices);
+		}
+
+		[Fact]
 		public void GeneralSettingsConvertToTheFieldTypesAndPassOverUnknownKeys () {
 			LocalDataObject data = new LocalDataObject();
 			GoogleSpreadsheetUtils.parseGeneralSettings(data, "[{\"key\":\"appName\",\"value\":\"A\"},{\"key\":\"nothing\",\"value\":\"x\"},"
