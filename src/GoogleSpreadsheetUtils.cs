@@ -165,7 +165,7 @@ public static class GoogleSpreadsheetUtils
                         {
                             skuIndex = int.Parse(containers.container[j].value1),
                             value = int.Parse(containers.container[j].value2),
-                            defaultPrice = float.Parse(containers.container[j].value3)
+                            defaultPrice = float.Parse(containers.container[j].value3, System.Globalization.CultureInfo.InvariantCulture)
                         };
                         dPackList.Add(gc);
                     }
@@ -175,7 +175,7 @@ public static class GoogleSpreadsheetUtils
                         {
                             skuIndex = int.Parse(containers.container[j].value1),
                             value = int.Parse(containers.container[j].value2),
-                            defaultPrice = float.Parse(containers.container[j].value3)
+                            defaultPrice = float.Parse(containers.container[j].value3, System.Globalization.CultureInfo.InvariantCulture)
                         };
                         cPackList.Add(gc);
                     }
