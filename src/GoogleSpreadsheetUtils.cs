@@ -361,6 +361,7 @@ public static class GoogleSpreadsheetUtils
             {
                 Debug.Log("Max wait time reached, connection aborted.");
                 result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
+                GoogleSpreadsheetUtils.loadQueue.Remove(www);
                 break;
             }
             yield return null;
