@@ -48,7 +48,7 @@ public class UnityAdsManager : PersistentLocalSingleton<UnityAdsManager>, AdProv
 	
     public bool hasVideo( string placement)
 	{
-		 return Advertisement.IsReady(  );
+		 return Advertisement.IsReady( placement );
     }
     public void showVideo(string placement,  System.Action onRewardAction )
 	{
