@@ -1,6 +1,7 @@
 // The menus, store, settings, language, cross-promotion, social links and ads (J3, J4, J6 to J15),
 // run from the start with typed commands on the buttons GameScene makes.
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests {
@@ -71,6 +72,21 @@ namespace Program.Tests {
 			Assert.DoesNotContain("element01/Unlock", parts[1]);
 			Assert.Contains("element02/Unlock/Text:  Unlock with a video ", parts[1]);
 			Assert.Contains("Canvas/Garage/Start/Text:  Start ", parts[1]);
+		}
+
+		[Fact]
+		public void TheUnlockButtonGoesWhenNoVideoIsReady () {
+			InGame.StartGame();
+			UIHost.Click(EngineHost.FindPath("Canvas/Menu/MenuPanel/Play"));
+			EngineHost.Wait(1f);
+			UIHost.Click(EngineHost.FindPath("Canvas/Menu/LevelSelect/Packs/Table/element00"));
+			EngineHost.Wait(1f);
+			GameObject unlock = EngineHost.FindPath("Canvas/Menu/LevelSelect/Levels/Table/element01/Unlock");
+			Assert.True(unlock.activeSelf);
+			// The ad service loses its ad code, so no video is ready.
+			UnityEngine.Advertisements.Advertisement.Initialize("", false);
+			EngineHost.Frame();
+			Assert.False(unlock.activeSelf);
 		}
 
 		[Fact]
