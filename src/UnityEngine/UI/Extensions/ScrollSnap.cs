@@ -135,7 +135,7 @@ namespace UnityEngine.UI.Extensions
 				}
 				// Resizes the pagination to match the page count and re-wires the click actions of
 				// its new children.
-				if (_screensContainer.GetComponent<UIDynamicTable>() != null &&  Pagination.GetComponent<UIDynamicTable>() != null && Pagination.GetComponent<UIDynamicTable>().number != _screensContainer.GetComponent<UIDynamicTable>().number) {
+				if (_screensContainer.GetComponent<UIDynamicTable>() != null &&  Pagination != null && Pagination.GetComponent<UIDynamicTable>() != null && Pagination.GetComponent<UIDynamicTable>().number != _screensContainer.GetComponent<UIDynamicTable>().number) {
 					Pagination.GetComponent<UIDynamicTable>().number = _screensContainer.GetComponent<UIDynamicTable>().number;
 					Pagination.GetComponent<UIDynamicTable>().refresh();
 					ChangeBulletsInfo (CurrentScreen ());
