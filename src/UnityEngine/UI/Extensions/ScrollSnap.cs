@@ -87,13 +87,13 @@ namespace UnityEngine.UI.Extensions
 				if (_screens > 0) {
 						for (int i = 0; i < _screens; ++i) {
 								// Each i/(n-1) is applied so the ScrollRect moves the content,
-								// then that local position is stored; 3 pages give 0, 0.5 and 1.
-								_scroll_rect.horizontalNormalizedPosition = (float)i / (_screens - 1);
+								// then that local position is stored; 3 pages give 0, 0.5 and 1, one page 0.
+								_scroll_rect.horizontalNormalizedPosition = (float)i / Mathf.Max(_screens - 1, 1);
 								_positions.Add (_screensContainer.localPosition);
 						}
 
 				}
-				_scroll_rect.horizontalNormalizedPosition = (float)(_startingScreen - 1) / (_screens - 1);
+				_scroll_rect.horizontalNormalizedPosition = (float)(_startingScreen - 1) / Mathf.Max(_screens - 1, 1);
 				_containerSize = (int) _screensContainer.gameObject.GetComponent<RectTransform>().offsetMax.x;
 
 				if (Pagination) {
