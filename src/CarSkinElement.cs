@@ -5,6 +5,7 @@
 using UnityEngine;
 
 public class CarSkinElement : MonoBehaviour{
+    [SerializeField]
     private GameObject _brakeLights;
 
     public GameObject brakeLights
@@ -12,6 +13,7 @@ public class CarSkinElement : MonoBehaviour{
         get { return _brakeLights; }
     }
 
+    [SerializeField]
     private GameObject _reverseLights;
 
     public GameObject reverseLights
