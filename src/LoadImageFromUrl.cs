@@ -13,9 +13,11 @@ using UnityEngine.UI;
 public class LoadImageFromUrl
 {
 	public string url;
-	public Texture2D texture { get { return wwwData.texture; } }
+	// WWW.texture makes a new texture at each read, so the first one is kept.
+	public Texture2D texture { get { if (loadedTexture == null) loadedTexture = wwwData.texture; return loadedTexture; } }
 
 	private WWW wwwData;
+	private Texture2D loadedTexture;
 	private Action onDownload;
 	private bool isDownloadSuccess;
 
