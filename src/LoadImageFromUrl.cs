@@ -20,6 +20,7 @@ public class LoadImageFromUrl
 	private Texture2D loadedTexture;
 	private Action onDownload;
 	private bool isDownloadSuccess;
+	private bool isDownloadEnded;
 
 	public LoadImageFromUrl(MonoBehaviour monoBehaviour, string mUrl)
     {
@@ -32,6 +33,7 @@ public class LoadImageFromUrl
 		wwwData=new WWW(url);
 
 		yield return wwwData;
+		isDownloadEnded=true;
 
 		try{
 			if(wwwData.isDone && string.IsNullOrEmpty(wwwData.error) && wwwData.text.IndexOf("<!DOCTYPE html>",StringComparison.Ordinal)!=0)
@@ -53,9 +55,10 @@ public class LoadImageFromUrl
 
 	public void getTextureOnDownload(Action endDownload)
 	{
-		// wwwData is already set here, because StartCoroutine runs loadTexture up to its first
-		// yield inside the constructor.
-		if(wwwData.isDone)
+		// Waits for loadTexture itself, not for the request: a request already done before the
+		// coroutine has resumed past its yield is not yet known to have succeeded, so its
+		// callback is queued.
+		if(isDownloadEnded)
 		{
 			if (isDownloadSuccess)
 			{
