@@ -12,6 +12,7 @@ public class MusicToggle : MonoBehaviour
     private void OnEnable()
     {
         musicToggle.isOn = CustomUnitySingletonPersistent<SoundManager>.Instance.musicEnabled;
+        musicToggle.onValueChanged.RemoveListener(updateMusic);
         musicToggle.onValueChanged.AddListener(updateMusic);
     }
 
