@@ -86,7 +86,7 @@ public class Transition : MonoBehaviour {
 	}
 	
 	private void setLoadingText(int index) {
-		string dotsString = "   .";
+		string dotsString = "    ";
 		if (index == 1) {
 			dotsString = "   .";
 		} else if (index == 2) {
