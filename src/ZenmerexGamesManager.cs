@@ -64,7 +64,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
         
         yield return www;
         print("loadAdCodes "+houseadslink+"/loadbanner.php?bid="+CustomUnitySingletonPersistent<LocalDataManager>.Instance.bundleId+" / "+www.text);
-        if (!String.IsNullOrEmpty(www.text)) {
+        if (String.IsNullOrEmpty(www.error) && !String.IsNullOrEmpty(www.text)) {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.LoadXml(www.text);

@@ -34,6 +34,13 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void AHouseAdsServerAnsweringNotFoundStillLetsTheGameLoad () {
+			GameProcess game = new GameProcess();
+			game.Settings["HOUSE_ADS_URL"] += "/moved";
+			Assert.Contains("Canvas/Menu/MenuPanel/Play/Text:  Play ", game.Run(Title, "show"));
+		}
+
+		[Fact]
 		public void TheExitPanelAsksAndQuits () {
 			string output = new GameProcess().Run(Title, "click Canvas/Menu/MenuPanel/Exit", "wait 1", "show",
 				"click Canvas/Menu/ExitPanel/No", "wait 1", "click Canvas/Menu/MenuPanel/Exit", "wait 1",
