@@ -1,5 +1,6 @@
 // The menus, store, settings, language, cross-promotion, social links and ads (J3, J4, J6 to J15),
-// run from the start with typed commands on the buttons GameScene makes.
+// run from the start with typed commands on the buttons GameScene makes (the unlock button's test in
+// the test process, which takes the video away).
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
