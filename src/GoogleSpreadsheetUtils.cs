@@ -165,7 +165,7 @@ public static class GoogleSpreadsheetUtils
                         {
                             skuIndex = int.Parse(containers.container[j].value1),
                             value = int.Parse(containers.container[j].value2),
-                            defaultPrice = float.Parse(containers.container[j].value3)
+                            defaultPrice = float.Parse(containers.container[j].value3, System.Globalization.CultureInfo.InvariantCulture)
                         };
                         dPackList.Add(gc);
                     }
@@ -175,7 +175,7 @@ public static class GoogleSpreadsheetUtils
                         {
                             skuIndex = int.Parse(containers.container[j].value1),
                             value = int.Parse(containers.container[j].value2),
-                            defaultPrice = float.Parse(containers.container[j].value3)
+                            defaultPrice = float.Parse(containers.container[j].value3, System.Globalization.CultureInfo.InvariantCulture)
                         };
                         cPackList.Add(gc);
                     }
@@ -213,16 +213,17 @@ public static class GoogleSpreadsheetUtils
                 GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
 
-                array = (new LocalDataObject.LocalItemsSettings.ItemPrices[containers.container.Length]);
+                LocalDataObject.LocalItemsSettings.ItemPrices[] prices = (new LocalDataObject.LocalItemsSettings.ItemPrices[containers.container.Length]);
                 for (int i = 0; i < containers.container.Length; i++)
                 {
-                    array[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
+                    prices[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
                     {
                         name = containers.container[i].key,
                         priceCoins = int.Parse(containers.container[i].value1),
                         priceDiamonds = int.Parse(containers.container[i].value2)
                     };
                 }
+                array = prices;
             }
             catch (Exception ex)
             {
@@ -360,6 +361,7 @@ public static class GoogleSpreadsheetUtils
             {
                 Debug.Log("Max wait time reached, connection aborted.");
                 result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
+                GoogleSpreadsheetUtils.loadQueue.Remove(www);
                 break;
             }
             yield return null;

@@ -1,6 +1,8 @@
 // The menus, store, settings, language, cross-promotion, social links and ads (J3, J4, J6 to J15),
-// run from the start with typed commands on the buttons GameScene makes.
+// run from the start with typed commands on the buttons GameScene makes (the unlock button's test in
+// the test process, which takes the video away).
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests {
@@ -24,10 +26,19 @@ namespace Program.Tests {
 		public void ALaterSessionShowsTheHouseAdWhoseBannerOpensItsLink () {
 			GameProcess game = new GameProcess();
 			Assert.DoesNotContain("ZenmerexGames_ownha", game.Run("wait 6", "tree", "quit"));
-			string output = game.Run("wait 6", "tree", "click ZenmerexGames_ownha(Clone)/Banner", "wait 1", "show");
+			string output = game.Run("wait 6", "tree", "click ZenmerexGames_ownha(Clone)/Banner", "wait 1", "show", "tree");
 			Assert.Contains("ZenmerexGames_ownha(Clone) [Canvas", output);
 			Assert.Contains("OpenURL: https://android-store.example/app/com.example.puddlejump", output);
 			Assert.DoesNotContain("ZenmerexGames_ownha(Clone)/Close/Text", output.Substring(output.IndexOf("OpenURL")));
+			// Closing the ad keeps its manager.
+			Assert.Contains("  ZenmerexGamesManager [ZenmerexGamesManager]", output.Substring(output.IndexOf("OpenURL")));
+		}
+
+		[Fact]
+		public void AHouseAdsServerAnsweringNotFoundStillLetsTheGameLoad () {
+			GameProcess game = new GameProcess();
+			game.Settings["HOUSE_ADS_URL"] += "/moved";
+			Assert.Contains("Canvas/Menu/MenuPanel/Play/Text:  Play ", game.Run(Title, "show"));
 		}
 
 		[Fact]
@@ -69,6 +80,21 @@ namespace Program.Tests {
 			Assert.DoesNotContain("element01/Unlock", parts[1]);
 			Assert.Contains("element02/Unlock/Text:  Unlock with a video ", parts[1]);
 			Assert.Contains("Canvas/Garage/Start/Text:  Start ", parts[1]);
+		}
+
+		[Fact]
+		public void TheUnlockButtonGoesWhenNoVideoIsReady () {
+			InGame.StartGame();
+			UIHost.Click(EngineHost.FindPath("Canvas/Menu/MenuPanel/Play"));
+			EngineHost.Wait(1f);
+			UIHost.Click(EngineHost.FindPath("Canvas/Menu/LevelSelect/Packs/Table/element00"));
+			EngineHost.Wait(1f);
+			GameObject unlock = EngineHost.FindPath("Canvas/Menu/LevelSelect/Levels/Table/element01/Unlock");
+			Assert.True(unlock.activeSelf);
+			// The ad service loses its ad code, so no video is ready.
+			UnityEngine.Advertisements.Advertisement.Initialize("", false);
+			EngineHost.Frame();
+			Assert.False(unlock.activeSelf);
 		}
 
 		[Fact]
