@@ -874,8 +874,13 @@ public class IRDSCarCamera : MonoBehaviour
 			{
 				viewIndex = 0;
 			}
+			int views = 0;
 			while (cameraViewsTransform[targetIndex, viewIndex] == null)
 			{
+				if (++views > cameraViewsTransform.GetLength(1))
+				{
+					return target;
+				}
 				if (viewIndex < cameraViewsTransform.GetLength(1) - 1)
 				{
 					viewIndex++;
