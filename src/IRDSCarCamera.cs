@@ -365,7 +365,7 @@ public class IRDSCarCamera : MonoBehaviour
 	{
 		if (IRDSStatistics.instance.CurrentCar != null && activateDampingSpeed)
 		{
-			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.instance.CurrentCar.GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
+			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.instance.CurrentCar.GetCarInputs().body.velocity.magnitude - dampingMinSpeed) / (dampingMaxSpeed - dampingMinSpeed));
 		}
 		else
 		{
