@@ -402,9 +402,9 @@ public class IRDSCarVisuals : MonoBehaviour
 		{
 			for(int np1 = 0; np1 < skid.physicsMaterials.Count; np1++) 
 			{
+				lastPosition.Add(new List<Vector3[]>());
 				for(int np2 = 0; np2 < skid.physicsMaterials[np1].newParticlesEmitters.Count; np2++) 
 				{
-					lastPosition.Add(new List<Vector3[]>());
 					lastPosition[np1].Add(new Vector3[carController.wheels.Length]);
 				}
 			}
@@ -422,7 +422,7 @@ public class IRDSCarVisuals : MonoBehaviour
 		bindex = 0;
 		if(skid != null && skid.trackPhysicMaterial != null && skid.trackPhysicMaterial.newParticlesEmitters != null && skid.trackPhysicMaterial.newParticlesEmitters.Count > 0)
 		{
-			if(skid.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null) 
+			if(skid.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !skid.trackPhysicMaterial.newParticlesEmitters[0].useLegacy) 
 			{
 				tireSmoke = new ParticleSystem[carController.wheels.Length];
 			}
@@ -671,7 +671,7 @@ public class IRDSCarVisuals : MonoBehaviour
 								}
 								else
 								{
-									if(tireSmoke[i].isStopped && wheels[i].driveTorque > 0f && carController.GetCarSpeed() <= 12f) 
+									if(useTireSmoke && tireSmoke[i].isStopped && wheels[i].driveTorque > 0f && carController.GetCarSpeed() <= 12f) 
 									{
 										tireSmoke[i].Play();
 									}
@@ -936,7 +936,7 @@ public class IRDSCarVisuals : MonoBehaviour
 								}
 								else
 								{
-									if(tireSmoke[i].isStopped && wheels[i].driveTorque > 0f && carController.GetCarSpeed() <= 12f) 
+									if(useTireSmoke && tireSmoke[i].isStopped && wheels[i].driveTorque > 0f && carController.GetCarSpeed() <= 12f) 
 									{
 										tireSmoke[i].Play();
 									}
@@ -1108,20 +1108,21 @@ public class IRDSCarVisuals : MonoBehaviour
 		}
 		LensFlare[] flare;
 		LensFlare[,] activeBrakeLights;
-		if(brakeLightsTransform[0] != null) {
-			activeBrakeLights = new LensFlare[brakeLightsTransform.Length,brakeLightsTransform[0].GetComponentsInChildren<LensFlare>().Length];
-		}
-		else
+		// A row for each brake light, as wide as the one with the most flares.
+		foreach(Transform brake in brakeLightsTransform) 
 		{
-			activeBrakeLights = new LensFlare[0,0];
+			if(brake != null) 
+			{
+				itLights = Mathf.Max(itLights, brake.GetComponentsInChildren<LensFlare>().Length);
+			}
 		}
+		activeBrakeLights = new LensFlare[brakeLightsTransform.Length,itLights];
 		foreach(Transform brake in brakeLightsTransform) 
 		{
 			if(brake != null) 
 			{
 				brakeLightRenderers[itBrakeLightsTransform] = brake.GetComponent<Renderer>();
 				flare = brake.GetComponentsInChildren<LensFlare>();
-				itLights = flare.Length;
 				for(int i = 0; i < flare.Length; i++) 
 				{
 					activeBrakeLights[itBrakeLightsTransform,itBrakeLight] = flare[i];
@@ -1138,10 +1139,14 @@ public class IRDSCarVisuals : MonoBehaviour
 		{
 			for(int e = 0;e < itLights; e++) 
 			{
-				brakeLightsFlare[itArray] = activeBrakeLights[i,e];
-				itArray++;
+				if(activeBrakeLights[i,e] != null) 
+				{
+					brakeLightsFlare[itArray] = activeBrakeLights[i,e];
+					itArray++;
+				}
 			}
 		}
+		System.Array.Resize(ref brakeLightsFlare, itArray);
 		itBrakeLight = 0;
 		itBrakeLightsTransform = 0;
 		if(brakeLightsTransform.Length != 0) 

@@ -277,6 +277,54 @@ namespace Program.Tests {
 			Assert.True(hud.player.transform.position.z > RaceTrack.HalfStraight + RaceTrack.Radius, "at the barrier");
 		}
 
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void CarEffectsStartOnEverySetOfParticlesAndLightsAndBrakingSmokes (bool legacySmoke) {
+			InGame.StartGame();
+			LevelClass template = CustomUnitySingleton<LevelContainer>.Instance.levels[0];
+			template.numberOfOpponents = 0;
+			IRDSSkidmarks skidmarks = template.GetComponentInChildren<IRDSSkidmarks>(true);
+			IRDSSkidmarks.IRDSParticleEmitter smoke = skidmarks.trackPhysicMaterial.newParticlesEmitters[0];
+			ParticleSystem system = new GameObject("SmokeSystem").AddComponent<ParticleSystem>();
+			system.transform.parent = skidmarks.transform;
+			// The legacy smoke with a tyre smoke system besides, or the smoke's system without one.
+			if (legacySmoke) smoke.shurikenTire = system;
+			else {
+				smoke.useLegacy = false;
+				smoke.shuriken = system;
+			}
+			// A surface without particles of its own before one with them.
+			skidmarks.physicsMaterials.Add(new IRDSSkidmarks.IRDSPhysicMaterial { physicsMaterials = new PhysicMaterial("Kerb") });
+			skidmarks.physicsMaterials.Add(new IRDSSkidmarks.IRDSPhysicMaterial { physicsMaterials = new PhysicMaterial("Gravel") });
+			skidmarks.physicsMaterials[1].newParticlesEmitters.Add(new IRDSSkidmarks.IRDSParticleEmitter { useLegacy = true, emitter = skidmarks.GetComponentInChildren<ParticleEmitter>(true) });
+			InGame.StartLevel(0);
+			EngineHost.Wait(4f);
+			Input.SetAxis("Vertical", 1f);
+			EngineHost.Wait(4f);
+			Input.SetAxis("Vertical", -1f);
+			Input.HoldKey(KeyCode.Space);
+			EngineHost.Wait(1f);
+			Input.ReleaseKey(KeyCode.Space);
+			Assert.NotEmpty(Object.FindObjectOfType<IRDSSkidmarks>().GetComponent<MeshFilter>().mesh.vertices);
+			// A car whose brake lights have none, one and two flares, the first light unset.
+			GameObject car = EngineHost.BuildPrefab(() => {
+				GameObject copy = (GameObject)Object.Instantiate(Resources.Load("AICars/" + CarPrefab.AIName(1)));
+				List<Transform> lights = new List<Transform> { null, copy.GetComponent<IRDSCarVisuals>().brakeLightsTransform[0] };
+				for (int flares = 1; flares <= 2; flares++) {
+					GameObject light = new GameObject("BrakeLight" + flares);
+					light.transform.parent = copy.transform;
+					for (int f = 0; f < flares; f++) new GameObject("Flare", typeof(LensFlare)).transform.parent = light.transform;
+					lights.Add(light.transform);
+				}
+				copy.GetComponent<IRDSCarVisuals>().brakeLightsTransform = lights.ToArray();
+				return copy;
+			});
+			Object.FindObjectOfType<IRDSPlaceCars>().AddNewAICar(car, Color.red, "Extra");
+			EngineHost.Wait(2f);
+			Assert.Empty(EngineHost.Errors);
+		}
+
 		[Fact]
 		public void AnAICarSentToThePitsStopsInItsBoxAndCarsAreAddedRemovedAndRegridded () {
 			GameHud hud = Race(0, 5);
