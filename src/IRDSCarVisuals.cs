@@ -800,11 +800,11 @@ public class IRDSCarVisuals : MonoBehaviour
 								{
 									if(skid.physicsMaterials[wheels[i].materialIndex].newParticlesEmitters[itCount].useLegacy && skid.physicsMaterials[wheels[i].materialIndex].newParticlesEmitters[itCount].emitter != null) 
 									{
-										lastPosition[wheels[i].materialIndex][itCount][i] = skid.addParticle(othersPos,normal,others,wheels[i].wheelVelo,wheels[i],lastPowder[i],lastEmitTimeOthers[i],wheels[i].materialIndex, itCount,false);
+										lastPosition[wheels[i].materialIndex][itCount][i] = skid.addParticle(othersPos,normal,others,wheels[i].wheelVelo,wheels[i],lastPosition[wheels[i].materialIndex][itCount][i],lastEmitTimeOthers[i],wheels[i].materialIndex, itCount,false);
 									}
 									else if(skid.physicsMaterials[wheels[i].materialIndex].newParticlesEmitters[itCount].shuriken != null) 
 									{
-										lastPosition[wheels[i].materialIndex][itCount][i] = skid.addParticle(othersPos,normal,others,wheels[i].wheelVelo,wheels[i],lastPowder[i],lastEmitTimeOthers[i],wheels[i].materialIndex, itCount,true);
+										lastPosition[wheels[i].materialIndex][itCount][i] = skid.addParticle(othersPos,normal,others,wheels[i].wheelVelo,wheels[i],lastPosition[wheels[i].materialIndex][itCount][i],lastEmitTimeOthers[i],wheels[i].materialIndex, itCount,true);
 									}
 								}
 								break;
