@@ -341,7 +341,7 @@ public class IRDSCarGUI : MonoBehaviour
 				}
 				if (tireGui)
 				{
-					getTire();
+					getTire(CurrentCar.GetIRDSWheels());
 				}
 				if (analogBarFuel)
 				{
@@ -413,7 +413,7 @@ public class IRDSCarGUI : MonoBehaviour
 				}
 				if (tireGui)
 				{
-					getTire();
+					getTire(target.GetIRDSWheels());
 				}
 				if (analogBarFuel)
 				{
@@ -604,7 +604,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getAccel()
 	{
-		tachoBar.pixelInset = new Rect(dialPos.x * rpmBarDialscreenWidth, dialPos.y * proportionalSize * rpmBarDialscreenHeight, dialRpmWidth * (rpms / CurrentCarDrivetrain.maxRPM) * proportionalSize, dialRpmHeight * proportionalSize);
+		tachoBar.pixelInset = new Rect(dialPos.x * rpmBarDialscreenWidth, dialPos.y * ((!stickTogether[3]) ? 1f : (proportionalSize * 1000f / rpmBarDialscreenHeight)) * rpmBarDialscreenHeight, dialRpmWidth * (rpms / CurrentCarDrivetrain.maxRPM) * proportionalSize, dialRpmHeight * proportionalSize);
 	}
 
 	public void createFuelGui()
@@ -629,7 +629,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getFuel()
 	{
-		fuelBar.pixelInset = new Rect(dialFuelPos.x * fuelBarDialscreenWidth, dialFuelPos.y * proportionalSize * fuelBarDialscreenHeight, dialFuelWidth * proportionalSize, dialFuelHeight * (fuel / topFuel) * proportionalSize);
+		fuelBar.pixelInset = new Rect(dialFuelPos.x * fuelBarDialscreenWidth, dialFuelPos.y * ((!stickTogether[6]) ? 1f : (proportionalSize * 1000f / fuelBarDialscreenHeight)) * fuelBarDialscreenHeight, dialFuelWidth * proportionalSize, dialFuelHeight * (fuel / topFuel) * proportionalSize);
 	}
 
 	public void CreateTiresGui()
@@ -674,70 +674,70 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 	}
 
-	private void getTire()
+	private void getTire(IRDSWheel[] wheels)
 	{
-		for (int i = 0; i < CurrentCar.GetIRDSWheels().Length; i++)
+		for (int i = 0; i < wheels.Length; i++)
 		{
-			if (CurrentCar.GetIRDSWheels()[i].wheelPosition == "FL")
+			if (wheels[i].wheelPosition == "FL")
 			{
-				if (CurrentCar.GetIRDSWheels()[i].tyreTemp < 1f)
+				if (wheels[i].tyreTemp < 1f)
 				{
-					tireColor[0].b = 1f - CurrentCar.GetIRDSWheels()[i].tyreTemp;
-					tireColor[0].g = CurrentCar.GetIRDSWheels()[i].tyreTemp;
+					tireColor[0].b = 1f - wheels[i].tyreTemp;
+					tireColor[0].g = wheels[i].tyreTemp;
 					tireColor[0].r = 0f;
 				}
 				else
 				{
-					tireColor[0].r = 1f - CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
-					tireColor[0].g = CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
+					tireColor[0].r = 1f - wheels[i].b[2] / wheels[i].originalB2;
+					tireColor[0].g = wheels[i].b[2] / wheels[i].originalB2;
 					tireColor[0].b = 0f;
 				}
 				Tire[0].color = tireColor[0];
 			}
-			if (CurrentCar.GetIRDSWheels()[i].wheelPosition == "FR")
+			if (wheels[i].wheelPosition == "FR")
 			{
-				if (CurrentCar.GetIRDSWheels()[i].tyreTemp < 1f)
+				if (wheels[i].tyreTemp < 1f)
 				{
-					tireColor[1].b = 1f - CurrentCar.GetIRDSWheels()[i].tyreTemp;
-					tireColor[1].g = CurrentCar.GetIRDSWheels()[i].tyreTemp;
+					tireColor[1].b = 1f - wheels[i].tyreTemp;
+					tireColor[1].g = wheels[i].tyreTemp;
 					tireColor[1].r = 0f;
 				}
 				else
 				{
-					tireColor[1].r = 1f - CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
-					tireColor[1].g = CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
+					tireColor[1].r = 1f - wheels[i].b[2] / wheels[i].originalB2;
+					tireColor[1].g = wheels[i].b[2] / wheels[i].originalB2;
 					tireColor[1].b = 0f;
 				}
 				Tire[1].color = tireColor[1];
 			}
-			if (CurrentCar.GetIRDSWheels()[i].wheelPosition == "RL")
+			if (wheels[i].wheelPosition == "RL")
 			{
-				if (CurrentCar.GetIRDSWheels()[i].tyreTemp < 1f)
+				if (wheels[i].tyreTemp < 1f)
 				{
-					tireColor[2].b = 1f - CurrentCar.GetIRDSWheels()[i].tyreTemp;
-					tireColor[2].g = CurrentCar.GetIRDSWheels()[i].tyreTemp;
+					tireColor[2].b = 1f - wheels[i].tyreTemp;
+					tireColor[2].g = wheels[i].tyreTemp;
 					tireColor[2].r = 0f;
 				}
 				else
 				{
-					tireColor[2].r = 1f - CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
-					tireColor[2].g = CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
+					tireColor[2].r = 1f - wheels[i].b[2] / wheels[i].originalB2;
+					tireColor[2].g = wheels[i].b[2] / wheels[i].originalB2;
 					tireColor[2].b = 0f;
 				}
 				Tire[2].color = tireColor[2];
 			}
-			if (CurrentCar.GetIRDSWheels()[i].wheelPosition == "RR")
+			if (wheels[i].wheelPosition == "RR")
 			{
-				if (CurrentCar.GetIRDSWheels()[i].tyreTemp < 1f)
+				if (wheels[i].tyreTemp < 1f)
 				{
-					tireColor[3].b = 1f - CurrentCar.GetIRDSWheels()[i].tyreTemp;
-					tireColor[3].g = CurrentCar.GetIRDSWheels()[i].tyreTemp;
+					tireColor[3].b = 1f - wheels[i].tyreTemp;
+					tireColor[3].g = wheels[i].tyreTemp;
 					tireColor[3].r = 0f;
 				}
 				else
 				{
-					tireColor[3].r = 1f - CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
-					tireColor[3].g = CurrentCar.GetIRDSWheels()[i].b[2] / CurrentCar.GetIRDSWheels()[i].originalB2;
+					tireColor[3].r = 1f - wheels[i].b[2] / wheels[i].originalB2;
+					tireColor[3].g = wheels[i].b[2] / wheels[i].originalB2;
 					tireColor[3].b = 0f;
 				}
 				Tire[3].color = tireColor[3];
@@ -745,10 +745,10 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		if (Tire.Length >= 4)
 		{
-			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
 		}
 	}
 

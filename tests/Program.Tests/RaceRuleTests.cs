@@ -238,6 +238,31 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void TheHudFollowsAnInputCarBeforeTheRaceAndItsBarsAndTyresStayWhereItPutThem () {
+			InGame.StartGame();
+			LevelClass template = CustomUnitySingleton<LevelContainer>.Instance.levels[0];
+			template.numberOfOpponents = 0;
+			// The tyres keep to the screen's width, the bars to its height.
+			template.GetComponentInChildren<IRDSCarGUI>(true).stickTogether[8] = true;
+			DataManager.Instance.currentPack = 0;
+			DataManager.Instance.currentLevel = 0;
+			CustomUnitySingleton<UserInterface>.Instance.changeScreen(ScreenName.Game);
+			EngineHost.Wait(2f);
+			IRDSCarGUI gui = CustomUnitySingleton<LevelContainer>.Instance.activeLevel.GetComponentInChildren<IRDSCarGUI>();
+			float tyres = gui.Tire[0].pixelInset.y;
+			// During the fly-over no car is the statistics' yet: the HUD shows the player's car as its input target.
+			gui.target = Hud.player.GetComponent<IRDSCarControllInput>();
+			EngineHost.Wait(1f);
+			Assert.Empty(EngineHost.Errors);
+			Input.PressKey(KeyCode.Return);
+			Input.SetAxis("Vertical", 1f);
+			EngineHost.Wait(6f);
+			Assert.Equal(gui.tachoBarBK.pixelInset.y, gui.tachoBar.pixelInset.y);
+			Assert.Equal(gui.fuelBarBK.pixelInset.y, gui.fuelBar.pixelInset.y);
+			Assert.Equal(tyres, gui.Tire[0].pixelInset.y);
+		}
+
+		[Fact]
 		public void TheFailPanelsTipsPageForwardAndBack () {
 			GameHud hud = Race(2, 3);
 			for (float t = 0f; t < 120f && !hud.failPanel.activeSelf; t += 1f) EngineHost.Wait(1f);
