@@ -365,7 +365,7 @@ public class IRDSCarCamera : MonoBehaviour
 	{
 		if (IRDSStatistics.instance.CurrentCar != null && activateDampingSpeed)
 		{
-			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.instance.CurrentCar.GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
+			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.instance.CurrentCar.GetCarInputs().body.velocity.magnitude - dampingMinSpeed) / (dampingMaxSpeed - dampingMinSpeed));
 		}
 		else
 		{
@@ -874,8 +874,13 @@ public class IRDSCarCamera : MonoBehaviour
 			{
 				viewIndex = 0;
 			}
+			int views = 0;
 			while (cameraViewsTransform[targetIndex, viewIndex] == null)
 			{
+				if (++views > cameraViewsTransform.GetLength(1))
+				{
+					return target;
+				}
 				if (viewIndex < cameraViewsTransform.GetLength(1) - 1)
 				{
 					viewIndex++;
