@@ -1188,16 +1188,17 @@ public class IRDSPlaceCars : MonoBehaviour
 	void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings)
 	{
 		AIDriver.driverName = name;
-		if (loadedStettings.levelOfAICarsMin > driverSettings.Length - 1)
+		int levelMin = loadedStettings.levelOfAICarsMin, levelMax = loadedStettings.levelOfAICarsMax;
+		if (levelMin > driverSettings.Length - 1)
 		{
-			loadedStettings.levelOfAICarsMin = 0;
+			levelMin = 0;
 		}
-		if (loadedStettings.levelOfAICarsMax > driverSettings.Length - 1)
+		if (levelMax > driverSettings.Length - 1)
 		{
-			loadedStettings.levelOfAICarsMax = driverSettings.Length - 1;
+			levelMax = driverSettings.Length - 1;
 		}
 
-		int temp = (int)UnityEngine.Random.Range(loadedStettings.levelOfAICarsMin, loadedStettings.levelOfAICarsMax);
+		int temp = (int)UnityEngine.Random.Range(levelMin, levelMax);
 
 		AIDriver.AggressivenessOnBrake = UnityEngine.Random.Range(driverSettings[temp].AggressivenessOnBrakeMin, driverSettings[temp].AggressivenessOnBrakeMax);
 		AIDriver.speedSteeringFactor = UnityEngine.Random.Range(driverSettings[temp].speedSteeringFactorMin, driverSettings[temp].speedSteeringFactorMax);
@@ -1942,7 +1943,6 @@ public class IRDSPlaceCars : MonoBehaviour
 			if (!usedGridPosition[a])
 			{
 				lastGridPosition = a;
-				usedGridPosition[a] = true;
 				break;
 			}
 		}
@@ -1990,6 +1990,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempCarController.pitNumber = pitNumber;
 					tempCarController.myGridPosition = lastGridPosition;
 					lastGridPosition++;
+					usedGridPosition[lastGridPosition] = true;
 					pitNumber++;
 					tempCarController.SetStartTime(IRDSStatistics.raceStartTime);
 					return tempCarController;
@@ -2017,7 +2018,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag = newCar.OpponentsVar.Remove(car);
+				flag |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}
@@ -2060,7 +2061,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag = newCar.OpponentsVar.Remove(car);
+				flag |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}

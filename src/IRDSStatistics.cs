@@ -305,7 +305,10 @@ public class IRDSStatistics : MonoBehaviour {
     public bool RemoveOpponent(IRDSCarControllerAI Opp)
     {
         bool result = OpponentsVar.Remove(Opp);
-        RemoveOpponentVars();
+        if (result)
+        {
+            RemoveOpponentVars();
+        }
         return result;
     }
 

@@ -317,6 +317,24 @@ namespace Program.Tests {
 		}
 
 		[Fact]
+		public void CarsAddedAndRemovedKeepTheRacesSkillLevelsAndTheStandingsRows () {
+			GameHud hud = Race(0, 5);
+			IRDSPlaceCars place = Object.FindObjectOfType<IRDSPlaceCars>();
+			Object car = Resources.Load("AICars/Car1AI");
+			// A car with its own single skill level leaves the race's levels (1..1) to the next car.
+			IRDSCarControllerAI own = place.AddNewAICar(car, Color.red, "Own", CustomUnitySingleton<IRDSLevelLoadVariables>.Instance.driverSettings[3]);
+			IRDSCarControllerAI next = place.AddNewAICar(car, Color.red, "Next");
+			Assert.InRange(next.CorneringSpeedFactor, 0.6f, 0.65f);
+			EngineHost.Wait(0.5f);
+			// Removed, and once more: the standings keep a row a car.
+			Assert.True(place.RemoveCar(own));
+			Assert.False(place.RemoveCar(own));
+			EngineHost.Wait(1f);
+			Assert.Equal(7, hud.statistics[0].GetAllDrivers().Length);
+			Assert.Empty(EngineHost.Errors);
+		}
+
+		[Fact]
 		public void TiltSteersBothWaysAlikePastItsDeadZoneAndTheOffroadStripSlowsTheCar () {
 			InGame.StartGame();
 			DataManager.Instance.persistentObject.steerType = 1;
