@@ -499,6 +499,7 @@ public class IRDSStatistics : MonoBehaviour {
                 startTime = TimerStart();
                 if (carCameraScript.target && currentCarLastLap != CurrentCar.GetLap())
                 {
+                    currentCarLastLap = CurrentCar.GetLap();
                     GetLap();
                     if (onCurrentCarLapCompleted != null)
                     {

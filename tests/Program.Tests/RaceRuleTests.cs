@@ -1,4 +1,4 @@
-// Races run in the test process (J13, J19, J21, J22, J23, J24, J25): the whole game started as the start
+// Races run in the test process (J13, J19, J20, J21, J22, J23, J24, J25): the whole game started as the start
 // does it, a level started from its screen, the player's car driven through the keyboard axes.
 using System.Collections.Generic;
 using UnityEngine;
@@ -332,6 +332,17 @@ namespace Program.Tests {
 			EngineHost.Wait(1f);
 			Assert.Equal(7, hud.statistics[0].GetAllDrivers().Length);
 			Assert.Empty(EngineHost.Errors);
+		}
+
+		[Fact]
+		public void TheLapEventComesOnceWhenThePlayersCarCompletesALap () {
+			GameHud hud = Race(0, 0);
+			List<int> laps = new List<int>();
+			hud.statistics[0].onCurrentCarLapCompleted += laps.Add;
+			IRDSCarControllerAI player = hud.player.GetComponent<IRDSCarControllerAI>();
+			for (float t = 0f; t < 90f && player.GetLap() < 2; t += 1f) InGame.Drive(1f);
+			EngineHost.Wait(2f);
+			Assert.Equal(new[] { 2 }, laps);
 		}
 
 		[Fact]
