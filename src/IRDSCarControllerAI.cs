@@ -832,6 +832,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
         alreadyPit = false;
         isPitting = false;
         lookAheadDistance = 0;
+        // Awake squares the lock-on distance once more: back to the distance itself first.
+        copLockOnDistance = Mathf.Sqrt(copLockOnDistance);
         Awake();
         Start();
     }
@@ -2310,7 +2312,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     maxSpeedBAngle = float.MaxValue;
                 }
 
-                return (maxSpeedHill < float.MaxValue) ? maxSpeedHill : maxSpeedBAngle;
+                return Mathf.Min(maxSpeedHill, maxSpeedBAngle);
             }
         }
         else
@@ -2355,7 +2357,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     maxSpeedBAngle = float.MaxValue;
                 }
 
-                return (maxSpeedHill < float.MaxValue) ? maxSpeedHill : maxSpeedBAngle;
+                return Mathf.Min(maxSpeedHill, maxSpeedBAngle);
             }
         }
         else
@@ -2563,6 +2565,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             if (navigateToWaypoints.currentWaypointS + 1 < navigateToWaypoints.waypoints.Count)
             {
+                navigateToWaypoints.currentWaypointB = navigateToWaypoints.currentWaypointS + 1;
                 targetB = maxSpeed[navigateToWaypoints.currentWaypointS + 1];
             }
             else
@@ -2571,7 +2574,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 targetB = maxSpeed[1];
             }
 
-            maxSpeed[navigateToWaypoints.currentWaypointS] = targetB;
+            maxSpeed[navigateToWaypoints.currentWaypointB] = targetB;
 
             if (targetB <= 0)
             {
@@ -2970,7 +2973,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     }
                 }
 
-                if (opponentInRight[i] || (opponentInLeft[i] && !OpponentsVar[i].hitObject))
+                if ((opponentInRight[i] || opponentInLeft[i]) && !OpponentsVar[i].hitObject)
                 {
                     sideD = Mathf.Abs(catchdist[i]);
                     if (sideD < minSide)
@@ -4380,7 +4383,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 {
                     if (opponents.playerNumber == 0)
                     {
-                        player1IndexDAC = opponentsQty;
+                        player1IndexDAC = OpponentsVar.Count;
                     }
                     if (opponents.carInputs.GetDrivetrain() || opponents.isExternalCarPhysics)
                     {

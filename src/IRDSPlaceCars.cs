@@ -744,7 +744,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						carController.copAgressivenessMultiplier = loadedStettings.agresivenessMultiplier;
 						carController.copBrakeRange = loadedStettings.copBrakeRange;
 						carController.copPatrolSpeed = loadedStettings.copPatrolSpeed;
-						carController.copLockOnDistance = loadedStettings.copLockOnDistance;
+						carController.copLockOnDistance = loadedStettings.copLockOnDistance * loadedStettings.copLockOnDistance;
 
 
 					}
