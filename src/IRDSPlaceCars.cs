@@ -109,6 +109,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			tmanager.OpponentsVar.Add(flagControler);
 		}
 
+		driverNames.Clear();
 		for (int i = 0; i < loadedStettings.driversNames.Length; i++)
 		{
 			driverNames.Add(loadedStettings.driversNames[i]);
@@ -1989,8 +1990,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					tempCarController.pitNumber = pitNumber;
 					tempCarController.myGridPosition = lastGridPosition;
-					lastGridPosition++;
 					usedGridPosition[lastGridPosition] = true;
+					lastGridPosition++;
 					pitNumber++;
 					tempCarController.SetStartTime(IRDSStatistics.raceStartTime);
 					return tempCarController;
