@@ -152,7 +152,11 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                 currentTrack = trackToNumber;
                 for (int i = 0; i < manager.waypointsManager.checkPoints.Count; i++)
                 {
-                    if (manager.waypointsManager.checkPoints[i].myCheckPointWaypoint >= wpNumber) carControllerAI.currentCheckPoint = i;
+                    if (manager.waypointsManager.checkPoints[i].myCheckPointWaypoint >= wpNumber)
+                    {
+                        carControllerAI.currentCheckPoint = i;
+                        break;
+                    }
                 }
                 return true;
             default:
@@ -178,7 +182,10 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         for (int i = 0; i < manager.mainManager[trackToNumber - 1].checkPoints.Count; i++)
                         {
                             if (manager.mainManager[trackToNumber - 1].checkPoints[i].myCheckPointWaypoint >= wpNumber)
-                                carControllerAI.currentCheckPoint = i;                            
+                            {
+                                carControllerAI.currentCheckPoint = i;
+                                break;
+                            }
                         }
                     }
                     else
@@ -268,8 +275,8 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         }
                         else
                         {
-                            newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)currentWaypointPit / (float)IRDSWPManager.numsegmentsPit));
-                            newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(currentWaypointPit, 0, IRDSWPManager.numsegmentsPit - 1) / (float)IRDSWPManager.numsegmentsPit));
+                            newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)currentWaypointS / (float)IRDSWPManager.numsegmentsPit));
+                            newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / (float)IRDSWPManager.numsegmentsPit));
                         }
                         currentWaypointS = newWaypointPositionSideways;
                         previousWaypoint = newPreviousWaypoint;
