@@ -503,12 +503,12 @@ public class IRDSWPManager : MonoBehaviour
                     if(wmST.myMainTrackInitial==0)
                     {
                         Gizmos.DrawCube(manager.waypointsManager.waypointsSerialized[wmST.mainTrackInitialWaypoint].transform.position, Vector3.one * 2.5f);
-                        Gizmos.DrawCube(manager.waypointsManager.waypointsSerialized[wmST.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
+                        Gizmos.DrawCube((wmST.myMainTrackEnd == 0 ? manager.waypointsManager.waypointsSerialized : manager.mainManager[wmST.myMainTrackEnd - 1].waypointsSerialized)[wmST.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
                     }
                     else
                     {
                         Gizmos.DrawCube(manager.mainManager[(wmST.myMainTrackInitial - 1)].waypointsSerialized[wmST.mainTrackInitialWaypoint].transform.position, Vector3.one * 2.5f);
-                        Gizmos.DrawCube(manager.mainManager[(wmST.myMainTrackEnd - 1)].waypointsSerialized[wmST.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
+                        Gizmos.DrawCube((wmST.myMainTrackEnd == 0 ? manager.waypointsManager.waypointsSerialized : manager.mainManager[wmST.myMainTrackEnd - 1].waypointsSerialized)[wmST.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
                     }
                 }
             }
@@ -604,7 +604,7 @@ public class IRDSWPManager : MonoBehaviour
 
         int currentMagnitudeID = 0;
 
-        for (int i = 0; i < waypointTrackLimit.Count - 1; ++i)
+        for (int i = 0; i < waypointTrackLimit.Count; ++i)
         {
             // get the vector from the waypoint to this waypoint thats being checked           
             Vector3 cpos = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
@@ -638,7 +638,7 @@ public class IRDSWPManager : MonoBehaviour
 
         int currentMagnitudeID = 0;
 
-        for (int i = 0; i < waypointTrackLimit.Count - 1; ++i)
+        for (int i = 0; i < waypointTrackLimit.Count; ++i)
         {
             // get the vector from the waypoint to this waypoint thats being checked           
             Vector3 cpos = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
