@@ -842,7 +842,7 @@ public class IRDSStatistics : MonoBehaviour {
         lapsLabelOBJ.font = lapsLabelFonts;
         if (Application.isPlaying)
             lapsLabelOBJ.material.color = lapsLabelColor;
-        lapsLabelOBJ.pixelOffset = new Vector2(lapsLabelPos.x * screenWidth, lapsLabelPos.y * ((stickTogether[0]) ? proportionalSize * 1000.0f / screenHeight : 1) * (screenHeight - Mathf.FloorToInt(lapsLabelFontSize)));
+        lapsLabelOBJ.pixelOffset = new Vector2(lapsLabelPos.x * screenWidth, lapsLabelPos.y * ((stickTogether[0]) ? proportionalSize * 1000.0f / screenHeight : 1) * (screenHeight - Mathf.FloorToInt(lapsLabelFontSize * proportionalSize)));
         lapsLabelOBJ.alignment = TextAlignment.Left;
         lapsOBJ.transform.position = new Vector3(0, 0, lapsOBJ.transform.position.z);
         lapsOBJ.transform.localScale = Vector3.zero;
@@ -1046,7 +1046,7 @@ public class IRDSStatistics : MonoBehaviour {
                     carsMinimap[i].GetComponent<GUIText>().text = displayedText.ToString();
                 }
 
-                index -= Mathf.FloorToInt(statsFontSize * proportionalSize) + statsEndLineSpace;
+                index -= Mathf.FloorToInt(statsEndFontSize * proportionalSize) + statsEndLineSpace;
             }
             else if (playerStats) {
                 displayedText.Length = 0;
