@@ -109,6 +109,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			tmanager.OpponentsVar.Add(flagControler);
 		}
 
+		driverNames.Clear();
 		for (int i = 0; i < loadedStettings.driversNames.Length; i++)
 		{
 			driverNames.Add(loadedStettings.driversNames[i]);
@@ -744,7 +745,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						carController.copAgressivenessMultiplier = loadedStettings.agresivenessMultiplier;
 						carController.copBrakeRange = loadedStettings.copBrakeRange;
 						carController.copPatrolSpeed = loadedStettings.copPatrolSpeed;
-						carController.copLockOnDistance = loadedStettings.copLockOnDistance;
+						carController.copLockOnDistance = loadedStettings.copLockOnDistance * loadedStettings.copLockOnDistance;
 
 
 					}
@@ -1188,16 +1189,17 @@ public class IRDSPlaceCars : MonoBehaviour
 	void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings)
 	{
 		AIDriver.driverName = name;
-		if (loadedStettings.levelOfAICarsMin > driverSettings.Length - 1)
+		int levelMin = loadedStettings.levelOfAICarsMin, levelMax = loadedStettings.levelOfAICarsMax;
+		if (levelMin > driverSettings.Length - 1)
 		{
-			loadedStettings.levelOfAICarsMin = 0;
+			levelMin = 0;
 		}
-		if (loadedStettings.levelOfAICarsMax > driverSettings.Length - 1)
+		if (levelMax > driverSettings.Length - 1)
 		{
-			loadedStettings.levelOfAICarsMax = driverSettings.Length - 1;
+			levelMax = driverSettings.Length - 1;
 		}
 
-		int temp = (int)UnityEngine.Random.Range(loadedStettings.levelOfAICarsMin, loadedStettings.levelOfAICarsMax);
+		int temp = (int)UnityEngine.Random.Range(levelMin, levelMax);
 
 		AIDriver.AggressivenessOnBrake = UnityEngine.Random.Range(driverSettings[temp].AggressivenessOnBrakeMin, driverSettings[temp].AggressivenessOnBrakeMax);
 		AIDriver.speedSteeringFactor = UnityEngine.Random.Range(driverSettings[temp].speedSteeringFactorMin, driverSettings[temp].speedSteeringFactorMax);
@@ -1942,7 +1944,6 @@ public class IRDSPlaceCars : MonoBehaviour
 			if (!usedGridPosition[a])
 			{
 				lastGridPosition = a;
-				usedGridPosition[a] = true;
 				break;
 			}
 		}
@@ -1989,6 +1990,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					tempCarController.pitNumber = pitNumber;
 					tempCarController.myGridPosition = lastGridPosition;
+					usedGridPosition[lastGridPosition] = true;
 					lastGridPosition++;
 					pitNumber++;
 					tempCarController.SetStartTime(IRDSStatistics.raceStartTime);
@@ -2017,7 +2019,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag = newCar.OpponentsVar.Remove(car);
+				flag |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}
@@ -2060,7 +2062,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag = newCar.OpponentsVar.Remove(car);
+				flag |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}

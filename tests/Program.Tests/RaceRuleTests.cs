@@ -1,4 +1,4 @@
-// Races run in the test process (J13, J19, J21, J22, J23, J24, J25): the whole game started as the start
+// Races run in the test process (J13, J19, J20, J21, J22, J23, J24, J25): the whole game started as the start
 // does it, a level started from its screen, the player's car driven through the keyboard axes.
 using System.Collections.Generic;
 using UnityEngine;
@@ -425,6 +425,35 @@ namespace Program.Tests {
 			Input.PressKey(KeyCode.Y);
 			EngineHost.Wait(1f);
 			Assert.Empty(EngineHost.Errors);
+		}
+
+		[Fact]
+		public void CarsAddedAndRemovedKeepTheRacesSkillLevelsAndTheStandingsRows () {
+			GameHud hud = Race(0, 5);
+			IRDSPlaceCars place = Object.FindObjectOfType<IRDSPlaceCars>();
+			Object car = Resources.Load("AICars/Car1AI");
+			// A car with its own single skill level leaves the race's levels (1..1) to the next car.
+			IRDSCarControllerAI own = place.AddNewAICar(car, Color.red, "Own", CustomUnitySingleton<IRDSLevelLoadVariables>.Instance.driverSettings[3]);
+			IRDSCarControllerAI next = place.AddNewAICar(car, Color.red, "Next");
+			Assert.InRange(next.CorneringSpeedFactor, 0.6f, 0.65f);
+			EngineHost.Wait(0.5f);
+			// Removed, and once more: the standings keep a row a car.
+			Assert.True(place.RemoveCar(own));
+			Assert.False(place.RemoveCar(own));
+			EngineHost.Wait(1f);
+			Assert.Equal(7, hud.statistics[0].GetAllDrivers().Length);
+			Assert.Empty(EngineHost.Errors);
+		}
+
+		[Fact]
+		public void TheLapEventComesOnceWhenThePlayersCarCompletesALap () {
+			GameHud hud = Race(0, 0);
+			List<int> laps = new List<int>();
+			hud.statistics[0].onCurrentCarLapCompleted += laps.Add;
+			IRDSCarControllerAI player = hud.player.GetComponent<IRDSCarControllerAI>();
+			for (float t = 0f; t < 90f && player.GetLap() < 2; t += 1f) InGame.Drive(1f);
+			EngineHost.Wait(2f);
+			Assert.Equal(new[] { 2 }, laps);
 		}
 
 		[Fact]
