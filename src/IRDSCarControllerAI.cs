@@ -973,11 +973,11 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 else
                 {
 
-                	  foreach (IRDSWing IRDSWing in myWings)
+                	  foreach (IRDSWing carWing in myWings)
                     {
-                        if (myTransform.InverseTransformPoint(IRDSWing.transform.position).z < 0)
+                        if (myTransform.InverseTransformPoint(carWing.transform.position).z < 0)
                         {
-                            wing = IRDSWing;
+                            wing = carWing;
                         }
                     }
                     if (wing == null)
@@ -992,9 +992,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
 
                 cl = 0;
-                foreach (IRDSWing IRDSWing in myWings)
+                foreach (IRDSWing carWing in myWings)
                 {
-                    cl += IRDSWing.liftCoefficient * IRDSWing.area;
+                    cl += carWing.liftCoefficient * carWing.area;
                 }
 
                 cl = Mathf.Abs(cl);
@@ -1163,13 +1163,13 @@ public class IRDSCarControllerAI : MonoBehaviour {
     {
         int nWaypoint = 0;
         int i = 0;
-        float minPp = float.MaxValue;
-        foreach (Transform finount in waypoint)
+        float minDistance = float.MaxValue;
+        foreach (Transform point in waypoint)
         {
-            float curpp = finount.InverseTransformPoint(myTransform.position).magnitude;
-            if (curpp < minPp)
+            float distance = point.InverseTransformPoint(myTransform.position).magnitude;
+            if (distance < minDistance)
             {
-                minPp = curpp;
+                minDistance = distance;
                 nWaypoint = i;
             }
             i++;
@@ -2495,25 +2495,25 @@ public class IRDSCarControllerAI : MonoBehaviour {
             }
 
             Vector3 targetBrake = center.transform.InverseTransformPoint(IRDSWPManager.waypointsPits[waypointMax].position);
-            float cwp = targetBrake.z;
+            float waypointDistance = targetBrake.z;
             float cBrakeDistance = ((currentSpeedSqr / (2 * c)) * AggressivenessOnBrake) + (0.9f * GetCarSpeed());
 
-            float tmpttmp = 0;
+            float maxBrake = 0;
 
-            tmpttmp = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
+            maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
 
             if (targetB == 0)
             {
-                return Mathf.Clamp(1, 0, tmpttmp);
+                return Mathf.Clamp(1, 0, maxBrake);
             }
 
             if (carInputs.GetCarSpeed() > targetB)
             {
-                return Mathf.Clamp(Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * cBrakeDistance / cwp), 0, tmpttmp);
+                return Mathf.Clamp(Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * cBrakeDistance / waypointDistance), 0, maxBrake);
             }
             else if (carInputs.GetCarSpeed() >= targetB)
             {
-                float tmpBrake = Mathf.Clamp(Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - maxSpeed[waypointMax]) / 2)), 0, tmpttmp + 0.1f);
+                float tmpBrake = Mathf.Clamp(Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - maxSpeed[waypointMax]) / 2)), 0, maxBrake + 0.1f);
                 throttle *= 1 - tmpBrake;
                 return tmpBrake;
             }
@@ -2521,7 +2521,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             {
                 int count = 0;
 
-                while (cwp < cBrakeDistance && count < IRDSWPManager.waypointsPits.Count)
+                while (waypointDistance < cBrakeDistance && count < IRDSWPManager.waypointsPits.Count)
                 {
                     count++;
                     waypointMax++;
@@ -2543,18 +2543,18 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     }
 
                     Vector3 targetx = center.transform.InverseTransformPoint(IRDSWPManager.waypointsPits[waypointMax].position);
-                    cwp = targetx.z;
+                    waypointDistance = targetx.z;
 
                     if (carInputs.GetCarSpeed() >= targetB)
                     {
-                        float tmc = (targetB * targetB);
-                        float tBrakeDistance = ((AggressivenessOnBrake * (-Mathf.Log((c + tmc * d) / (c + currentSpeedSqr * d)) / (2 * d)))) + (GetCarSpeed() * 0.9f);
+                        float targetSpeedSqr = (targetB * targetB);
+                        float tBrakeDistance = ((AggressivenessOnBrake * (-Mathf.Log((c + targetSpeedSqr * d) / (c + currentSpeedSqr * d)) / (2 * d)))) + (GetCarSpeed() * 0.9f);
 
-                        if (tBrakeDistance >= cwp)
+                        if (tBrakeDistance >= waypointDistance)
                         {
-                            float tmpBrakef = Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * tBrakeDistance / cwp);
+                            float tmpBrakef = Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * tBrakeDistance / waypointDistance);
                             throttle = Mathf.Clamp01(throttle * (1 - tmpBrakef));
-                            return Mathf.Clamp(tmpBrakef, 0, tmpttmp);
+                            return Mathf.Clamp(tmpBrakef, 0, maxBrake);
                         }
                     }
                 }
@@ -2588,16 +2588,16 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 targetB = speedOverride;
             }
 
-            float tmpttmp = 0;
-            tmpttmp = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
+            float maxBrake = 0;
+            maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
 
             Vector3 targetBrake = center.transform.InverseTransformPoint(navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointB].position);
-            float cwp = targetBrake.z;
+            float waypointDistance = targetBrake.z;
 
             if (carInputs.GetCarSpeed() >= targetB)
             {
                 float tmpBrake = Mathf.Clamp(Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() -
-                        maxSpeed[navigateToWaypoints.currentWaypointB]) / 2)), 0, tmpttmp + 0.1f);
+                        maxSpeed[navigateToWaypoints.currentWaypointB]) / 2)), 0, maxBrake + 0.1f);
                 throttle *= 1 - tmpBrake;
 
                 return tmpBrake;
@@ -2605,7 +2605,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             int count = 0;
             int kCount = 0;
-            while (cwp < BrakeDistance && count < navigateToWaypoints.waypoints.Count)
+            while (waypointDistance < BrakeDistance && count < navigateToWaypoints.waypoints.Count)
             {
                 count++;
                 navigateToWaypoints.currentWaypointB += 5;
@@ -2631,7 +2631,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     if (kCount < IRDSWPManager.waypointsPits.Count)
                     {
                         targetB = GetMaxSpeed(kCount, IRDSWPManager.radiusPit[kCount], ref IRDSWPManager.waypointsPits) / 1.1f;
-                        cwp = center.transform.InverseTransformPoint(IRDSWPManager.waypointsPits[kCount].position).z;
+                        waypointDistance = center.transform.InverseTransformPoint(IRDSWPManager.waypointsPits[kCount].position).z;
                     }
                     else {
                         return brake;
@@ -2640,21 +2640,21 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 }
                 else if (navigateToWaypoints.currentWaypointS > navigateToWaypoints.currentWaypointB)
                 {
-                    cwp = IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.waypoints.Count - 1] - IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointS] + IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointB];
+                    waypointDistance = IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.waypoints.Count - 1] - IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointS] + IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointB];
                 }
                 else {
-                    cwp = IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointB] - IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointS];
+                    waypointDistance = IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointB] - IRDSWPManager.SegmentDistanceFromStart[navigateToWaypoints.currentWaypointS];
                 }
                 if (carInputs.GetCarSpeed() >= targetB)
                 {
-                    float tmc = (targetB * targetB);
-                    float tBrakeDistance = ((AggressivenessOnBrake * (-Mathf.Log((c + tmc * d) / (c + currentSpeedSqr * d)) / (2 * d)))) + (GetCarSpeed() * 0.9f);
+                    float targetSpeedSqr = (targetB * targetB);
+                    float tBrakeDistance = ((AggressivenessOnBrake * (-Mathf.Log((c + targetSpeedSqr * d) / (c + currentSpeedSqr * d)) / (2 * d)))) + (GetCarSpeed() * 0.9f);
 
-                    if (tBrakeDistance >= cwp)
+                    if (tBrakeDistance >= waypointDistance)
                     {
-                        float tmpBrakef = Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * tBrakeDistance / cwp);
+                        float tmpBrakef = Mathf.Clamp01(Mathf.Abs((carInputs.GetCarSpeed() - targetB) / 2) * tBrakeDistance / waypointDistance);
                         throttle = Mathf.Clamp01(throttle * (1 - tmpBrakef));
-                        return Mathf.Clamp(tmpBrakef, 0, tmpttmp);
+                        return Mathf.Clamp(tmpBrakef, 0, maxBrake);
                     }
                 }
             }
@@ -2836,22 +2836,22 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 if (!waypointscharged.copModeActive || OpponentsVar[o[0]].copMode || !copMode)
                 {
                     float cBrakeDistance;
-                    float sjjspeed = OpponentsVar[o[0]].currentSpeedSqr;
-                    float osjjspeed = OpponentsVar[o[0]].carInputs.GetCarSpeed();
+                    float opponentSpeedSqr = OpponentsVar[o[0]].currentSpeedSqr;
+                    float opponentSpeed = OpponentsVar[o[0]].carInputs.GetCarSpeed();
 
                     if (navigateToWaypoints.onPits && overrideMaxSpeed)
                     {
-                        sjjspeed /= 3;
-                        cBrakeDistance = (-Mathf.Log((c + sjjspeed * d) / (c + currentSpeedSqr * d)) / (2 * d));
+                        opponentSpeedSqr /= 3;
+                        cBrakeDistance = (-Mathf.Log((c + opponentSpeedSqr * d) / (c + currentSpeedSqr * d)) / (2 * d));
                     }
                     else
                     {
-                        cBrakeDistance = (-Mathf.Log((c + sjjspeed * d) / (c + currentSpeedSqr * d)) / (2 * d));
+                        cBrakeDistance = (-Mathf.Log((c + opponentSpeedSqr * d) / (c + currentSpeedSqr * d)) / (2 * d));
                     }
 
                     cBrakeDistance += LENGTH_MARGIN;
 
-                    if (GetCarSpeed() - osjjspeed > LOOKAHEAD_CONST || (osjjspeed < LOOKAHEAD_CONST && GetCarSpeed() > 1))
+                    if (GetCarSpeed() - opponentSpeed > LOOKAHEAD_CONST || (opponentSpeed < LOOKAHEAD_CONST && GetCarSpeed() > 1))
                     {
                         cBrakeDistance += (Mathf.Clamp01(GetCarSpeed() / 80) * GetCarSpeed());
                     }
@@ -2860,7 +2860,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     {
                         if (!OpponentsVar[o[0]].isPitting)
                         {
-                            cBrakeDistance += Mathf.Lerp(carDepth * 3, carDepth, osjjspeed / Mathf.Max(1, GetCarSpeed()) - Mathf.Clamp(2 / Mathf.Max(1, GetCarSpeed()), 0, 0.5f));
+                            cBrakeDistance += Mathf.Lerp(carDepth * 3, carDepth, opponentSpeed / Mathf.Max(1, GetCarSpeed()) - Mathf.Clamp(2 / Mathf.Max(1, GetCarSpeed()), 0, 0.5f));
                         }
                     }
 
@@ -2879,7 +2879,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     {
                         float tmpBrake = 0;
 
-                        tmpBrake =  1 - (frontDistance[o[0]] / cBrakeDistance) + ((GetCarSpeed() / osjjspeed == 0) ? 1 : osjjspeed);
+                        tmpBrake =  1 - (frontDistance[o[0]] / cBrakeDistance) + ((GetCarSpeed() / opponentSpeed == 0) ? 1 : opponentSpeed);
 
                         if (OpponentsVar[o[0]].GetCarSpeed() < 5 && GetCarSpeed() > 10)
                         {
@@ -2888,8 +2888,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                         throttle = Mathf.Clamp01(throttle * (1 / (tmpBrake * LOOKAHEAD_CONST)));
                         if (brake > tmpBrake) tmpBrake = brake;
-                        float tmpttmp = (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
-                        return Mathf.Clamp(tmpBrake, 0, tmpttmp);
+                        float maxBrake = (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
+                        return Mathf.Clamp(tmpBrake, 0, maxBrake);
                     }
                 }
             }
@@ -2983,14 +2983,14 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     }
                 }
 
-                bool doItVerify = !OpponentsVar[i].carInputs.GetDrivetrain() && !OpponentsVar[i].isExternalCarPhysics;
+                bool isObstacle = !OpponentsVar[i].carInputs.GetDrivetrain() && !OpponentsVar[i].isExternalCarPhysics;
 
                 if (opponentInFront[i] && overTakeOP[i])
                 {
-                    if (!yellowFlag || doItVerify)
+                    if (!yellowFlag || isObstacle)
                     {
                         overSpeed = ((oppSpeed[i] == 0) ? 0.001f : oppSpeed[i]) / ((carInputs.GetCarSpeed()) + 1) * frontDistance[i];
-                        if (doItVerify)
+                        if (isObstacle)
                         {
                             overSpeed = overSpeed / 100;
                         }
@@ -3003,7 +3003,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     }
                 }
 
-                if (doItVerify && obstacleIsInRange[i] && !OpponentsVar[i].hitObject)
+                if (isObstacle && obstacleIsInRange[i] && !OpponentsVar[i].hitObject)
                 {
                     obstacle1.obstacleIndex = i;
                     obstacle1.vars = OpponentsVar[i];
@@ -3080,10 +3080,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 carInputs.soundController.overtakingRight = false;
             }
 
-            bool checkEmptyDrivetrain = !OpponentsVar[i].carInputs.GetDrivetrain() && !OpponentsVar[i].isExternalCarPhysics;
+            bool isObstacle = !OpponentsVar[i].carInputs.GetDrivetrain() && !OpponentsVar[i].isExternalCarPhysics;
             float otime = (Time.time - lastOvertakeTime[i]);
 
-            if (otime > 2 && !checkEmptyDrivetrain)
+            if (otime > 2 && !isObstacle)
             {
                 overTakeOP[i] = false;
             }
@@ -3132,14 +3132,14 @@ public class IRDSCarControllerAI : MonoBehaviour {
             {
                 return;
             }
-            if (frontDistance[i] > (checkEmptyDrivetrain ? -carDepth / 2 : -backCollDist) && frontDistance[i] < frontCollDist)
+            if (frontDistance[i] > (isObstacle ? -carDepth / 2 : -backCollDist) && frontDistance[i] < frontCollDist)
             {
                 if (copMode && !OpponentsVar[i].copMode)
                 {
                     copPatrolMode = false;
                     carInputs.activatePoliceSiren = true;
                 }
-                if (checkEmptyDrivetrain && !OpponentsVar[i].hitObject)
+                if (isObstacle && !OpponentsVar[i].hitObject)
                 {
                     obstacleIsInRange[i] = true;
                 }
@@ -3153,18 +3153,18 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 float combinedWidths = carWidth / 2 + width[i] / 2;
                 float cBraking = Mathf.Clamp(carInputs.GetCarSpeed() - (oppSpeed[i] + overtakeSpeedDiference), 1.5f, float.MaxValue);
                 float ovBrakindDistance = (currentSpeedSqr - (oppSpeed[i] * oppSpeed[i])) / (2 * c) + (LENGTH_MARGIN * cBraking);
-                float tmp = ovBrakindDistance * Mathf.Clamp01(cBraking);
-                float tmp2 = (GetCarSpeed() < 5) ? 20 : LENGTH_MARGIN * Mathf.Max(1.5f, cBraking);
+                float brakingRange = ovBrakindDistance * Mathf.Clamp01(cBraking);
+                float nearRange = (GetCarSpeed() < 5) ? 20 : LENGTH_MARGIN * Mathf.Max(1.5f, cBraking);
                 float opSpeed = (oppSpeed[i] < 2) ? 0: oppSpeed[i] + overtakeSpeedDiference;
                 bool opCondition = oppSpeed[i] <= ((OpponentsVar[i].navigateToWaypoints.onPits)?1:maxSpeed[OpponentsVar[i].navigateToWaypoints.currentWaypointS]);
                 bool closingIn = false;
                 if (frontDistance[i] > 0)
                 {
-                    if (frontDistance[i] < tmp || (frontDistance[i] < tmp2))
+                    if (frontDistance[i] < brakingRange || (frontDistance[i] < nearRange))
                     {
                         if (opSpeed <= carInputs.GetCarSpeed() || (carInputs.inputTorque < 0.9f && GetMaxSpeed() > GetCarSpeed()) || opCondition)
                         {
-                            if (Time.time - startTime > LOOKAHEAD_CONST || Lap > 1 || OpponentsVar[i].carInputs.carPilot || checkEmptyDrivetrain)
+                            if (Time.time - startTime > LOOKAHEAD_CONST || Lap > 1 || OpponentsVar[i].carInputs.carPilot || isObstacle)
                             {
                                 overTakeOP[i] = true;
                                 if (!isExternalCarPhysics)
@@ -3221,7 +3221,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         opponentColl[i] = false;
                         if (otime > 2)
                         {
-                            if (checkEmptyDrivetrain)
+                            if (isObstacle)
                             {
                                 overTakeOP[i] = false;
                             }
@@ -3356,8 +3356,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
     private float steerSideFilter()
     {
-        float ROWXo = navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x;
-        float LOWXo = navigateToWaypoints.RelativeWaypointPositionRightOnCar.x;
+        float leftOnCarX = navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x;
+        float rightOnCarX = navigateToWaypoints.RelativeWaypointPositionRightOnCar.x;
         float lWO = navigateToWaypoints.relativeLWPosition.x;
         float rWO = navigateToWaypoints.relativeRWPosition.x;
         float tmpVar = overtakeOffsetIncrement;
@@ -3366,11 +3366,11 @@ public class IRDSCarControllerAI : MonoBehaviour {
         if (IRDSStatistics.canRace || rollingStart)
         {
 
-            if (ROWXo < sideMar)
+            if (leftOnCarX < sideMar)
             {
                 overtakeOffsetX2 += tmpVar;
             }
-            else if (LOWXo > -sideMar)
+            else if (rightOnCarX > -sideMar)
             {
                 overtakeOffsetX2 -= tmpVar;
             }
@@ -3405,8 +3405,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
     }
     private float opponentOvertake(int[] o)
     {
-        int index1 = 0;
-        int index2 = 0;
+        int freeLeftIndex = 0;
+        int freeRightIndex = 0;
         bool returnEarlyLeft = false;
         bool returnEarlyRight = false;
         float distLeft = 0;
@@ -3447,9 +3447,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
         if (opponentsQty != 0 && o[2] != -1)
         {
-            float width2 = carWidth / 2;
-            float widtho = width[o[2]] / 2;
-            float myWidth = sideMargin + width2;
+            float halfWidth = carWidth / 2;
+            float opponentHalfWidth = width[o[2]] / 2;
+            float myWidth = sideMargin + halfWidth;
             float myDepth = carDepth + sideMargin;
             float lWO = navigateToWaypoints.relativeLWPosition.x;
             float rWO = navigateToWaypoints.relativeRWPosition.x;
@@ -3463,8 +3463,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         overtaking = true;
                         if (((OpponentsVar[o[2]].carInputs.GetDrivetrain() || OpponentsVar[o[2]].isExternalCarPhysics) && (OpponentsVar[o[2]].onTrack || copMode)) || OpponentsVar[o[2]].hitObject)
                         {
-                            distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - widtho, 0, float.MaxValue));
-                            distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + widtho, float.MinValue, 0));
+                            distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - opponentHalfWidth, 0, float.MaxValue));
+                            distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + opponentHalfWidth, float.MinValue, 0));
                             opponentToOvertake = false;
 
 
@@ -3482,7 +3482,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                             float oppSideways = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                             float mySidways = navigateToWaypoints.RelativeWaypointPositionSideways.x;
-                            float combinedSideOffset = SIDE_MARGIN + width2 + ((widtho < OpponentsVar[o[2]].carWidth / 2) ? OpponentsVar[o[2]].carWidth / 2 : widtho);
+                            float combinedSideOffset = SIDE_MARGIN + halfWidth + ((opponentHalfWidth < OpponentsVar[o[2]].carWidth / 2) ? OpponentsVar[o[2]].carWidth / 2 : opponentHalfWidth);
                             float combinedOffset = Mathf.Abs(oppSideways - mySidways) - combinedSideOffset;
                             float combinedCatchDist = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - navigateToWaypoints.RelativeWaypointPositionSideways.x;
 
@@ -3510,7 +3510,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                 resetTimer1 = 0;
                             }
 
-                            if (frontDistance[o[2]] < 0 && frontDistance[o[2]] > -copBrakeRange && Mathf.Abs(catchdist[o[2]]) < width2 && OpponentsVar[o[2]].GetCarSpeed() > 5 && onTrack)
+                            if (frontDistance[o[2]] < 0 && frontDistance[o[2]] > -copBrakeRange && Mathf.Abs(catchdist[o[2]]) < halfWidth && OpponentsVar[o[2]].GetCarSpeed() > 5 && onTrack)
                             {
                                 copHitBrakes = true;
                             }
@@ -3529,7 +3529,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                 overtakeOffsetX = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                                 return overtakeOffsetX;
                             }
-                            else if (combinedOffset < width2 || Mathf.Abs(catchdist[o[2]]) < combinedSideOffset)
+                            else if (combinedOffset < halfWidth || Mathf.Abs(catchdist[o[2]]) < combinedSideOffset)
                             {
                                 if (combinedCatchDist <= 0)
                                 {
@@ -3604,144 +3604,143 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         {
                             if (obstaclesInRange.Count > 1)
                             {
-                                int flag1 = 0;
-                                int flag2 = 0;
-                                int flags1 = 0;
-                                int flags2 = 0;
+                                int passableCount = 0;
+                                int freeLeftCount = 0;
+                                int freeRightCount = 0;
                                 float maxSideOP = float.MinValue;
                                 float minSideOP = float.MaxValue;
-                                for (int ooso = 0; ooso < obstaclesInRange.Count; ooso++, flag1++)
+                                for (int obstacle = 0; obstacle < obstaclesInRange.Count; obstacle++)
                                 {
-                                    if (flag1 < obstaclesInRange.Count - 1)
+                                    if (obstacle < obstaclesInRange.Count - 1)
                                     {
-                                        float myHalfWidth1 = width[obstaclesInRange[ooso].obstacleIndex] / 2;
-                                        float depth1 = OpponentsVar[obstaclesInRange[ooso].obstacleIndex].carDepth * (width[obstaclesInRange[ooso].obstacleIndex] / OpponentsVar[obstaclesInRange[ooso].obstacleIndex].carDepth);
-                                        float depth2 = OpponentsVar[obstaclesInRange[flag1 + 1].obstacleIndex].carDepth * (width[obstaclesInRange[flag1 + 1].obstacleIndex] / OpponentsVar[obstaclesInRange[flag1 + 1].obstacleIndex].carDepth);
+                                        float obstacleHalfWidth = width[obstaclesInRange[obstacle].obstacleIndex] / 2;
+                                        float depth1 = OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].carDepth * (width[obstaclesInRange[obstacle].obstacleIndex] / OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].carDepth);
+                                        float depth2 = OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].carDepth * (width[obstaclesInRange[obstacle + 1].obstacleIndex] / OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].carDepth);
 
-                                        float combinedOffsetX = Mathf.Abs(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].myDistance - OpponentsVar[obstaclesInRange[flag1 + 1].obstacleIndex].myDistance) - (depth1 / 2) - (depth2 / 2);
-                                        float combinedOffsetZ = Mathf.Abs(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[flag1 + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x) - (width[obstaclesInRange[flag1 + 1].obstacleIndex] / 2) - (width[obstaclesInRange[ooso].obstacleIndex] / 2);
+                                        float depthGap = Mathf.Abs(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].myDistance - OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].myDistance) - (depth1 / 2) - (depth2 / 2);
+                                        float sideGap = Mathf.Abs(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x) - (width[obstaclesInRange[obstacle + 1].obstacleIndex] / 2) - (width[obstaclesInRange[obstacle].obstacleIndex] / 2);
 
-                                        bool wideCondition = combinedOffsetX < carDepth;
-                                        bool depthCondition = combinedOffsetZ < (carWidth + sideMargin);
+                                        bool closeInDepth = depthGap < carDepth;
+                                        bool closeSideways = sideGap < (carWidth + sideMargin);
 
-                                        float combinedCatchDistPair = obstaclesInRange[ooso].vars.navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[flag1 + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x;
+                                        float combinedCatchDistPair = obstaclesInRange[obstacle].vars.navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                                         bool combinedCatchDistLeft = (combinedCatchDistPair < 0);
                                         bool combinedCatchDistRight = (combinedCatchDistPair > 0);
 
-                                        distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - myHalfWidth1, 0, float.MaxValue));
-                                        distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + myHalfWidth1, float.MinValue, 0));
+                                        distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - obstacleHalfWidth, 0, float.MaxValue));
+                                        distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + obstacleHalfWidth, float.MinValue, 0));
 
-                                        bool oppCondOn = combinedCatchDistLeft && wideCondition && depthCondition;
-                                        bool oppCondOnR = combinedCatchDistRight && wideCondition && depthCondition;
+                                        bool nextCloseOnRight = combinedCatchDistLeft && closeInDepth && closeSideways;
+                                        bool nextCloseOnLeft = combinedCatchDistRight && closeInDepth && closeSideways;
 
-                                        IRDSobstaclesInRange currentObstacle = obstaclesInRange[ooso];
-                                        if (obstaclesInRange[ooso].freeSpaceOnRight)
+                                        IRDSobstaclesInRange currentObstacle = obstaclesInRange[obstacle];
+                                        if (obstaclesInRange[obstacle].freeSpaceOnRight)
                                         {
-                                            currentObstacle.freeSpaceOnRight = ((distRight > myWidth + width2) && !oppCondOn);
+                                            currentObstacle.freeSpaceOnRight = ((distRight > myWidth + halfWidth) && !nextCloseOnRight);
                                         }
-                                        if (obstaclesInRange[ooso].freeSpaceOnLeft)
+                                        if (obstaclesInRange[obstacle].freeSpaceOnLeft)
                                         {
-                                            currentObstacle.freeSpaceOnLeft = ((distLeft > myWidth + width2) && !oppCondOnR);
+                                            currentObstacle.freeSpaceOnLeft = ((distLeft > myWidth + halfWidth) && !nextCloseOnLeft);
                                         }
-                                        obstaclesInRange[ooso] = currentObstacle;
+                                        obstaclesInRange[obstacle] = currentObstacle;
 
-                                        IRDSobstaclesInRange nextObstacle = obstaclesInRange[flag1 + 1];
-                                        if (!obstaclesInRange[ooso].freeSpaceOnLeft)
+                                        IRDSobstaclesInRange nextObstacle = obstaclesInRange[obstacle + 1];
+                                        if (!obstaclesInRange[obstacle].freeSpaceOnLeft)
                                         {
-                                            if (oppCondOnR)
+                                            if (nextCloseOnLeft)
                                             {
                                                 nextObstacle.freeSpaceOnRight = false;
                                             }
                                         }
 
-                                        if (!obstaclesInRange[ooso].freeSpaceOnRight)
+                                        if (!obstaclesInRange[obstacle].freeSpaceOnRight)
                                         {
-                                            if (oppCondOn)
+                                            if (nextCloseOnRight)
                                             {
                                                 nextObstacle.freeSpaceOnLeft = false;
                                             }
                                         }
-                                        obstaclesInRange[flag1 + 1] = nextObstacle;
+                                        obstaclesInRange[obstacle + 1] = nextObstacle;
                                     }
                                     else
                                     {
-                                        float myHalfWidth1 = width[obstaclesInRange[ooso].obstacleIndex] / 2;
-                                        distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - myHalfWidth1, 0, float.MaxValue));
-                                        distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[ooso].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + myHalfWidth1, float.MinValue, 0));
+                                        float obstacleHalfWidth = width[obstaclesInRange[obstacle].obstacleIndex] / 2;
+                                        distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - obstacleHalfWidth, 0, float.MaxValue));
+                                        distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[obstaclesInRange[obstacle].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + obstacleHalfWidth, float.MinValue, 0));
 
-                                        IRDSobstaclesInRange lastObstacle = obstaclesInRange[ooso];
-                                        if (obstaclesInRange[ooso].freeSpaceOnRight)
+                                        IRDSobstaclesInRange lastObstacle = obstaclesInRange[obstacle];
+                                        if (obstaclesInRange[obstacle].freeSpaceOnRight)
                                         {
-                                            lastObstacle.freeSpaceOnRight = (distRight > myWidth + width2);
+                                            lastObstacle.freeSpaceOnRight = (distRight > myWidth + halfWidth);
                                         }
-                                        if (obstaclesInRange[ooso].freeSpaceOnLeft)
+                                        if (obstaclesInRange[obstacle].freeSpaceOnLeft)
                                         {
-                                            lastObstacle.freeSpaceOnLeft = (distLeft > myWidth + width2);
+                                            lastObstacle.freeSpaceOnLeft = (distLeft > myWidth + halfWidth);
                                         }
-                                        obstaclesInRange[ooso] = lastObstacle;
+                                        obstaclesInRange[obstacle] = lastObstacle;
                                     }
-                                    if ((obstaclesInRange[ooso].freeSpaceOnLeft || obstaclesInRange[ooso].freeSpaceOnRight))
+                                    if ((obstaclesInRange[obstacle].freeSpaceOnLeft || obstaclesInRange[obstacle].freeSpaceOnRight))
                                     {
-                                        if (obstaclesInRange[ooso].freeSpaceOnLeft)
+                                        if (obstaclesInRange[obstacle].freeSpaceOnLeft)
                                         {
-                                            if (flag2 == flags1)
+                                            if (passableCount == freeLeftCount)
                                             {
-                                                flags1++;
-                                                if (obstaclesInRange[ooso].sideWeight < minSideOP)
+                                                freeLeftCount++;
+                                                if (obstaclesInRange[obstacle].sideWeight < minSideOP)
                                                 {
-                                                    minSideOP = obstaclesInRange[ooso].sideWeight;
-                                                    index1 = flag1;
+                                                    minSideOP = obstaclesInRange[obstacle].sideWeight;
+                                                    freeLeftIndex = obstacle;
                                                 }
                                             }
                                         }
 
-                                        if (obstaclesInRange[ooso].freeSpaceOnRight)
+                                        if (obstaclesInRange[obstacle].freeSpaceOnRight)
                                         {
-                                            if (flag2 == flags2)
+                                            if (passableCount == freeRightCount)
                                             {
-                                                flags2++;
-                                                if (obstaclesInRange[ooso].sideWeight > maxSideOP)
+                                                freeRightCount++;
+                                                if (obstaclesInRange[obstacle].sideWeight > maxSideOP)
                                                 {
-                                                    maxSideOP = obstaclesInRange[ooso].sideWeight;
-                                                    index2 = flag1;
+                                                    maxSideOP = obstaclesInRange[obstacle].sideWeight;
+                                                    freeRightIndex = obstacle;
                                                 }
                                             }
                                         }
-                                        flag2++;
+                                        passableCount++;
                                     }
 
-                                    if (!obstaclesInRange[ooso].freeSpaceOnLeft && !obstaclesInRange[ooso].freeSpaceOnRight)
+                                    if (!obstaclesInRange[obstacle].freeSpaceOnLeft && !obstaclesInRange[obstacle].freeSpaceOnRight)
                                     {
                                         continue;
                                     }
 
-                                    if (frontDistance[obstaclesInRange[ooso].obstacleIndex] > 0)
+                                    if (frontDistance[obstaclesInRange[obstacle].obstacleIndex] > 0)
                                     {
-                                        o[2] = obstaclesInRange[ooso].obstacleIndex;
+                                        o[2] = obstaclesInRange[obstacle].obstacleIndex;
                                         break;
                                     }
                                 }
 
-                                if (flags1 > flags2)
+                                if (freeLeftCount > freeRightCount)
                                 {
-                                    o[2] = obstaclesInRange[index1].obstacleIndex;
-                                    if (!obstaclesInRange[index1].freeSpaceOnRight)
+                                    o[2] = obstaclesInRange[freeLeftIndex].obstacleIndex;
+                                    if (!obstaclesInRange[freeLeftIndex].freeSpaceOnRight)
                                     {
                                         returnEarlyRight = true;
                                     }
                                 }
-                                else if (flags1 <= flags2)
+                                else if (freeLeftCount <= freeRightCount)
                                 {
-                                    o[2] = obstaclesInRange[index2].obstacleIndex;
-                                    if (!obstaclesInRange[index2].freeSpaceOnLeft)
+                                    o[2] = obstaclesInRange[freeRightIndex].obstacleIndex;
+                                    if (!obstaclesInRange[freeRightIndex].freeSpaceOnLeft)
                                     {
                                         returnEarlyLeft = true;
                                     }
                                 }
                             }
 
-                            distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - widtho, 0, float.MaxValue));
-                            distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + widtho, float.MinValue, 0));
+                            distLeft = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionLeftOnCar.x - opponentHalfWidth, 0, float.MaxValue));
+                            distRight = Mathf.Abs(Mathf.Clamp(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionRightOnCar.x + opponentHalfWidth, float.MinValue, 0));
                             opponentToOvertake = false;
 
                             float overtakeOffsetIncrement;
@@ -3756,19 +3755,19 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                             float oppSideways = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                             float mySidways = navigateToWaypoints.RelativeWaypointPositionSideways.x;
-                            float combinedSideOffset = SIDE_MARGIN + width2 + ((widtho < OpponentsVar[o[2]].carWidth / 2) ? OpponentsVar[o[2]].carWidth / 2 : widtho);
+                            float combinedSideOffset = SIDE_MARGIN + halfWidth + ((opponentHalfWidth < OpponentsVar[o[2]].carWidth / 2) ? OpponentsVar[o[2]].carWidth / 2 : opponentHalfWidth);
                             float combinedOffset = Mathf.Abs(oppSideways - mySidways) - combinedSideOffset;
                             float combinedCatchDist = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - navigateToWaypoints.RelativeWaypointPositionSideways.x;
-                            float safeSide = Mathf.Max(SIDE_MARGIN, width2);
+                            float safeSide = Mathf.Max(SIDE_MARGIN, halfWidth);
 
                             if (combinedOffset < combinedSideOffset + safeSide || Mathf.Abs(catchdist[o[2]]) < combinedSideOffset + safeSide)
                             {
                                 if ((combinedCatchDist <= 0 && !returnEarlyRight) || (returnEarlyLeft))
                                 {
                                     bool moved = false;
-                                    if (distRight > myWidth + width2 && !returnEarlyRight)
+                                    if (distRight > myWidth + halfWidth && !returnEarlyRight)
                                     {
-                                        if (o[1] == -1 || ((!opponentInRight[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < width2 + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
+                                        if (o[1] == -1 || ((!opponentInRight[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < halfWidth + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
                                         {
                                             if (overtakeOffsetX <= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3782,9 +3781,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                         }
                                     }
 
-                                    if (!moved && distLeft > myWidth + width2 && !returnEarlyLeft)
+                                    if (!moved && distLeft > myWidth + halfWidth && !returnEarlyLeft)
                                     {
-                                        if (o[1] == -1 || ((!opponentInLeft[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < width2 + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
+                                        if (o[1] == -1 || ((!opponentInLeft[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < halfWidth + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
                                         {
                                             if (overtakeOffsetX >= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3800,7 +3799,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                                     if (!moved)
                                     {
-                                        if (distRight > myWidth + width2 && !returnEarlyRight)
+                                        if (distRight > myWidth + halfWidth && !returnEarlyRight)
                                         {
                                             if (overtakeOffsetX <= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3811,7 +3810,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                                 overtakeOffsetX += overtakeOffsetIncrement;
                                             }
                                         }
-                                        else if (distLeft > myWidth + width2 && !returnEarlyLeft)
+                                        else if (distLeft > myWidth + halfWidth && !returnEarlyLeft)
                                         {
                                             if (overtakeOffsetX >= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3827,9 +3826,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                 else if ((combinedCatchDist > 0 && !returnEarlyLeft) || returnEarlyRight)
                                 {
                                     bool moved = false;
-                                    if (distLeft > myWidth + width2 && !returnEarlyLeft)
+                                    if (distLeft > myWidth + halfWidth && !returnEarlyLeft)
                                     {
-                                        if (o[1] == -1 || ((!opponentInLeft[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < width2 + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
+                                        if (o[1] == -1 || ((!opponentInLeft[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < halfWidth + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
                                         {
                                             if (overtakeOffsetX >= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3843,9 +3842,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                         }
                                     }
 
-                                    if (!moved && distRight > myWidth + width2 && !returnEarlyRight)
+                                    if (!moved && distRight > myWidth + halfWidth && !returnEarlyRight)
                                     {
-                                        if (o[1] == -1 || ((!opponentInRight[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < width2 + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
+                                        if (o[1] == -1 || ((!opponentInRight[o[1]] || !(Mathf.Abs(catchdist[o[1]]) < halfWidth + SIDE_MARGIN)) && (OpponentsVar[o[1]].carInputs.GetDrivetrain() || OpponentsVar[o[1]].isExternalCarPhysics)))
                                         {
                                             if (overtakeOffsetX <= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3861,7 +3860,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                                     if (!moved)
                                     {
-                                        if (distLeft > myWidth + width2 && !returnEarlyLeft)
+                                        if (distLeft > myWidth + halfWidth && !returnEarlyLeft)
                                         {
                                             if (overtakeOffsetX >= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -3872,7 +3871,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                                 overtakeOffsetX -= overtakeOffsetIncrement;
                                             }
                                         }
-                                        else if (distRight > myWidth + width2 && !returnEarlyRight)
+                                        else if (distRight > myWidth + halfWidth && !returnEarlyRight)
                                         {
                                             if (overtakeOffsetX <= 0 && oppSpeed[o[2]] < 5)
                                             {
@@ -4174,10 +4173,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
     private void findIRDSWheelsPosition()
     {
         int i = 0;
-        foreach (IRDSWheel IRDSWheel in wheels)
+        foreach (IRDSWheel wheel in wheels)
         {
-            float fwx = center.transform.InverseTransformPoint(IRDSWheel.transform.position).x;
-            float fwz = center.transform.InverseTransformPoint(IRDSWheel.transform.position).z;
+            float fwx = center.transform.InverseTransformPoint(wheel.transform.position).x;
+            float fwz = center.transform.InverseTransformPoint(wheel.transform.position).z;
             if (fwx < 0 && fwz > 0)
             {
                 wheels[i].wheelPosition = "FL";
@@ -4202,8 +4201,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
     {
         Bounds bounds = carInputs.carSize;
 
-        Quaternion lro = myTransform.rotation;
-        Vector3 lpo = myTransform.position;
+        Quaternion savedRotation = myTransform.rotation;
+        Vector3 savedPosition = myTransform.position;
         myTransform.rotation = Quaternion.Euler(Vector3.zero);
         myTransform.position = Vector3.zero;
 
@@ -4218,8 +4217,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
         carWidth = bounds.size.x;
         carHeight = bounds.size.y;
 
-        myTransform.rotation = lro;
-        myTransform.position = lpo;
+        myTransform.rotation = savedRotation;
+        myTransform.position = savedPosition;
     }
 
     private Vector3 Interp(float t, Vector3[] pts)
@@ -4286,7 +4285,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         pts[pts.Length - 1] = navigateToWaypoints.waypoints[exitWaypoint].position;
         pts[pts.Length - 2] = navigateToWaypoints.waypoints[exitWaypoint].position;
 
-        int flag = 0;
+        int pitsFound = 0;
         for (int i = 0; i < numSegmentsPit; ++i)
         {
             float t = i / (float)numSegmentsPit;
@@ -4296,10 +4295,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
             GameObject go = new GameObject("WaypointPit_" + i);
             if (pIdx == pitNumber)
             {
-                if (flag == 0)
+                if (pitsFound == 0)
                 {
                     myPit = i;
-                    flag++;
+                    pitsFound++;
                 }
             }
             go.transform.position = pos;
@@ -4325,8 +4324,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
         }
 
         Bounds bounds;
-        Quaternion lro = myTransform.rotation;
-        Vector3 lpo = myTransform.position;
+        Quaternion savedRotation = myTransform.rotation;
+        Vector3 savedPosition = myTransform.position;
         myTransform.rotation = Quaternion.Euler(Vector3.zero);
         myTransform.position = Vector3.zero;
 
@@ -4353,22 +4352,22 @@ public class IRDSCarControllerAI : MonoBehaviour {
         wheelsCenter.transform.parent = myTransform;
         wheelsCenter.name = "FrontIRDSWheelsCenter";
 
-        myTransform.rotation = lro;
-        myTransform.position = lpo;
+        myTransform.rotation = savedRotation;
+        myTransform.position = savedPosition;
     }
 
     void getOpponentWidth(int i)
     {
-        Vector3 opf = center.transform.InverseTransformDirection(OpponentsVar[i].myTransform.forward);
-        float op1 = opf.x;
-        float op2 = opf.z; //Z AXIS IS FORWARD
+        Vector3 opponentForward = center.transform.InverseTransformDirection(OpponentsVar[i].myTransform.forward);
+        float forwardX = opponentForward.x;
+        float forwardZ = opponentForward.z; //Z AXIS IS FORWARD
 
-        float op3 = Mathf.Abs(Mathf.Atan2(op1, op2));
-        if (op3 > 1.570796f)
+        float angle = Mathf.Abs(Mathf.Atan2(forwardX, forwardZ));
+        if (angle > 1.570796f)
         {
-            op3 = Mathf.PI - op3;
+            angle = Mathf.PI - angle;
         }
-        width[i] = Mathf.Abs(OpponentsVar[i].carWidth * Mathf.Cos(op3) + OpponentsVar[i].carDepth * Mathf.Sin(op3));
+        width[i] = Mathf.Abs(OpponentsVar[i].carWidth * Mathf.Cos(angle) + OpponentsVar[i].carDepth * Mathf.Sin(angle));
     }
 
     void getOpponents()
@@ -4537,41 +4536,41 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
     private bool CheckFlipCar()
     {
-        Vector3 tmp = Vector3.zero;
+        Vector3 respawnPosition = Vector3.zero;
 
         if (respawnAtWP)
         {
             if (navigateToWaypoints.onPits)
             {
-                tmp = IRDSWPManager.waypointsPits[navigateToWaypoints.currentWaypointPit].position + (Vector3.up * respawnHeight);
+                respawnPosition = IRDSWPManager.waypointsPits[navigateToWaypoints.currentWaypointPit].position + (Vector3.up * respawnHeight);
             }
             else if (navigateToWaypoints.currentWaypointS > 0)
             {
-                tmp = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].position + (Vector3.up * respawnHeight);
+                respawnPosition = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].position + (Vector3.up * respawnHeight);
             }
             else {
-                tmp = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS + navigateToWaypoints.waypoints.Count - 1].position + (Vector3.up * 0.5f);
+                respawnPosition = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS + navigateToWaypoints.waypoints.Count - 1].position + (Vector3.up * 0.5f);
             }
         }
         else
         {
-            tmp = myTransform.position + Vector3.up * respawnHeight;
+            respawnPosition = myTransform.position + Vector3.up * respawnHeight;
         }
 
         bool checkEmpty = false;
 
         while (!checkEmpty)
         {
-            RaycastHit[] hit = Physics.SphereCastAll(tmp + (Vector3.up * 5), carDepth * 1.2f, -Vector3.up, LOOKAHEAD_CONST + respawnHeight);
-            bool checkFlip = false;
+            RaycastHit[] hit = Physics.SphereCastAll(respawnPosition + (Vector3.up * 5), carDepth * 1.2f, -Vector3.up, LOOKAHEAD_CONST + respawnHeight);
+            bool occupied = false;
             for (int hitCount = 0; hitCount < hit.Length; hitCount++)
             {
                 if (hit[hitCount].collider.transform.root.CompareTag("Player") && hit[hitCount].collider.transform.root != myTransform)
                 {
-                    checkFlip = true;
+                    occupied = true;
                 }
             }
-            if (checkFlip)
+            if (occupied)
             {
                 resetTimer = resetTime - 0.1f;
                 Stucked = false;
@@ -4580,7 +4579,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             checkEmpty = true;
         }
 
-        myTransform.position = tmp;
+        myTransform.position = respawnPosition;
 
         if (carInputs.trailer != null)
         {
@@ -4635,7 +4634,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
     public void RespawnAtWaypoint(int waypointToRespawn, bool useRelativePosition, bool resetSpeedToZero)
     {
-        Vector3 tmp = Vector3.zero;
+        Vector3 respawnPosition = Vector3.zero;
 
         if (waypointToRespawn < 0)
         {
@@ -4646,10 +4645,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
             waypointToRespawn = navigateToWaypoints.waypoints.Count - 1;
         }
 
-        tmp = navigateToWaypoints.waypoints[waypointToRespawn].position + (Vector3.up * respawnHeight);
+        respawnPosition = navigateToWaypoints.waypoints[waypointToRespawn].position + (Vector3.up * respawnHeight);
         if (useRelativePosition)
         {
-            tmp += navigateToWaypoints.waypoints[waypointToRespawn].right * navigateToWaypoints.RelativeWaypointPositionSideways.x;
+            respawnPosition += navigateToWaypoints.waypoints[waypointToRespawn].right * navigateToWaypoints.RelativeWaypointPositionSideways.x;
         }
         else
         {
@@ -4665,16 +4664,16 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
         while (!checkEmpty)
         {
-            RaycastHit[] hit = Physics.SphereCastAll(tmp + (Vector3.up * 5), carDepth * 1.2f, -Vector3.up, LOOKAHEAD_CONST + respawnHeight);
-            bool checkFlip = false;
+            RaycastHit[] hit = Physics.SphereCastAll(respawnPosition + (Vector3.up * 5), carDepth * 1.2f, -Vector3.up, LOOKAHEAD_CONST + respawnHeight);
+            bool occupied = false;
             for (int hitCount = 0; hitCount < hit.Length; hitCount++)
             {
                 if (hit[hitCount].collider.transform.root.CompareTag("Player") && hit[hitCount].collider.transform.root != myTransform)
                 {
-                    checkFlip = true;
+                    occupied = true;
                 }
             }
-            if (checkFlip)
+            if (occupied)
             {
                 resetTimer = resetTime - 0.1f;
                 Stucked = false;
@@ -4682,7 +4681,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             }
             checkEmpty = true;
         }
-        myTransform.position = tmp;
+        myTransform.position = respawnPosition;
 
         if (carInputs.trailer != null)
         {
@@ -4853,27 +4852,27 @@ public class IRDSCarControllerAI : MonoBehaviour {
             case 1:
                 if (navigateToWaypoints.currentTrack == 0)
                 {
-                    float auxOp = float.Epsilon;
+                    float bestRadius = float.Epsilon;
 
                     for (int j = 0; j < navigateToWaypoints.GetManager().mainManager.Count; j++)
                     {
-                        if (navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack > auxOp && navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack > navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedMainTrack)
+                        if (navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack > bestRadius && navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack > navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedMainTrack)
                         {
-                            auxOp = navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack;
+                            bestRadius = navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack;
                             p = j + 1;
                         }
                     }
                 }
                 break;
             case 2:
-                float auxOp2 = float.MaxValue;
+                float shortestDistance = float.MaxValue;
                 if (navigateToWaypoints.currentTrack == 0)
                 {
                     for (int j = 0; j < navigateToWaypoints.GetManager().mainManager.Count; j++)
                     {
-                        if (navigateToWaypoints.GetManager().mainManager[j].myTotalDistance < auxOp2 && navigateToWaypoints.GetManager().mainManager[j].myTotalDistance < IRDSWPManager.SegmentDistanceFromStart[waypointscharged.waypointsSerialized.Count - 1])
+                        if (navigateToWaypoints.GetManager().mainManager[j].myTotalDistance < shortestDistance && navigateToWaypoints.GetManager().mainManager[j].myTotalDistance < IRDSWPManager.SegmentDistanceFromStart[waypointscharged.waypointsSerialized.Count - 1])
                         {
-                            auxOp2 = navigateToWaypoints.GetManager().mainManager[j].myTotalDistance;
+                            shortestDistance = navigateToWaypoints.GetManager().mainManager[j].myTotalDistance;
                             p = j + 1;
                         }
                     }
@@ -4882,15 +4881,15 @@ public class IRDSCarControllerAI : MonoBehaviour {
             case 3:
                 if (navigateToWaypoints.currentTrack == 0)
                 {
-                    float auxOp3 = float.MaxValue;
+                    float bestTime = float.MaxValue;
 
                     for (int j = 0; j < navigateToWaypoints.GetManager().mainManager.Count; j++)
                     {
                         float subtrackTime = navigateToWaypoints.GetManager().mainManager[j].myTotalDistance / navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack;
                         float maintrackTime = (waypointscharged.SegmentDistanceFromStart1[navigateToWaypoints.GetManager().mainManager[j].myRealMainTrackEndWaypoint] - waypointscharged.SegmentDistanceFromStart1[navigateToWaypoints.GetManager().mainManager[j].myRealMainTrackInitialWaypoint]) / navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedMainTrack;
-                        if (subtrackTime < auxOp3 && subtrackTime < maintrackTime)
+                        if (subtrackTime < bestTime && subtrackTime < maintrackTime)
                         {
-                            auxOp3 = navigateToWaypoints.GetManager().mainManager[j].SegmentDistanceFromStart1[navigateToWaypoints.GetManager().mainManager[j].numSegments - 1] / navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack;
+                            bestTime = navigateToWaypoints.GetManager().mainManager[j].SegmentDistanceFromStart1[navigateToWaypoints.GetManager().mainManager[j].numSegments - 1] / navigateToWaypoints.GetManager().mainManager[j].avarageRadiusForSpeedSubTrack;
                             p = j + 1;
                         }
                     }
