@@ -257,26 +257,26 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         {
                             int pLenght = manager.waypointsManager.waypointsSerialized.Count - 1 - IRDSWPManager.pitEntrance;
                             int pLenght2 = IRDSWPManager.pitExit;
-                            float ratio = (float)pLenght / (float)(pLenght + pLenght2);
-                            int midWaypoint = Mathf.RoundToInt(((float)IRDSWPManager.numsegmentsPit * ratio));
+                            float ratio = (float)pLenght / (pLenght + pLenght2);
+                            int midWaypoint = Mathf.RoundToInt(IRDSWPManager.numsegmentsPit * ratio);
                             if (currentWaypointS < midWaypoint)
                             {
-                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)manager.waypointsManager.waypointsSerialized.Count - 1, (float)currentWaypointS / ((float)IRDSWPManager.numsegmentsPit * ratio)));
-                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)manager.waypointsManager.waypointsSerialized.Count - 1, (float)Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / ((float)IRDSWPManager.numsegmentsPit * ratio)));
+                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, manager.waypointsManager.waypointsSerialized.Count - 1, currentWaypointS / (IRDSWPManager.numsegmentsPit * ratio)));
+                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, manager.waypointsManager.waypointsSerialized.Count - 1, Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             }
                             else
                             {
-                                int whollookatMe = Mathf.RoundToInt((float)(currentWaypointS - midWaypoint));
-                                int whollookAtMe2 = Mathf.RoundToInt((float)(previousWaypoint - midWaypoint));
-                                ratio = (float)pLenght2 / (float)(pLenght + pLenght2);
-                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(0, (float)IRDSWPManager.pitExit, (float)whollookatMe / ((float)IRDSWPManager.numsegmentsPit * ratio)));
-                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(0, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / ((float)IRDSWPManager.numsegmentsPit * ratio)));
+                                int whollookatMe = Mathf.RoundToInt(currentWaypointS - midWaypoint);
+                                int whollookAtMe2 = Mathf.RoundToInt(previousWaypoint - midWaypoint);
+                                ratio = (float)pLenght2 / (pLenght + pLenght2);
+                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, whollookatMe / (IRDSWPManager.numsegmentsPit * ratio)));
+                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             }
                         }
                         else
                         {
-                            newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)currentWaypointS / (float)IRDSWPManager.numsegmentsPit));
-                            newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / (float)IRDSWPManager.numsegmentsPit));
+                            newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, IRDSWPManager.pitExit, (float)currentWaypointS / IRDSWPManager.numsegmentsPit));
+                            newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, IRDSWPManager.pitExit, (float)Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / IRDSWPManager.numsegmentsPit));
                         }
                         currentWaypointS = newWaypointPositionSideways;
                         previousWaypoint = newPreviousWaypoint;
@@ -333,8 +333,8 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         if (previousWaypoint >= IRDSWPManager.waypointsPits.Count) previousWaypoint = IRDSWPManager.pitExit;
                         int pLenght = waypoints.Count - 1 - IRDSWPManager.pitEntrance;
                         int pLenght2 = IRDSWPManager.pitExit;
-                        float ratio = (float)pLenght / (float)(pLenght + pLenght2);
-                        int midWaypoint = Mathf.RoundToInt(((float)IRDSWPManager.numsegmentsPit * ratio));
+                        float ratio = (float)pLenght / (pLenght + pLenght2);
+                        int midWaypoint = Mathf.RoundToInt(IRDSWPManager.numsegmentsPit * ratio);
                         if (currentWaypointS == midWaypoint)
                         {
                             carControllerAI.getEllapsedTime();
@@ -615,8 +615,8 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
         float lastPieceDistance = 0;
         if (currentTrack != 0)
         {
-            sectorIndex = Mathf.RoundToInt(Mathf.Lerp((float)manager.mainManager[currentTrack - 1].mainTrackInitialWaypoint, (float)manager.mainManager[currentTrack - 1].mainTrackEndWaypoint, (float)currentWaypointS / (float)manager.mainManager[currentTrack - 1].numSegments));
-            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp((float)manager.mainManager[currentTrack - 1].mainTrackInitialWaypoint, (float)manager.mainManager[currentTrack - 1].mainTrackEndWaypoint, (float)previousWaypoint / (float)manager.mainManager[currentTrack - 1].numSegments));
+            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(manager.mainManager[currentTrack - 1].mainTrackInitialWaypoint, manager.mainManager[currentTrack - 1].mainTrackEndWaypoint, (float)currentWaypointS / manager.mainManager[currentTrack - 1].numSegments));
+            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(manager.mainManager[currentTrack - 1].mainTrackInitialWaypoint, manager.mainManager[currentTrack - 1].mainTrackEndWaypoint, (float)previousWaypoint / manager.mainManager[currentTrack - 1].numSegments));
             if (currentWaypointS == 0) lastPieceDistance = RelativeWaypointPositionSideways.z;
         }
         if (onPits)
@@ -629,28 +629,28 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                     {
                         int pLenght = waypoints.Count - 1 - IRDSWPManager.pitEntrance;
                         int pLenght2 = IRDSWPManager.pitExit;
-                        float ratio = (float)pLenght / (float)(pLenght + pLenght2);
-                        int midWaypoint = Mathf.RoundToInt(((float)IRDSWPManager.numsegmentsPit * ratio));
+                        float ratio = (float)pLenght / (pLenght + pLenght2);
+                        int midWaypoint = Mathf.RoundToInt(IRDSWPManager.numsegmentsPit * ratio);
                         if (currentWaypointS < midWaypoint)
                         {
-                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)manager.waypointsManager.waypointsSerialized.Count - 1, (float)currentWaypointS / ((float)IRDSWPManager.numsegmentsPit * ratio)));
-                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)manager.waypointsManager.waypointsSerialized.Count - 1, (float)Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / ((float)IRDSWPManager.numsegmentsPit * ratio)));
+                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, manager.waypointsManager.waypointsSerialized.Count - 1, currentWaypointS / (IRDSWPManager.numsegmentsPit * ratio)));
+                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, manager.waypointsManager.waypointsSerialized.Count - 1, Mathf.Clamp(previousWaypoint, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             if (currentWaypointS == 0) lastPieceDistance = RelativeWaypointPosition.z;
                         }
                         else
                         {
-                            int whollookatMe = Mathf.RoundToInt((float)(currentWaypointS - midWaypoint));
-                            int whollookAtMe2 = Mathf.RoundToInt((float)(previousWaypoint - midWaypoint));
-                            ratio = (float)pLenght2 / (float)(pLenght + pLenght2);
-                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(0, (float)IRDSWPManager.pitExit, (float)whollookatMe / ((float)IRDSWPManager.numsegmentsPit * ratio)));
-                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(0, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / ((float)IRDSWPManager.numsegmentsPit * ratio)));
+                            int whollookatMe = Mathf.RoundToInt(currentWaypointS - midWaypoint);
+                            int whollookAtMe2 = Mathf.RoundToInt(previousWaypoint - midWaypoint);
+                            ratio = (float)pLenght2 / (pLenght + pLenght2);
+                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, whollookatMe / (IRDSWPManager.numsegmentsPit * ratio)));
+                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             if (currentWaypointS == 0) lastPieceDistance = RelativeWaypointPosition.z;
                         }
                     }
                     else
                     {
-                        sectorIndex = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)currentWaypointPit / (float)IRDSWPManager.numsegmentsPit));
-                        prevSectorindex = Mathf.RoundToInt(Mathf.Lerp((float)IRDSWPManager.pitEntrance, (float)IRDSWPManager.pitExit, (float)Mathf.Clamp(currentWaypointPit, 0, IRDSWPManager.numsegmentsPit - 1) / (float)IRDSWPManager.numsegmentsPit));
+                        sectorIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, IRDSWPManager.pitExit, (float)currentWaypointPit / IRDSWPManager.numsegmentsPit));
+                        prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.pitEntrance, IRDSWPManager.pitExit, (float)Mathf.Clamp(currentWaypointPit, 0, IRDSWPManager.numsegmentsPit - 1) / IRDSWPManager.numsegmentsPit));
                         if (currentWaypointPit == 0) lastPieceDistance = RelativeWaypointPosition.z;
                     }
                 }
