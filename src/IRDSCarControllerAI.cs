@@ -868,8 +868,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         }
         if (waypointscharged != null)
         {
-            int maxPoints = 0;
-            maxPoints = waypointscharged.waypointsSerialized.Count;
+            int maxPoints = waypointscharged.waypointsSerialized.Count;
 
             if (waypointscharged.manager.mainManager.Count > 0)
             {
@@ -2498,9 +2497,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             float waypointDistance = targetBrake.z;
             float cBrakeDistance = ((currentSpeedSqr / (2 * c)) * AggressivenessOnBrake) + (0.9f * GetCarSpeed());
 
-            float maxBrake = 0;
-
-            maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
+            float maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
 
             if (targetB == 0)
             {
@@ -2588,8 +2585,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 targetB = speedOverride;
             }
 
-            float maxBrake = 0;
-            maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
+            float maxBrake = isExternalCarPhysics ? 1 : (tireBrakeForce < c) ? c / tireBrakeForce : 1f / (tireBrakeForce / c);
 
             Vector3 targetBrake = center.transform.InverseTransformPoint(navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointB].position);
             float waypointDistance = targetBrake.z;
@@ -2877,9 +2873,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
                     if (cBrakeDistance >= frontDistance[o[0]])
                     {
-                        float tmpBrake = 0;
-
-                        tmpBrake =  1 - (frontDistance[o[0]] / cBrakeDistance) + ((GetCarSpeed() / opponentSpeed == 0) ? 1 : opponentSpeed);
+                        float tmpBrake =  1 - (frontDistance[o[0]] / cBrakeDistance) + ((GetCarSpeed() / opponentSpeed == 0) ? 1 : opponentSpeed);
 
                         if (OpponentsVar[o[0]].GetCarSpeed() < 5 && GetCarSpeed() > 10)
                         {
@@ -3301,28 +3295,27 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     {
                         float combinedWidths = carWidth / 2 + width[o] / 2;
                         catchdist[o] = Mathf.Clamp(Mathf.Abs(catchdist[o]) - combinedWidths, 0, float.MaxValue);
-                        float tmpVar = overtakeOffsetIncrement;
                         float combinedCatchDist = ((OpponentsVar[o].currentWaypointTransform.position - currentWaypointTransform.position).sqrMagnitude) - combinedWidths;
                         if (!copMode || !waypointscharged.copModeActive || OpponentsVar[o].copMode)
                         {
                             if ((opponentInRight[o] && catchdist[o] < SIDE_MARGIN) || combinedCatchDist < SIDE_MARGIN * SIDE_MARGIN)
                             {
-                                overtakeOffsetX1 -= tmpVar;
+                                overtakeOffsetX1 -= overtakeOffsetIncrement;
                             }
                             else if ((opponentInLeft[o] && catchdist[o] < SIDE_MARGIN) || combinedCatchDist < SIDE_MARGIN * SIDE_MARGIN)
                             {
-                                overtakeOffsetX1 += tmpVar;
+                                overtakeOffsetX1 += overtakeOffsetIncrement;
                             }
                         }
                         else if (copMode && waypointscharged.copModeActive && !OpponentsVar[o].copMode)
                         {
                             if (opponentInRight[o])
                             {
-                                overtakeOffsetX1 += tmpVar * copAgressivenessMultiplier;
+                                overtakeOffsetX1 += overtakeOffsetIncrement * copAgressivenessMultiplier;
                             }
                             else if (opponentInLeft[o])
                             {
-                                overtakeOffsetX1 -= tmpVar * copAgressivenessMultiplier;
+                                overtakeOffsetX1 -= overtakeOffsetIncrement * copAgressivenessMultiplier;
                             }
                         }
                         avoiding = true;
@@ -3360,7 +3353,6 @@ public class IRDSCarControllerAI : MonoBehaviour {
         float rightOnCarX = navigateToWaypoints.RelativeWaypointPositionRightOnCar.x;
         float lWO = navigateToWaypoints.relativeLWPosition.x;
         float rWO = navigateToWaypoints.relativeRWPosition.x;
-        float tmpVar = overtakeOffsetIncrement;
         float sideMar = sideMargin + (carWidth / 2);
 
         if (IRDSStatistics.canRace || rollingStart)
@@ -3368,19 +3360,19 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             if (leftOnCarX < sideMar)
             {
-                overtakeOffsetX2 += tmpVar;
+                overtakeOffsetX2 += overtakeOffsetIncrement;
             }
             else if (rightOnCarX > -sideMar)
             {
-                overtakeOffsetX2 -= tmpVar;
+                overtakeOffsetX2 -= overtakeOffsetIncrement;
             }
             else if (lWO < sideMar)
             {
-                overtakeOffsetX2 += tmpVar;
+                overtakeOffsetX2 += overtakeOffsetIncrement;
             }
             else if (rWO > -sideMar)
             {
-                overtakeOffsetX2 -= tmpVar;
+                overtakeOffsetX2 -= overtakeOffsetIncrement;
             }
             else if (overtakeOffsetX2 > backToLineIncrement)
             {
@@ -4157,8 +4149,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         }
 
         mu = kFriction[0] * CorneringSpeedFactor;
-        float Cx1 = kFriction[1] * gravity;
-        c = Cx1;
+        c = kFriction[1] * gravity;
 
         if (!isExternalCarPhysics)
         {
@@ -4330,10 +4321,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
         myTransform.position = Vector3.zero;
 
 
-        Vector3 center = Vector3.zero;
-        center = frontWheels[0].position;
+        Vector3 firstWheelPosition = frontWheels[0].position;
 
-        bounds = new Bounds(center, Vector3.zero);
+        bounds = new Bounds(firstWheelPosition, Vector3.zero);
 
         wheelsCenter = new GameObject();
         wheelsCenter.transform.position = Vector3.zero;
