@@ -266,11 +266,11 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                             }
                             else
                             {
-                                int whollookatMe = Mathf.RoundToInt(currentWaypointS - midWaypoint);
-                                int whollookAtMe2 = Mathf.RoundToInt(previousWaypoint - midWaypoint);
+                                int pastMidWaypoint = Mathf.RoundToInt(currentWaypointS - midWaypoint);
+                                int pastMidPrevious = Mathf.RoundToInt(previousWaypoint - midWaypoint);
                                 ratio = (float)pLenght2 / (pLenght + pLenght2);
-                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, whollookatMe / (IRDSWPManager.numsegmentsPit * ratio)));
-                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
+                                newWaypointPositionSideways = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, pastMidWaypoint / (IRDSWPManager.numsegmentsPit * ratio)));
+                                newPreviousWaypoint = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(pastMidPrevious, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             }
                         }
                         else
@@ -639,11 +639,11 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
                         }
                         else
                         {
-                            int whollookatMe = Mathf.RoundToInt(currentWaypointS - midWaypoint);
-                            int whollookAtMe2 = Mathf.RoundToInt(previousWaypoint - midWaypoint);
+                            int pastMidWaypoint = Mathf.RoundToInt(currentWaypointS - midWaypoint);
+                            int pastMidPrevious = Mathf.RoundToInt(previousWaypoint - midWaypoint);
                             ratio = (float)pLenght2 / (pLenght + pLenght2);
-                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, whollookatMe / (IRDSWPManager.numsegmentsPit * ratio)));
-                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(whollookAtMe2, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
+                            sectorIndex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, pastMidWaypoint / (IRDSWPManager.numsegmentsPit * ratio)));
+                            prevSectorindex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.pitExit, Mathf.Clamp(pastMidPrevious, 0, IRDSWPManager.numsegmentsPit - 1) / (IRDSWPManager.numsegmentsPit * ratio)));
                             if (currentWaypointS == 0) lastPieceDistance = RelativeWaypointPosition.z;
                         }
                     }
