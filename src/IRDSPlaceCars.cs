@@ -541,7 +541,7 @@ public class IRDSPlaceCars : MonoBehaviour
 												{
 													if (loadedStettings.selectedCarColor.Length != 0)
 													{
-														if (x.shader.name.ToString() == shad.name.ToString())
+														if (x.shader.name == shad.name)
 														{
 															m.materials[rendererIndex].SetColor(a, loadedStettings.selectedCarColor[0]);
 														}
@@ -550,7 +550,7 @@ public class IRDSPlaceCars : MonoBehaviour
 											}
 											else if (loadedStettings.selectedCarColor.Length != 0)
 											{
-												if (x.shader.name.ToString() == shad.name.ToString())
+												if (x.shader.name == shad.name)
 												{
 													m.materials[rendererIndex].SetColor("_Color", loadedStettings.selectedCarColor[0]);
 												}
@@ -624,7 +624,7 @@ public class IRDSPlaceCars : MonoBehaviour
 												{
 													if (loadedStettings.selectedCarColor.Length != 0)
 													{
-														if (x.shader.name.ToString() == shad.name.ToString())
+														if (x.shader.name == shad.name)
 														{
 															m.materials[rendererIndex].SetColor(a, loadedStettings.selectedCarColor[0]);
 														}
@@ -633,7 +633,7 @@ public class IRDSPlaceCars : MonoBehaviour
 											}
 											else if (loadedStettings.selectedCarColor.Length != 0)
 											{
-												if (x.shader.name.ToString() == shad.name.ToString())
+												if (x.shader.name == shad.name)
 												{
 													m.materials[rendererIndex].SetColor("_Color", loadedStettings.selectedCarColor[0]);
 												}
@@ -705,7 +705,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							}
 							else if (!loadedStettings.preloadCarsEnabled)
 							{
-								tempcar = Instantiate(copcars[(int)myRandomCopsCars], gridSpots[randomPos[(loadedStettings.otherPlayers.Length) + 1 + counter] + 1].position, gridSpots[randomPos[(loadedStettings.otherPlayers.Length) + 1 + counter] + 1].rotation) as GameObject;
+								tempcar = Instantiate(copcars[myRandomCopsCars], gridSpots[randomPos[(loadedStettings.otherPlayers.Length) + 1 + counter] + 1].position, gridSpots[randomPos[(loadedStettings.otherPlayers.Length) + 1 + counter] + 1].rotation) as GameObject;
 							}
 							else
 							{
@@ -733,7 +733,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							}
 							else
 							{
-								tempcar = Instantiate(copcars[(int)myRandomCopsCars], racingline[copspawncounter].position, racingline[copspawncounter].rotation) as GameObject;
+								tempcar = Instantiate(copcars[myRandomCopsCars], racingline[copspawncounter].position, racingline[copspawncounter].rotation) as GameObject;
 							}
 							copcarscounter--;
 						}
@@ -899,7 +899,7 @@ public class IRDSPlaceCars : MonoBehaviour
 									{
 										if (shad != null)
 										{
-											if (x.shader.name.ToString() == shad.name.ToString())
+											if (x.shader.name == shad.name)
 											{
 												if (loadedStettings.shaderColorPropertyName.Length != 0)
 												{
@@ -1199,7 +1199,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			levelMax = driverSettings.Length - 1;
 		}
 
-		int temp = (int)UnityEngine.Random.Range(levelMin, levelMax);
+		int temp = UnityEngine.Random.Range(levelMin, levelMax);
 
 		AIDriver.AggressivenessOnBrake = UnityEngine.Random.Range(driverSettings[temp].AggressivenessOnBrakeMin, driverSettings[temp].AggressivenessOnBrakeMax);
 		AIDriver.speedSteeringFactor = UnityEngine.Random.Range(driverSettings[temp].speedSteeringFactorMin, driverSettings[temp].speedSteeringFactorMax);
@@ -1346,7 +1346,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							{
 								if (controls.selectedCarColor.Length != 0)
 								{
-									if (x.shader.name.ToString() == shad.name.ToString())
+									if (x.shader.name == shad.name)
 									{
 										x.SetColor(a, controls.selectedCarColor[0]);
 									}
@@ -1355,7 +1355,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						}
 						else if (controls.selectedCarColor.Length != 0)
 						{
-							if (x.shader.name.ToString() == shad.name.ToString())
+							if (x.shader.name == shad.name)
 							{
 								x.SetColor("_Color", controls.selectedCarColor[0]);
 							}
@@ -1510,7 +1510,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							{
 								if (controls.selectedCarColor.Length != 0)
 								{
-									if (x.shader.name.ToString() == shad.name.ToString())
+									if (x.shader.name == shad.name)
 									{
 										x.SetColor(a, controls.selectedCarColor[0]);
 									}
@@ -1519,7 +1519,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						}
 						else if (controls.selectedCarColor.Length != 0)
 						{
-							if (x.shader.name.ToString() == shad.name.ToString())
+							if (x.shader.name == shad.name)
 							{
 								x.SetColor("_Color", controls.selectedCarColor[0]);
 							}
@@ -1692,7 +1692,7 @@ public class IRDSPlaceCars : MonoBehaviour
 				{
 					if (shad != null)
 					{
-						if (x.shader.name.ToString() == shad.name.ToString())
+						if (x.shader.name == shad.name)
 						{
 							if (loadedStettings.shaderColorPropertyName.Length != 0)
 							{
@@ -1838,7 +1838,7 @@ public class IRDSPlaceCars : MonoBehaviour
 				{
 					if (shad != null)
 					{
-						if (x.shader.name.ToString() == shad.name.ToString())
+						if (x.shader.name == shad.name)
 						{
 							if (loadedStettings.shaderColorPropertyName.Length != 0)
 							{
