@@ -55,7 +55,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		IRDSWPManager wpsmanager = GetComponent<IRDSWPManager>();
 		loadedStettings = FindObjectOfType(typeof(IRDSLevelLoadVariables)) as IRDSLevelLoadVariables;
 		IRDSCarCamera.SetInitialView(loadedStettings.initialPreviewOnRace);
-		IRDSCarControllerAI[] carInputs = (IRDSCarControllerAI[])FindObjectsOfType(typeof(IRDSCarControllerAI));
+		IRDSCarControllerAI[] sceneCars = (IRDSCarControllerAI[])FindObjectsOfType(typeof(IRDSCarControllerAI));
 		wpsmanager.dnfCarsOnOtherLayer = loadedStettings.dnfCarsOnOtherLayer;
 		wpsmanager.dnfLayer = loadedStettings.dnfLayer;
 		IRDSManager tmanager = transform.GetComponentInParent<IRDSManager>();
@@ -942,9 +942,9 @@ public class IRDSPlaceCars : MonoBehaviour
 			}
 		}
 
-		for (int a = 0; a < carInputs.Length; ++a)
+		for (int a = 0; a < sceneCars.Length; ++a)
 		{
-			wpsmanager.manager.OpponentsVar.Add(carInputs[a]);
+			wpsmanager.manager.OpponentsVar.Add(sceneCars[a]);
 		}
 		Resources.UnloadUnusedAssets();
 	}
@@ -987,7 +987,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	}
 
-	void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool flag)
+	void GetOtherPlayersPositions(ref List<int> gridPositions, int numberOfPlayers, int maxCars, bool randomGrid)
 	{
 		int maxNumberOfPlayers = numberOfPlayers;
 		//set the maximum permited cars
@@ -1002,7 +1002,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			laPos -= loadedStettings.numberOfCops;
 		}
 
-		if (flag)
+		if (randomGrid)
 		{
 			int ppos = 0;
 			bool[] check = new bool[laPos];
@@ -1020,11 +1020,11 @@ public class IRDSPlaceCars : MonoBehaviour
 					}
 					else
 					{
-						int temp2 = UnityEngine.Random.Range(0, laPos);
-						if (!check[temp2])
+						int randomSpot = UnityEngine.Random.Range(0, laPos);
+						if (!check[randomSpot])
 						{
-							tempArr[j] = temp2;
-							check[temp2] = true;
+							tempArr[j] = randomSpot;
+							check[randomSpot] = true;
 							copAssigmentControler++;
 						}
 						else
@@ -1037,18 +1037,18 @@ public class IRDSPlaceCars : MonoBehaviour
 
 			while (ppos < maxNumberOfPlayers)
 			{
-				int temp2 = UnityEngine.Random.Range(0, laPos);
-				if (!check[temp2])
+				int randomSpot = UnityEngine.Random.Range(0, laPos);
+				if (!check[randomSpot])
 				{
-					tempArr[ppos] = temp2;
-					check[temp2] = true;
+					tempArr[ppos] = randomSpot;
+					check[randomSpot] = true;
 					ppos++;
 				}
 			}
 
 			foreach (int item in tempArr)
 			{
-				randomPos1.Add(item);
+				gridPositions.Add(item);
 			}
 		}
 		else
@@ -1064,13 +1064,13 @@ public class IRDSPlaceCars : MonoBehaviour
 			}
 
 			check[loadedStettings.gridPosNumber] = true;
-			randomPos1.Add(loadedStettings.gridPosNumber);
+			gridPositions.Add(loadedStettings.gridPosNumber);
 
 			while (index < numberOfPlayers - 1)
 			{
 				if (index < loadedStettings.otherPlayers.Length)
 				{
-					randomPos1.Add(loadedStettings.otherPlayers[index].gridPosNumber);
+					gridPositions.Add(loadedStettings.otherPlayers[index].gridPosNumber);
 					check[loadedStettings.otherPlayers[index].gridPosNumber] = true;
 					index++;
 				}
@@ -1079,15 +1079,15 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					if (loadedStettings.randomGridAI || civilCounter >= loadedStettings.carsDrivers.Count)
 					{
-						int temp2 = UnityEngine.Random.Range(0, laPos);
-						if (!check[temp2])
+						int randomSpot = UnityEngine.Random.Range(0, laPos);
+						if (!check[randomSpot])
 						{
 							if ((loadedStettings.activateCopMode && !loadedStettings.dontAddCops) || (((copSpawnControler && index >= laPos - 1) || (!copSpawnControler && index >= maxNumberOfPlayers - 1))))
 							{
-								check[temp2] = true;
+								check[randomSpot] = true;
 							}
 
-							randomPos1.Add(temp2);
+							gridPositions.Add(randomSpot);
 							index++;
 						}
 					}
@@ -1095,7 +1095,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					{
 						if (civilCounter < loadedStettings.carsDrivers.Count)
 						{
-							randomPos1.Add(loadedStettings.carsDrivers[civilCounter].gridPosNumber);
+							gridPositions.Add(loadedStettings.carsDrivers[civilCounter].gridPosNumber);
 						}
 						civilCounter++;
 						index++;
@@ -1171,19 +1171,19 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	void createDepthPointForCamera(Transform myTransform)
 	{
-		GameObject temp1 = new GameObject();
-		temp1.transform.parent = myTransform;
-		temp1.transform.localPosition = new Vector3(0, 2f, 25f);
-		temp1.transform.localEulerAngles = Vector3.zero;
-		temp1.transform.name = "Depth";
-		temp1.AddComponent<IRDSObjectDepthPointFinder>();
+		GameObject depthPoint = new GameObject();
+		depthPoint.transform.parent = myTransform;
+		depthPoint.transform.localPosition = new Vector3(0, 2f, 25f);
+		depthPoint.transform.localEulerAngles = Vector3.zero;
+		depthPoint.transform.name = "Depth";
+		depthPoint.AddComponent<IRDSObjectDepthPointFinder>();
 	}
 
 	void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings driverSettings)
 	{
-		DriversSettings[] temp = new DriversSettings[1];
-		temp[0] = driverSettings;
-		loadAI(ref AIDriver, name, temp);
+		DriversSettings[] settings = new DriversSettings[1];
+		settings[0] = driverSettings;
+		loadAI(ref AIDriver, name, settings);
 	}
 
 	void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings)
@@ -1199,51 +1199,51 @@ public class IRDSPlaceCars : MonoBehaviour
 			levelMax = driverSettings.Length - 1;
 		}
 
-		int temp = UnityEngine.Random.Range(levelMin, levelMax);
+		int level = UnityEngine.Random.Range(levelMin, levelMax);
 
-		AIDriver.AggressivenessOnBrake = UnityEngine.Random.Range(driverSettings[temp].AggressivenessOnBrakeMin, driverSettings[temp].AggressivenessOnBrakeMax);
-		AIDriver.speedSteeringFactor = UnityEngine.Random.Range(driverSettings[temp].speedSteeringFactorMin, driverSettings[temp].speedSteeringFactorMax);
-		AIDriver.LOOKAHEAD_FACTOR = UnityEngine.Random.Range(driverSettings[temp].LOOKAHEAD_FACTORMin, driverSettings[temp].LOOKAHEAD_FACTORMax);
+		AIDriver.AggressivenessOnBrake = UnityEngine.Random.Range(driverSettings[level].AggressivenessOnBrakeMin, driverSettings[level].AggressivenessOnBrakeMax);
+		AIDriver.speedSteeringFactor = UnityEngine.Random.Range(driverSettings[level].speedSteeringFactorMin, driverSettings[level].speedSteeringFactorMax);
+		AIDriver.LOOKAHEAD_FACTOR = UnityEngine.Random.Range(driverSettings[level].LOOKAHEAD_FACTORMin, driverSettings[level].LOOKAHEAD_FACTORMax);
 
-		AIDriver.CorneringSpeedFactor = UnityEngine.Random.Range(driverSettings[temp].CorneringSpeedFactorMin, driverSettings[temp].CorneringSpeedFactorMax);
+		AIDriver.CorneringSpeedFactor = UnityEngine.Random.Range(driverSettings[level].CorneringSpeedFactorMin, driverSettings[level].CorneringSpeedFactorMax);
 
 		if (AIDriver.CorneringSpeedFactor == 0)
 		{
 			Debug.LogWarning("The cornering speed factor on the AI settings is 0, this makes the AI cars to not move, please use a higher value that zero");
 		}
-		AIDriver.maxDriftAngle = UnityEngine.Random.Range(driverSettings[temp].maxDriftAngleMin, driverSettings[temp].maxDriftAngleMax);
-		AIDriver.steeringDriftFactor = UnityEngine.Random.Range(driverSettings[temp].steeringDriftFactorMin, driverSettings[temp].steeringDriftFactorMax);
-		AIDriver.sideAvoidingFactor = UnityEngine.Random.Range(driverSettings[temp].sideAvoidingFactorMin, driverSettings[temp].sideAvoidingFactorMax);
-		AIDriver.collisionSideFactor = UnityEngine.Random.Range(driverSettings[temp].collisionSideFactorMin, driverSettings[temp].collisionSideFactorMax);
-		AIDriver.overtakeFactor = UnityEngine.Random.Range(driverSettings[temp].overtakeFactorMin, driverSettings[temp].overtakeFactorMax);
-		AIDriver.humanError = UnityEngine.Random.Range(driverSettings[temp].humanErrorMin, driverSettings[temp].humanErrorMax);
-		AIDriver.overtakeSpeedDiference = UnityEngine.Random.Range(driverSettings[temp].overtakeSpeedDiferenceMin, driverSettings[temp].overtakeSpeedDiferenceMax);
-		AIDriver.overtakeOffsetIncrementMax = UnityEngine.Random.Range(driverSettings[temp].overtakeOffsetIncrementMaxMin, driverSettings[temp].overtakeOffsetIncrementMaxMax);
-		AIDriver.overtakeOffsetIncrementMin = UnityEngine.Random.Range(driverSettings[temp].overtakeOffsetIncrementMinMin, driverSettings[temp].overtakeOffsetIncrementMinMax);
-		AIDriver.shifFactor = UnityEngine.Random.Range(driverSettings[temp].shifFactorMin, driverSettings[temp].shifFactorMax);
-		AIDriver.shiftUpFactor = UnityEngine.Random.Range(driverSettings[temp].shiftUpFactorMin, driverSettings[temp].shiftUpFactorMax);
-		AIDriver.tyrechangePorcentage = UnityEngine.Random.Range(driverSettings[temp].tyrechangePorcentageMin, driverSettings[temp].tyrechangePorcentageMax);
-		AIDriver.fuelloadPorcentage = UnityEngine.Random.Range(driverSettings[temp].fuelloadPorcentageMin, driverSettings[temp].fuelloadPorcentageMax);
-		AIDriver.FullAccelMaring = UnityEngine.Random.Range(driverSettings[temp].FullAccelMaringMin, driverSettings[temp].FullAccelMaringMax);
-		AIDriver.frontCollDist = UnityEngine.Random.Range(driverSettings[temp].frontCollDistMin, driverSettings[temp].frontCollDistMax);
-		AIDriver.backCollDist = UnityEngine.Random.Range(driverSettings[temp].backCollDistMin, driverSettings[temp].backCollDistMax);
-		AIDriver.sideMargin = UnityEngine.Random.Range(driverSettings[temp].sideMarginMin, driverSettings[temp].sideMarginMax);
-		AIDriver.heightMargin = UnityEngine.Random.Range(driverSettings[temp].heightMarginMin, driverSettings[temp].heightMarginMax);
-		AIDriver.LENGTH_MARGIN = UnityEngine.Random.Range(driverSettings[temp].LENGTH_MARGINMin, driverSettings[temp].LENGTH_MARGINMax);
-		AIDriver.SIDE_MARGIN = UnityEngine.Random.Range(driverSettings[temp].SIDE_MARGINMin, driverSettings[temp].SIDE_MARGINMax);
-		AIDriver.driftingThrotleFactor = UnityEngine.Random.Range(driverSettings[temp].driftingThrotleFactorMin, driverSettings[temp].driftingThrotleFactorMax);
-		AIDriver.backToLineIncrement = UnityEngine.Random.Range(driverSettings[temp].backToLineIncrementMin, driverSettings[temp].backToLineIncrementMax);
-		AIDriver.subTrackChoosedMode = driverSettings[temp].subTrackChoosedMode;
-		AIDriver.LookAheadConst = driverSettings[temp].LookAheadConst;
-		AIDriver.offTrackThrottleMulpilier = UnityEngine.Random.Range(driverSettings[temp].offTrackThrottleMulpilierMin, driverSettings[temp].offTrackThrottleMulpilierMax);
-		AIDriver.jumpThrottleMulpilier = UnityEngine.Random.Range(driverSettings[temp].jumpThrottleMulpilierMin, driverSettings[temp].jumpThrottleMulpilierMax);
-		AIDriver.jumpThrottleTime = UnityEngine.Random.Range(driverSettings[temp].jumpThrottleTimeMin, driverSettings[temp].jumpThrottleTimeMax);
-		AIDriver.targetDistanceFromPlayer = UnityEngine.Random.Range(driverSettings[temp].trgtDistFromPlayerMin, driverSettings[temp].trgtDistFromPlayerMax);
-		AIDriver.targetDistanceFromPlayerThreshold = UnityEngine.Random.Range(driverSettings[temp].trgtDistPlayerThresholdMin, driverSettings[temp].trgtDistPlayerThresholdMax);
-		AIDriver.maxAgressivenesOnBrakeDAC = UnityEngine.Random.Range(driverSettings[temp].maxAgressOnBrkDACMin, driverSettings[temp].maxAgressOnBrkDACMax);
-		AIDriver.minAgressivenesOnBrakeDAC = UnityEngine.Random.Range(driverSettings[temp].minAgressOnBrkDACMin, driverSettings[temp].minAgressOnBrkDACMax);
-		AIDriver.maxCorneringSpeedFactorDAC = UnityEngine.Random.Range(driverSettings[temp].maxCornerSpdFctrDACMin, driverSettings[temp].maxCornerSpdFctrDACMax);
-		AIDriver.minCorneringSpeedFactorDAC = UnityEngine.Random.Range(driverSettings[temp].minCornerSpdFctrDACMin, driverSettings[temp].minCornerSpdFctrDACMax);
+		AIDriver.maxDriftAngle = UnityEngine.Random.Range(driverSettings[level].maxDriftAngleMin, driverSettings[level].maxDriftAngleMax);
+		AIDriver.steeringDriftFactor = UnityEngine.Random.Range(driverSettings[level].steeringDriftFactorMin, driverSettings[level].steeringDriftFactorMax);
+		AIDriver.sideAvoidingFactor = UnityEngine.Random.Range(driverSettings[level].sideAvoidingFactorMin, driverSettings[level].sideAvoidingFactorMax);
+		AIDriver.collisionSideFactor = UnityEngine.Random.Range(driverSettings[level].collisionSideFactorMin, driverSettings[level].collisionSideFactorMax);
+		AIDriver.overtakeFactor = UnityEngine.Random.Range(driverSettings[level].overtakeFactorMin, driverSettings[level].overtakeFactorMax);
+		AIDriver.humanError = UnityEngine.Random.Range(driverSettings[level].humanErrorMin, driverSettings[level].humanErrorMax);
+		AIDriver.overtakeSpeedDiference = UnityEngine.Random.Range(driverSettings[level].overtakeSpeedDiferenceMin, driverSettings[level].overtakeSpeedDiferenceMax);
+		AIDriver.overtakeOffsetIncrementMax = UnityEngine.Random.Range(driverSettings[level].overtakeOffsetIncrementMaxMin, driverSettings[level].overtakeOffsetIncrementMaxMax);
+		AIDriver.overtakeOffsetIncrementMin = UnityEngine.Random.Range(driverSettings[level].overtakeOffsetIncrementMinMin, driverSettings[level].overtakeOffsetIncrementMinMax);
+		AIDriver.shifFactor = UnityEngine.Random.Range(driverSettings[level].shifFactorMin, driverSettings[level].shifFactorMax);
+		AIDriver.shiftUpFactor = UnityEngine.Random.Range(driverSettings[level].shiftUpFactorMin, driverSettings[level].shiftUpFactorMax);
+		AIDriver.tyrechangePorcentage = UnityEngine.Random.Range(driverSettings[level].tyrechangePorcentageMin, driverSettings[level].tyrechangePorcentageMax);
+		AIDriver.fuelloadPorcentage = UnityEngine.Random.Range(driverSettings[level].fuelloadPorcentageMin, driverSettings[level].fuelloadPorcentageMax);
+		AIDriver.FullAccelMaring = UnityEngine.Random.Range(driverSettings[level].FullAccelMaringMin, driverSettings[level].FullAccelMaringMax);
+		AIDriver.frontCollDist = UnityEngine.Random.Range(driverSettings[level].frontCollDistMin, driverSettings[level].frontCollDistMax);
+		AIDriver.backCollDist = UnityEngine.Random.Range(driverSettings[level].backCollDistMin, driverSettings[level].backCollDistMax);
+		AIDriver.sideMargin = UnityEngine.Random.Range(driverSettings[level].sideMarginMin, driverSettings[level].sideMarginMax);
+		AIDriver.heightMargin = UnityEngine.Random.Range(driverSettings[level].heightMarginMin, driverSettings[level].heightMarginMax);
+		AIDriver.LENGTH_MARGIN = UnityEngine.Random.Range(driverSettings[level].LENGTH_MARGINMin, driverSettings[level].LENGTH_MARGINMax);
+		AIDriver.SIDE_MARGIN = UnityEngine.Random.Range(driverSettings[level].SIDE_MARGINMin, driverSettings[level].SIDE_MARGINMax);
+		AIDriver.driftingThrotleFactor = UnityEngine.Random.Range(driverSettings[level].driftingThrotleFactorMin, driverSettings[level].driftingThrotleFactorMax);
+		AIDriver.backToLineIncrement = UnityEngine.Random.Range(driverSettings[level].backToLineIncrementMin, driverSettings[level].backToLineIncrementMax);
+		AIDriver.subTrackChoosedMode = driverSettings[level].subTrackChoosedMode;
+		AIDriver.LookAheadConst = driverSettings[level].LookAheadConst;
+		AIDriver.offTrackThrottleMulpilier = UnityEngine.Random.Range(driverSettings[level].offTrackThrottleMulpilierMin, driverSettings[level].offTrackThrottleMulpilierMax);
+		AIDriver.jumpThrottleMulpilier = UnityEngine.Random.Range(driverSettings[level].jumpThrottleMulpilierMin, driverSettings[level].jumpThrottleMulpilierMax);
+		AIDriver.jumpThrottleTime = UnityEngine.Random.Range(driverSettings[level].jumpThrottleTimeMin, driverSettings[level].jumpThrottleTimeMax);
+		AIDriver.targetDistanceFromPlayer = UnityEngine.Random.Range(driverSettings[level].trgtDistFromPlayerMin, driverSettings[level].trgtDistFromPlayerMax);
+		AIDriver.targetDistanceFromPlayerThreshold = UnityEngine.Random.Range(driverSettings[level].trgtDistPlayerThresholdMin, driverSettings[level].trgtDistPlayerThresholdMax);
+		AIDriver.maxAgressivenesOnBrakeDAC = UnityEngine.Random.Range(driverSettings[level].maxAgressOnBrkDACMin, driverSettings[level].maxAgressOnBrkDACMax);
+		AIDriver.minAgressivenesOnBrakeDAC = UnityEngine.Random.Range(driverSettings[level].minAgressOnBrkDACMin, driverSettings[level].minAgressOnBrkDACMax);
+		AIDriver.maxCorneringSpeedFactorDAC = UnityEngine.Random.Range(driverSettings[level].maxCornerSpdFctrDACMin, driverSettings[level].maxCornerSpdFctrDACMax);
+		AIDriver.minCorneringSpeedFactorDAC = UnityEngine.Random.Range(driverSettings[level].minCornerSpdFctrDACMin, driverSettings[level].minCornerSpdFctrDACMax);
 		AIDriver.enableDAC = loadedStettings.enableDAC;
 	}
 
@@ -2014,12 +2014,12 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		tmanager.OpponentsVar.Remove(car);
 		IRDSCarControllerAI[] oldList = tmanager.OpponentsVar.ToArray();
-		bool flag = false;
+		bool removed = false;
 		foreach (IRDSCarControllerAI newCar in oldList)
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag |= newCar.OpponentsVar.Remove(car);
+				removed |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}
@@ -2036,7 +2036,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			sManager.RemoveOpponent(car);
 		}
 
-		if (flag)
+		if (removed)
 		{
 			lastGridPosition--;
 			pitNumber--;
@@ -2057,12 +2057,12 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		tmanager.OpponentsVar.Remove(car);
 		IRDSCarControllerAI[] oldList = tmanager.OpponentsVar.ToArray();
-		bool flag = false;
+		bool removed = false;
 		foreach (IRDSCarControllerAI newCar in oldList)
 		{
 			if (car.GetInstanceID() != newCar.GetInstanceID())
 			{
-				flag |= newCar.OpponentsVar.Remove(car);
+				removed |= newCar.OpponentsVar.Remove(car);
 				newCar.UpdateOppQuantity();
 			}
 		}
@@ -2079,7 +2079,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			sManager.RemoveOpponent(car);
 		}
 
-		if (flag)
+		if (removed)
 		{
 			lastGridPosition--;
 			pitNumber--;
