@@ -352,15 +352,15 @@ public class IRDSWPManager : MonoBehaviour
             {
                 for (i = 0; i < length; i++)
                 {
-                    Vector3 position1 = Vector3.zero;
-                    Vector3 position2 = Vector3.zero;
+                    Vector3 leftPoint = Vector3.zero;
+                    Vector3 rightPoint = Vector3.zero;
                     if (i < RightLimit.Length)
                     {
-                        position2 = RightLimit[i < RightLimit.Length ? i : 1].position;
+                        rightPoint = RightLimit[i < RightLimit.Length ? i : 1].position;
                     }
                     if (i < LeftLimit.Length)
                     {
-                        position1 = LeftLimit[i < LeftLimit.Length ? i : 1].position;
+                        leftPoint = LeftLimit[i < LeftLimit.Length ? i : 1].position;
                     }
 
                     //PitLine
@@ -372,7 +372,7 @@ public class IRDSWPManager : MonoBehaviour
 
                     if (!isWaypointsEmpty && i > 1 && i < length)
                     {
-                        Vector3 position3 = isWaypointsEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
+                        Vector3 waypointPoint = isWaypointsEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
 
                         int waypointId = i - 1 < waypointsSerialized.Count ? i - 1 : 0;
                         IRDSSpeedLimits isp = waypointsSerialized[waypointId].GetComponent<IRDSSpeedLimits>();
@@ -384,27 +384,27 @@ public class IRDSWPManager : MonoBehaviour
                         float oRATE = 300 / (f);
 
                         Gizmos.color = new Color(oRATE, rRATE, 0, 1);
-                        Vector3 positio4 = waypointsSerialized[waypointId].position;
-                        Gizmos.DrawLine(positio4, position3);
+                        Vector3 previousWaypointPoint = waypointsSerialized[waypointId].position;
+                        Gizmos.DrawLine(previousWaypointPoint, waypointPoint);
                     }
 
                     if (i > 1 && i < length)
                     {
-                        Vector3 position5 = Vector3.zero;
-                        Vector3 position6 = Vector3.zero;
+                        Vector3 previousRightPoint = Vector3.zero;
+                        Vector3 previousLeftPoint = Vector3.zero;
 
                         Gizmos.color = Color.yellow;
 
                         if (i < RightLimit.Length)
                         {
-                            position5 = RightLimit[i - 1 < RightLimit.Length ? i - 1 : 1].position;
-                            Gizmos.DrawLine(position5, position2);
+                            previousRightPoint = RightLimit[i - 1 < RightLimit.Length ? i - 1 : 1].position;
+                            Gizmos.DrawLine(previousRightPoint, rightPoint);
                         }                            
 
                         if (i < LeftLimit.Length)
                         {
-                            position6 = LeftLimit[i - 1 < LeftLimit.Length ? i - 1 : 1].position;
-                            Gizmos.DrawLine(position6, position1);
+                            previousLeftPoint = LeftLimit[i - 1 < LeftLimit.Length ? i - 1 : 1].position;
+                            Gizmos.DrawLine(previousLeftPoint, leftPoint);
                         }
 
                         //PitLine
@@ -477,21 +477,21 @@ public class IRDSWPManager : MonoBehaviour
                                 if (!isWaypointsEmpty)
                                 {
                                     Gizmos.color = wmST.redLineColor;
-                                    Vector3 position3 = RacingLine[i < RacingLine.Length ? i : 0].position;
-                                    Vector3 position4 = RacingLine[i - 1 < RacingLine.Length ? i - 1 : 0].position;
-                                    Gizmos.DrawLine(position4, position3);                                    
+                                    Vector3 waypointPoint = RacingLine[i < RacingLine.Length ? i : 0].position;
+                                    Vector3 previousWaypointPoint = RacingLine[i - 1 < RacingLine.Length ? i - 1 : 0].position;
+                                    Gizmos.DrawLine(previousWaypointPoint, waypointPoint);                                    
                                 }
 
                                 if (!isTrackLimitsEmpty)
                                 {
-                                    Vector3 position5 = LeftLimit[i < LeftLimit.Length ? i : 0].position;
-                                    Vector3 position6 = RightLimit[i < RightLimit.Length ? i : 0].position;
-                                    Vector3 position7 = RightLimit[i - 1 < RightLimit.Length ? i - 1 : 0].position;
-                                    Vector3 position8 = LeftLimit[i - 1 < LeftLimit.Length ? i - 1 : 0].position;
+                                    Vector3 leftPoint = LeftLimit[i < LeftLimit.Length ? i : 0].position;
+                                    Vector3 rightPoint = RightLimit[i < RightLimit.Length ? i : 0].position;
+                                    Vector3 previousRightPoint = RightLimit[i - 1 < RightLimit.Length ? i - 1 : 0].position;
+                                    Vector3 previousLeftPoint = LeftLimit[i - 1 < LeftLimit.Length ? i - 1 : 0].position;
                                     
                                     Gizmos.color = wmST.trackLimitsColor;
-                                    Gizmos.DrawLine(position7, position6);
-                                    Gizmos.DrawLine(position8, position5);
+                                    Gizmos.DrawLine(previousRightPoint, rightPoint);
+                                    Gizmos.DrawLine(previousLeftPoint, leftPoint);
                                 }
 
                             }
@@ -544,8 +544,8 @@ public class IRDSWPManager : MonoBehaviour
             {
                 if (wmST.trackCenter)
                 {
-                    Transform[] Waypoints_1 = wmST.waypointContainer.GetComponentsInChildren<Transform>();
-                    activateMeshWaypoints(Waypoints_1, EditMode, false);
+                    Transform[] subTrackWaypoints = wmST.waypointContainer.GetComponentsInChildren<Transform>();
+                    activateMeshWaypoints(subTrackWaypoints, EditMode, false);
 
                     activateMeshWaypoints(wmST.trackCenterContainer.GetComponentsInChildren<Transform>(), EditMode, false);
                 }
@@ -1056,12 +1056,12 @@ public class IRDSWPManager : MonoBehaviour
     private void GetRadiusHill(ref float[] radiusHill1, List<Transform> waypoints)
     {
         radiusHill1 = new float[waypoints.Count];
-        int íd = 0;
+        int index = 0;
 
         foreach (Transform wp in waypoints)
         {
-            radiusHill1[íd] = wp.GetComponent<IRDSSpeedLimits>().hillRadius;
-            íd++;
+            radiusHill1[index] = wp.GetComponent<IRDSSpeedLimits>().hillRadius;
+            index++;
         }
 
         radiusHill1[0] = radiusHill1[1];
