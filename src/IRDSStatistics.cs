@@ -108,7 +108,7 @@ public class IRDSStatistics : MonoBehaviour {
 
     public bool reverseCountDown = true;
     public int startCounterTime = 3;
-    int sec3;
+    int counterSecond;
 
 
     // GUI
@@ -470,7 +470,7 @@ public class IRDSStatistics : MonoBehaviour {
         {
             if (carCameraScript.target != null)
             {
-                sec3 = startRace(sec3);
+                counterSecond = startRace(counterSecond);
                 if (carCameraScript.target && !GUIactivated)
                 {
                     GUIactivated = true;
@@ -480,8 +480,8 @@ public class IRDSStatistics : MonoBehaviour {
         }
         else
         {
-            sec3 = Mathf.RoundToInt(getEllapsedTime(startTime1)) % 60;
-            if (sec3 > startCounterTime + 1)
+            counterSecond = Mathf.RoundToInt(getEllapsedTime(startTime1)) % 60;
+            if (counterSecond > startCounterTime + 1)
             {
                 carCameraScript.initalCounter.enabled = false;
             }
@@ -623,22 +623,22 @@ public class IRDSStatistics : MonoBehaviour {
         }
     }
 
-	int startRace(int sec2)
+	int startRace(int previousSecond)
 	{
 		carCameraScript.initalCounter.enabled = true;
 		float ellapsedTime = getEllapsedTime(startTime1);
-		int sec1 = Mathf.RoundToInt(ellapsedTime) % 60;
+		int second = Mathf.RoundToInt(ellapsedTime) % 60;
 
         if( reverseCountDown )
         {
-            carCameraScript.initalCounter.text = (1 + startCounterTime - sec1).ToString();
+            carCameraScript.initalCounter.text = (1 + startCounterTime - second).ToString();
         }
         else
         {
-		    carCameraScript.initalCounter.text = sec1.ToString();
+		    carCameraScript.initalCounter.text = second.ToString();
         }
       
-	    if (sec1 == startCounterTime + 1)
+	    if (second == startCounterTime + 1)
 	    {
 	        if (!stratRace2Source.isPlaying)
 	        {
@@ -657,25 +657,25 @@ public class IRDSStatistics : MonoBehaviour {
 				onRaceStart();
 			}
 	    }
-	    else if (sec1 > startCounterTime + 2)
+	    else if (second > startCounterTime + 2)
 	    {
 	        carCameraScript.initalCounter.enabled = true;
 	    }
-	    else if (sec1 < 1)
+	    else if (second < 1)
 	    {
 	        carCameraScript.initalCounter.enabled = false;
 	    }
-	    else if (sec1 >= 1)
+	    else if (second >= 1)
 	    {
 	        carCameraScript.initalCounter.enabled = true;
 	    }
 
-	    if (lastCount != sec1 && sec1 != (startCounterTime+1))
+	    if (lastCount != second && second != (startCounterTime+1))
 	    {
 	        stratRaceSource.Play();
 	    }
-	    lastCount = sec1;
-	    return sec1;
+	    lastCount = second;
+	    return second;
 	}
 
 	public void createMinimap()
@@ -700,15 +700,15 @@ public class IRDSStatistics : MonoBehaviour {
                     gt.guiTexture.transform.position = new Vector3(0, 0, gt.guiTexture.transform.position.z);
                     gt.guiTexture.transform.localScale = Vector3.zero;
 
-                    float widtht = screenWidth - gt.width * proportionalSize;
-                    float heightt = screenHeight - gt.height * proportionalSize;
+                    float availableWidth = screenWidth - gt.width * proportionalSize;
+                    float availableHeight = screenHeight - gt.height * proportionalSize;
                     if (gt.oldPosition)
                     {
-                        widtht = screenWidth;
-                        heightt = screenHeight;
+                        availableWidth = screenWidth;
+                        availableHeight = screenHeight;
                     }
 
-                    gt.guiTexture.pixelInset = new Rect(widtht * gt.OffSetX, heightt * (gt.OffSetY * ((gt.stickTogether) ? proportionalSize * 1000.0f / heightt : 1)), (gt.width * proportionalSize), gt.height * proportionalSize);
+                    gt.guiTexture.pixelInset = new Rect(availableWidth * gt.OffSetX, availableHeight * (gt.OffSetY * ((gt.stickTogether) ? proportionalSize * 1000.0f / availableHeight : 1)), (gt.width * proportionalSize), gt.height * proportionalSize);
                 }
                 else
                 {
@@ -1345,24 +1345,24 @@ public class IRDSStatistics : MonoBehaviour {
 
     AudioSource CreateAudioSource(AudioClip clip, bool loop, float volume, bool play)
     {
-        GameObject a1 = new GameObject("audio");
-        a1.transform.parent = this.transform;
-        a1.transform.localPosition = Vector3.zero;
-        a1.transform.localRotation = Quaternion.identity;
-        a1.AddComponent(typeof(AudioSource));
-        a1.GetComponent<AudioSource>().clip = clip;
-        a1.GetComponent<AudioSource>().loop = loop;
-        a1.GetComponent<AudioSource>().volume = volume;
-        a1.GetComponent<AudioSource>().maxDistance = 150000;
+        GameObject audioObject = new GameObject("audio");
+        audioObject.transform.parent = this.transform;
+        audioObject.transform.localPosition = Vector3.zero;
+        audioObject.transform.localRotation = Quaternion.identity;
+        audioObject.AddComponent(typeof(AudioSource));
+        audioObject.GetComponent<AudioSource>().clip = clip;
+        audioObject.GetComponent<AudioSource>().loop = loop;
+        audioObject.GetComponent<AudioSource>().volume = volume;
+        audioObject.GetComponent<AudioSource>().maxDistance = 150000;
         if (play)
         {
-            a1.GetComponent<AudioSource>().Play();
+            audioObject.GetComponent<AudioSource>().Play();
         }
         else
         {
-            a1.GetComponent<AudioSource>().Stop();
+            audioObject.GetComponent<AudioSource>().Stop();
         }
-        return a1.GetComponent<AudioSource>();
+        return audioObject.GetComponent<AudioSource>();
     }
 
 
