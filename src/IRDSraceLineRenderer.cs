@@ -28,7 +28,7 @@ public class IRDSraceLineRenderer : MonoBehaviour
     private int indexShift;
     private int numMarks = 0;
     private bool updated = false;
-    MarkSection[] skidmarks = new MarkSection[3];
+    MarkSection[] sections = new MarkSection[3];
 
     public int maxMarks = 1024;
     public float markWidth = 0.275f;
@@ -67,22 +67,22 @@ public class IRDSraceLineRenderer : MonoBehaviour
         Transform[] wpL = manager.waypointsLeftSerialized.ToArray();
 
         int lastIndex = -1;
-        // firstLoop picks the segment to rebuild; it restarts at 1 on reaching the length of
+        // segment is the one to rebuild; it restarts at 1 on reaching the length of
         // currentWaypointRight, so this loop never selects segment 0.
-        int firstLoop = 1;
+        int segment = 1;
         foreach (Transform w in wpC)
         {
-            if (firstLoop >= IRDSWPManager.currentWaypointRight.Length)
+            if (segment >= IRDSWPManager.currentWaypointRight.Length)
             {
-                firstLoop = 1;
+                segment = 1;
             }
-            if (firstLoop != 0)
+            if (segment != 0)
             {
                 // Each returned index is fed into the next call, chaining sections.
                 lastIndex = AddRaceLine(w.position, w.up, lastIndex);
-                drawMesh(firstLoop);
+                drawMesh(segment);
             }
-            firstLoop++;
+            segment++;
         }
 
         //auto loop
@@ -91,29 +91,29 @@ public class IRDSraceLineRenderer : MonoBehaviour
         if (manager2T.AutoClose)
         {
             // Saved so the temporary bank applied below can be undone.
-            Quaternion rotT = wpC[2].rotation;
-            Quaternion rot2T;
+            Quaternion savedRotation = wpC[2].rotation;
+            Quaternion rotation;
 
-            if (firstLoop >= IRDSWPManager.currentWaypointRight.Length)
+            if (segment >= IRDSWPManager.currentWaypointRight.Length)
             {
-                firstLoop = 2;
+                segment = 2;
             }
 
             // Point a right waypoint at its left partner to read the road's cross slope as its
             // pitch, then restore its rotation.
-            rot2T = wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation;
-            wpR[IRDSWPManager.currentWaypointRight[firstLoop]].LookAt(wpL[IRDSWPManager.currentWaypointLeft[firstLoop]]);
-            float slopIT = wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation.eulerAngles.x;
-            wpR[IRDSWPManager.currentWaypointRight[firstLoop]].rotation = rot2T;
+            rotation = wpR[IRDSWPManager.currentWaypointRight[segment]].rotation;
+            wpR[IRDSWPManager.currentWaypointRight[segment]].LookAt(wpL[IRDSWPManager.currentWaypointLeft[segment]]);
+            float slope = wpR[IRDSWPManager.currentWaypointRight[segment]].rotation.eulerAngles.x;
+            wpR[IRDSWPManager.currentWaypointRight[segment]].rotation = rotation;
 
             // Roll the third centre waypoint by that slope so the up vector handed to AddRaceLine
             // is banked.
-            rot2T = Quaternion.Euler(wpC[2].rotation.eulerAngles.x, wpC[2].rotation.eulerAngles.y, slopIT);
-            wpC[2].rotation = rot2T;
+            rotation = Quaternion.Euler(wpC[2].rotation.eulerAngles.x, wpC[2].rotation.eulerAngles.y, slope);
+            wpC[2].rotation = rotation;
 
             lastIndex = AddRaceLine(wpC[2].position, wpC[2].up, lastIndex);
-            wpC[2].rotation = rotT;
-            drawMesh(firstLoop);
+            wpC[2].rotation = savedRotation;
+            drawMesh(segment);
         }
     }
     
@@ -128,10 +128,10 @@ public class IRDSraceLineRenderer : MonoBehaviour
         pos += normal.normalized * groundOffset;
         MarkSection last = null;
         if (lastIndex >= 0 && lastIndex < numMarks) {
-            last = skidmarks[lastIndex];
+            last = sections[lastIndex];
             if ((pos - last.pos).sqrMagnitude < minDistance * minDistance)
                 return lastIndex;
-            skidmarks[0] = last;
+            sections[0] = last;
             last.lastIndex = -1;
             numMarks = 1;
         } else {
@@ -155,7 +155,7 @@ public class IRDSraceLineRenderer : MonoBehaviour
                 last.tangent = curr.tangent;
             }
         }
-        skidmarks[numMarks] = curr;
+        sections[numMarks] = curr;
         updated = true;
         return numMarks++;
     }
@@ -178,7 +178,7 @@ public class IRDSraceLineRenderer : MonoBehaviour
         for (int i = 0; i < numMarks && i < maxMarks; i++) {
             // With numMarks 1100 and maxMarks 1024, a section counts only if its lastIndex exceeds
             // 76.
-            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > numMarks - maxMarks)
+            if (sections[i].lastIndex != -1 && sections[i].lastIndex > numMarks - maxMarks)
                 ln++;
         }
 
@@ -192,9 +192,9 @@ public class IRDSraceLineRenderer : MonoBehaviour
         ln = 0;
 
         for (int i = 0; i < numMarks && i < maxMarks; i++) {
-            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > numMarks - maxMarks) {
-                MarkSection curr = skidmarks[i];
-                MarkSection last = skidmarks[curr.lastIndex % maxMarks];
+            if (sections[i].lastIndex != -1 && sections[i].lastIndex > numMarks - maxMarks) {
+                MarkSection curr = sections[i];
+                MarkSection last = sections[curr.lastIndex % maxMarks];
 
                 // Each quad spans from the previous section's edges to the current one's.
                 vertices[ln * 4 + 0] = last.posl;
