@@ -86,9 +86,7 @@ public class IRDSraceLineRenderer : MonoBehaviour
         }
 
         //auto loop
-        IRDSWPManager manager2T = (IRDSWPManager)FindObjectOfType(typeof(IRDSWPManager));
-
-        if (manager2T.AutoClose)
+        if (manager.AutoClose)
         {
             // Saved so the temporary bank applied below can be undone.
             Quaternion savedRotation = wpC[2].rotation;
