@@ -30,11 +30,11 @@ public class EndRaceForceStop : MonoBehaviour
 			// The enabled check makes each car stop only once, because its controller is disabled
 			// just below.
 			if (car.GetEndRace () && car.enabled) {
-				IRDSCarControllInput msv = car.GetCarInputs ();
+				IRDSCarControllInput carInputs = car.GetCarInputs ();
 				car.enabled = false;
-				msv.setThrottleInput (0);
-				msv.setBrakeInput (1);
-				msv.setHandBrakeInput (1);
+				carInputs.setThrottleInput (0);
+				carInputs.setBrakeInput (1);
+				carInputs.setHandBrakeInput (1);
 			}
 		}
 	}
