@@ -3000,7 +3000,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 if (isObstacle && obstacleIsInRange[i] && !OpponentsVar[i].hitObject)
                 {
                     obstacle1.obstacleIndex = i;
-                    obstacle1.vars = OpponentsVar[i];
+                    obstacle1.car = OpponentsVar[i];
                     obstacle1.distanceWeight = frontDistance[i];
                     obstacle1.sideWeight = OpponentsVar[i].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                     if (opponentInFront[i])
@@ -3615,7 +3615,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                                         bool closeInDepth = depthGap < carDepth;
                                         bool closeSideways = sideGap < (carWidth + sideMargin);
 
-                                        float combinedCatchDistPair = obstaclesInRange[obstacle].vars.navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x;
+                                        float combinedCatchDistPair = obstaclesInRange[obstacle].car.navigateToWaypoints.RelativeWaypointPositionSideways.x - OpponentsVar[obstaclesInRange[obstacle + 1].obstacleIndex].navigateToWaypoints.RelativeWaypointPositionSideways.x;
                                         bool combinedCatchDistLeft = (combinedCatchDistPair < 0);
                                         bool combinedCatchDistRight = (combinedCatchDistPair > 0);
 

@@ -5,7 +5,7 @@
  */
 public struct IRDSobstaclesInRange {
 	public int obstacleIndex;
-	public IRDSCarControllerAI vars;
+	public IRDSCarControllerAI car;
 	public float distanceWeight;
 	public float sideWeight;
 	public bool freeSpaceOnLeft;
