@@ -2080,10 +2080,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         if (other.transform.name.Contains("CheckPoint") && !endRace)
                         {
 
-                            IRDSCheckPoints z = other.GetComponent<IRDSCheckPoints>();
-                            if (currentCheckPoint == z.myCheckPointNumber)
+                            IRDSCheckPoints checkPoint = other.GetComponent<IRDSCheckPoints>();
+                            if (currentCheckPoint == checkPoint.myCheckPointNumber)
                             {
-                                checkPointTimer += z.checkPointExtraTime;
+                                checkPointTimer += checkPoint.checkPointExtraTime;
                                 currentCheckPoint++;
                             }
 
@@ -2099,8 +2099,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         if (other.transform.name.Contains("CheckPoint") && !endRace)
                         {
 
-                            IRDSCheckPoints z = other.GetComponent<IRDSCheckPoints>();
-                            if (currentCheckPoint == z.myCheckPointNumber)
+                            IRDSCheckPoints checkPoint = other.GetComponent<IRDSCheckPoints>();
+                            if (currentCheckPoint == checkPoint.myCheckPointNumber)
                             {
 
                                 currentCheckPoint++;
@@ -4258,7 +4258,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         pts = new Vector3[waypointList.Length + 2];
         for (int i = 0; i < waypointList.Length - 1; i++)
         {
-            Vector3 pos1 = waypointList[i].localPosition;
+            Vector3 savedLocalPosition = waypointList[i].localPosition;
             if (i == pitNumber)
             {
                 waypointList[i].Translate(IRDSWPManager.pitoffset, 0, 0);
@@ -4268,7 +4268,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             {
                 pts[i + 1] = waypointList[i].position;
             }
-            waypointList[i].localPosition = pos1;
+            waypointList[i].localPosition = savedLocalPosition;
         }
 
         pts[0] = navigateToWaypoints.waypoints[entranceWaypoint].position;
