@@ -62,7 +62,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
     public float heightMargin = 5.0f;
     public float LENGTH_MARGIN = 2.0f;
     public float SIDE_MARGIN = 1.0f;
-    private float resetTime1 = 1.0f;
+    private float unstuckTime = 1.0f;
     private int Lap = 1;
     private Transform myTransform;
     public int racePosition;
@@ -77,7 +77,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
     private float inputTorque;
     private bool Stucked;
     private bool justUnstucked;
-    private float resetTimer1 = 0.0f;
+    private float unstuckTimer = 0.0f;
     private float angleSteer;
     private float maxSpeedPit;
     private float Position;
@@ -148,7 +148,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
     private bool justOnceTimeStart = false;
     private bool endRace = false;
     private bool overrideMaxSpeed = false;
-    private GameObject carup;
+    private GameObject pitLift;
     private float brake;
     private float throttle;
     private float steering;
@@ -402,7 +402,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
     public void SetUnstuckTime(float time)
     {
-        resetTime1 = time;
+        unstuckTime = time;
     }
 
     public void SetRespawnTimer(float time)
@@ -798,7 +798,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         inputTorque = 0;
         Stucked = false;
         justUnstucked = false;
-        resetTimer1 = 0;
+        unstuckTimer = 0;
         angleSteer = 0;
         maxSpeedPit = 0;
         Lap = 1;
@@ -1050,27 +1050,27 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     getWaypointsPits();
                 }
 
-                carup = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                carup.GetComponent<Collider>().enabled = false;
+                pitLift = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                pitLift.GetComponent<Collider>().enabled = false;
 
                 if (isExternalCarPhysics)
                 {
-                    carup.GetComponent<BoxCollider>().size = new Vector3(carWidth / 2, carHeight / 2, carDepth);
+                    pitLift.GetComponent<BoxCollider>().size = new Vector3(carWidth / 2, carHeight / 2, carDepth);
                 }
                 else
                 {
-                    carup.GetComponent<BoxCollider>().size = new Vector3(carWidth / 2, wheels[0].radius * 2.5f, carDepth);
+                    pitLift.GetComponent<BoxCollider>().size = new Vector3(carWidth / 2, wheels[0].radius * 2.5f, carDepth);
                 }
-                carup.transform.position = Vector3.zero;
-                carup.GetComponent<Renderer>().enabled = false;
-                carup.transform.name = myTransform.GetInstanceID().ToString() + " " + myTransform.name + "MyPitLift";
-                carup.transform.localPosition = new Vector3(0, 1, 0);
+                pitLift.transform.position = Vector3.zero;
+                pitLift.GetComponent<Renderer>().enabled = false;
+                pitLift.transform.name = myTransform.GetInstanceID().ToString() + " " + myTransform.name + "MyPitLift";
+                pitLift.transform.localPosition = new Vector3(0, 1, 0);
 
                 IRDSManager mgr = FindObjectOfType(typeof(IRDSManager)) as IRDSManager;
 
                 if (mgr)
                 {
-                    carup.transform.parent = mgr.transform;
+                    pitLift.transform.parent = mgr.transform;
                 }
 
             }
@@ -1229,7 +1229,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         justOnceTimeStart = true;
                         carInputs.handbrake = 0f;
                         resetTimer = 0;
-                        resetTimer1 = 0;
+                        unstuckTimer = 0;
                         carInputs.brake = 0f;
                         carInputs.setThrottleInput(1.0f);
                         speedOverride= 0;
@@ -1567,7 +1567,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         {
                             isPitting = true;
                             maxSpeedPit = 0;
-                            resetTimer1 = 0;
+                            unstuckTimer = 0;
                             Stucked = false;
                         }
                     }
@@ -1802,15 +1802,15 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
         if (justUnstucked)
         {
-            resetTimer1 += Time.deltaTime;
+            unstuckTimer += Time.deltaTime;
             throttle = 0;
             brake = 1;
             steering = 0;
-            if (resetTimer1 > resetTime1 / 1.5f)
+            if (unstuckTimer > unstuckTime / 1.5f)
             {
                 justUnstucked = false;
                 Stucked = false;
-                resetTimer1 = 0;
+                unstuckTimer = 0;
                 brake = 0;
                 if (!isExternalCarPhysics)
                 {
@@ -1844,7 +1844,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             {
                 carInputs.targetGearExtarnelPhysics = 1;
             }
-            resetTimer1 = 0;
+            unstuckTimer = 0;
             Stucked = false;
         }
 
@@ -2195,9 +2195,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
         if (Stucked && !justUnstucked)
         {
 
-            if ((resetTimer1 > resetTime1 && carInputs.GetCarSpeed() > 5) || resetTimer1 > resetTime1 * 3)
+            if ((unstuckTimer > unstuckTime && carInputs.GetCarSpeed() > 5) || unstuckTimer > unstuckTime * 3)
             {
-                resetTimer1 = 0;
+                unstuckTimer = 0;
                 Stucked = false;
                 if (!isExternalCarPhysics)
                 {
@@ -2222,16 +2222,16 @@ public class IRDSCarControllerAI : MonoBehaviour {
         else {
             if (carInputs.GetCarSpeed() < 1 && !justUnstucked)
             {
-                resetTimer1 += Time.deltaTime;
+                unstuckTimer += Time.deltaTime;
             }
             else if (!justUnstucked)
             {
-                resetTimer1 = 0;
+                unstuckTimer = 0;
             }
 
-            if (resetTimer1 > resetTime1 && !justUnstucked)
+            if (unstuckTimer > unstuckTime && !justUnstucked)
             {
-                resetTimer1 = 0;
+                unstuckTimer = 0;
                 Stucked = true;
                 UnstuckCar(o);
                 if (onUnstuck != null)
@@ -2262,7 +2262,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         throttle = 1;
         inputTorque = 1;
         brake = 0;
-        resetTimer1 += Time.deltaTime;
+        unstuckTimer += Time.deltaTime;
     }
 
     public float GetMaxSpeed(int i, float Radius, ref List<Transform> Waypoints, ref float[] bankedAngle)
@@ -2811,7 +2811,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 throttle = 0;
                 copTargetBehind = false;
                 copHitBrakes = false;
-                resetTimer1 = 0;
+                unstuckTimer = 0;
                 return 1.0f;
             }
             else
@@ -2935,7 +2935,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         {
                             opponentInFront[i] = true;
                             opponentColl[i] = true;
-                            resetTimer1 = 0;
+                            unstuckTimer = 0;
                         }
                         else
                         {
@@ -3499,7 +3499,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                             if (trueCopTarget || copTargetBehind)
                             {
                                 overtakeOffsetIncrement *= copAgressivenessMultiplier;
-                                resetTimer1 = 0;
+                                unstuckTimer = 0;
                             }
 
                             if (frontDistance[o[2]] < 0 && frontDistance[o[2]] > -copBrakeRange && Mathf.Abs(catchdist[o[2]]) < halfWidth && OpponentsVar[o[2]].GetCarSpeed() > 5 && onTrack)
@@ -3988,16 +3988,16 @@ public class IRDSCarControllerAI : MonoBehaviour {
             {
                 myBody.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
             }
-            carup.transform.position = new Vector3(center.transform.position.x, IRDSWPManager.waypointsPits[myPit].position.y - 0.8f, center.transform.position.z);
-            carup.transform.rotation = myTransform.rotation;
-            carup.GetComponent<Collider>().enabled = true;
+            pitLift.transform.position = new Vector3(center.transform.position.x, IRDSWPManager.waypointsPits[myPit].position.y - 0.8f, center.transform.position.z);
+            pitLift.transform.rotation = myTransform.rotation;
+            pitLift.GetComponent<Collider>().enabled = true;
         }
         if (timerTyreChange < 3)
         {
-            if (carup.transform.position.y < (IRDSWPManager.waypointsPits[myPit].position.y - 0.5f) + (wheels[0].radius + 0.2f))
+            if (pitLift.transform.position.y < (IRDSWPManager.waypointsPits[myPit].position.y - 0.5f) + (wheels[0].radius + 0.2f))
             {
-                carup.transform.Translate(new Vector3(0, 0.05f, 0), Space.Self);
-                carup.transform.position = new Vector3(center.transform.position.x, carup.transform.position.y, center.transform.position.z);
+                pitLift.transform.Translate(new Vector3(0, 0.05f, 0), Space.Self);
+                pitLift.transform.position = new Vector3(center.transform.position.x, pitLift.transform.position.y, center.transform.position.z);
             }
         }
 
@@ -4017,8 +4017,8 @@ public class IRDSCarControllerAI : MonoBehaviour {
             }
 
             myBody.constraints = RigidbodyConstraints.None;
-            carup.transform.position = new Vector3(0, 0, 0);
-            carup.GetComponent<Collider>().enabled = false;
+            pitLift.transform.position = new Vector3(0, 0, 0);
+            pitLift.GetComponent<Collider>().enabled = false;
             return true;
         }
         return false;
@@ -4598,7 +4598,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         myBody.velocity = Vector3.zero;
         myBody.angularVelocity = Vector3.zero;
         resetTimer = 0;
-        resetTimer1 = 0;
+        unstuckTimer = 0;
         Stucked = false;
         inputTorque = 0;
         if (!isExternalCarPhysics)
