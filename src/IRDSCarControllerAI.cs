@@ -128,10 +128,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
     private float[] sidedist;
     private float[] catchdist;
     private float overtakeOffsetX = 0.0f;
-    private float overtakeOffsetX1 = 0.0f;
-    private float overtakeOffsetX2 = 0.0f;
+    private float sideCollisionOffsetX = 0.0f;
+    private float trackLimitOffsetX = 0.0f;
     public float backToLineIncrement = 0.01f;
-    private float overtakeOffsetX3 = 0.0f;
+    private float lineCorrectionOffsetX = 0.0f;
     private int myPit;
     private float timerTyreChange=0.0f;
     public bool respawn = true;
@@ -239,9 +239,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
     public void ResetOvertakeOffsets()
     {
         overtakeOffsetX = 0;
-        overtakeOffsetX1 = 0;
-        overtakeOffsetX2 = 0;
-        overtakeOffsetX3 = 0;
+        sideCollisionOffsetX = 0;
+        trackLimitOffsetX = 0;
+        lineCorrectionOffsetX = 0;
     }
 
     public int GetLap()
@@ -804,9 +804,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
         Lap = 1;
         opponentToOvertake = false;
         overtakeOffsetX = 0;
-        overtakeOffsetX1 = 0;
-        overtakeOffsetX2 = 0;
-        overtakeOffsetX3 = 0;
+        sideCollisionOffsetX = 0;
+        trackLimitOffsetX = 0;
+        lineCorrectionOffsetX = 0;
         timerTyreChange = 0;
         startTime = 0;
         ellapsedTime = 0;
@@ -1083,7 +1083,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 }
             }
 
-            overtakeOffsetX3 = IRDSWPManager.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x;
+            lineCorrectionOffsetX = IRDSWPManager.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x;
 
             if (!carInputs.carPilot)
             {
@@ -1450,7 +1450,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     else if (carInputs.carPilot)
                     {
                         carInputs.carPilot = false;
-                        overtakeOffsetX3 = navigateToWaypoints.RelativeWaypointPositionSideways.x;
+                        lineCorrectionOffsetX = navigateToWaypoints.RelativeWaypointPositionSideways.x;
                     }
                 }
                 break;
@@ -1615,9 +1615,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 }
             }
             overtakeOffsetX = Mathf.Lerp(overtakeOffsetX, 0, Time.deltaTime * 0.5f);
-            overtakeOffsetX1 = Mathf.Lerp(overtakeOffsetX1, 0, Time.deltaTime * 0.5f);
-            overtakeOffsetX2 = Mathf.Lerp(overtakeOffsetX2, 0, Time.deltaTime * 0.5f);
-            overtakeOffsetX3 = Mathf.Lerp(overtakeOffsetX3, 0, Time.deltaTime * 0.5f);
+            sideCollisionOffsetX = Mathf.Lerp(sideCollisionOffsetX, 0, Time.deltaTime * 0.5f);
+            trackLimitOffsetX = Mathf.Lerp(trackLimitOffsetX, 0, Time.deltaTime * 0.5f);
+            lineCorrectionOffsetX = Mathf.Lerp(lineCorrectionOffsetX, 0, Time.deltaTime * 0.5f);
         }
         else if (!carInputs.carPilot || autoSteering)
         {
@@ -1634,9 +1634,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                 {
                     copTrail.Add(new IRDSCopTrails(copCurrentTarget.transform.position, copCurrentTarget.transform.rotation, (Mathf.Abs(copCurrentTarget.steering) > 0.2f) ? copCurrentTarget.GetCarSpeed() : float.MaxValue));
                     Steer = getSteer(copTrail[0].position, o, false);
-                    overtakeOffsetX1 = 0;
-                    overtakeOffsetX2 = 0;
-                    overtakeOffsetX3 = 0;
+                    sideCollisionOffsetX = 0;
+                    trackLimitOffsetX = 0;
+                    lineCorrectionOffsetX = 0;
                 }
                 else
                 {
@@ -1644,9 +1644,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     {
                         copTrail.Add(new IRDSCopTrails(copCurrentTarget.transform.position, copCurrentTarget.transform.rotation, (Mathf.Abs(copCurrentTarget.steering) > 0.2f) ? copCurrentTarget.GetCarSpeed() : float.MaxValue));
                     }
-                    overtakeOffsetX1 = 0;
-                    overtakeOffsetX2 = 0;
-                    overtakeOffsetX3 = 0;
+                    sideCollisionOffsetX = 0;
+                    trackLimitOffsetX = 0;
+                    lineCorrectionOffsetX = 0;
 
                     Steer = getSteer(copTrail[1].position, copTrail[0].position, o, false, false);
 
@@ -1662,9 +1662,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
             else if (copTargetDist <= copLockOnDistance)
             {
                 Steer = getSteer(copCurrentTarget.transform.position, o, false);
-                overtakeOffsetX1 = 0;
-                overtakeOffsetX2 = 0;
-                overtakeOffsetX3 = 0;
+                sideCollisionOffsetX = 0;
+                trackLimitOffsetX = 0;
+                lineCorrectionOffsetX = 0;
                 copTrail.Clear();
             }
             angleSteer = Steer;
@@ -2700,7 +2700,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             if (useOvertakes)
             {
-                toff = (overtakeOffsetX * overtakeFactor) + (overtakeOffsetX1 * collisionSideFactor) + (overtakeOffsetX2 * sideAvoidingFactor);
+                toff = (overtakeOffsetX * overtakeFactor) + (sideCollisionOffsetX * collisionSideFactor) + (trackLimitOffsetX * sideAvoidingFactor);
             }
             Point += IRDSWPManager.waypointsPits[navigateToWaypoints.currentWaypointPit].transform.right * toff;
         }
@@ -2714,7 +2714,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             else
             {
                 toff = 0;
-                overtakeOffsetX3 = 0;
+                lineCorrectionOffsetX = 0;
             }
             Point += navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypoint].transform.right * toff;
         }
@@ -2735,45 +2735,45 @@ public class IRDSCarControllerAI : MonoBehaviour {
     {
         if (navigateToWaypoints.onPits)
         {
-            return overtakeOffsetX3;
+            return lineCorrectionOffsetX;
         }
 
         if (IRDSStatistics.canRace || rollingStart)
         {
             if (carInputs.allTiresOffGround)
             {
-                overtakeOffsetX3 = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x - overtakeOffsetX - overtakeOffsetX1 - overtakeOffsetX2;
+                lineCorrectionOffsetX = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x - overtakeOffsetX - sideCollisionOffsetX - trackLimitOffsetX;
             }
 
-            if (onTrack && Mathf.Abs(overtakeOffsetX3 / 2) < 0.01f)
+            if (onTrack && Mathf.Abs(lineCorrectionOffsetX / 2) < 0.01f)
             {
-                overtakeOffsetX3 = 0;
+                lineCorrectionOffsetX = 0;
             }
-            else if (overtakeOffsetX3 > overtakeOffsetIncrementMin && (IRDSStatistics.canRace || rollingStart))
+            else if (lineCorrectionOffsetX > overtakeOffsetIncrementMin && (IRDSStatistics.canRace || rollingStart))
             {
-                overtakeOffsetX3 -= backToLineIncrement;
+                lineCorrectionOffsetX -= backToLineIncrement;
             }
-            else if (overtakeOffsetX3 < overtakeOffsetIncrementMin && (IRDSStatistics.canRace || rollingStart))
+            else if (lineCorrectionOffsetX < overtakeOffsetIncrementMin && (IRDSStatistics.canRace || rollingStart))
             {
-                overtakeOffsetX3 += backToLineIncrement;
+                lineCorrectionOffsetX += backToLineIncrement;
             }
         }
         else
         {
-            overtakeOffsetX3 = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x;
+            lineCorrectionOffsetX = navigateToWaypoints.waypoints[navigateToWaypoints.currentWaypointS].InverseTransformPoint(myTransform.position).x;
         }
 
-        if (!onTrack && overtakeOffsetX3 == 0 && !copMode)
+        if (!onTrack && lineCorrectionOffsetX == 0 && !copMode)
         {
-            overtakeOffsetX3 = Mathf.Clamp(navigateToWaypoints.RelativeWaypointPositionSideways.x, -navigateToWaypoints.GetManager().roadWidth / 2, navigateToWaypoints.GetManager().roadWidth / 2) / 1.5f;
+            lineCorrectionOffsetX = Mathf.Clamp(navigateToWaypoints.RelativeWaypointPositionSideways.x, -navigateToWaypoints.GetManager().roadWidth / 2, navigateToWaypoints.GetManager().roadWidth / 2) / 1.5f;
         }
         if (!onTrack)
         {
             overtakeOffsetX = 0;
-            overtakeOffsetX1 = 0;
-            overtakeOffsetX2 = 0;
+            sideCollisionOffsetX = 0;
+            trackLimitOffsetX = 0;
         }
-        return overtakeOffsetX3;
+        return lineCorrectionOffsetX;
     }
 
     public float GetLookahead()
@@ -3300,22 +3300,22 @@ public class IRDSCarControllerAI : MonoBehaviour {
                         {
                             if ((opponentInRight[o] && catchdist[o] < SIDE_MARGIN) || combinedCatchDist < SIDE_MARGIN * SIDE_MARGIN)
                             {
-                                overtakeOffsetX1 -= overtakeOffsetIncrement;
+                                sideCollisionOffsetX -= overtakeOffsetIncrement;
                             }
                             else if ((opponentInLeft[o] && catchdist[o] < SIDE_MARGIN) || combinedCatchDist < SIDE_MARGIN * SIDE_MARGIN)
                             {
-                                overtakeOffsetX1 += overtakeOffsetIncrement;
+                                sideCollisionOffsetX += overtakeOffsetIncrement;
                             }
                         }
                         else if (copMode && waypointscharged.copModeActive && !OpponentsVar[o].copMode)
                         {
                             if (opponentInRight[o])
                             {
-                                overtakeOffsetX1 += overtakeOffsetIncrement * copAgressivenessMultiplier;
+                                sideCollisionOffsetX += overtakeOffsetIncrement * copAgressivenessMultiplier;
                             }
                             else if (opponentInLeft[o])
                             {
-                                overtakeOffsetX1 -= overtakeOffsetIncrement * copAgressivenessMultiplier;
+                                sideCollisionOffsetX -= overtakeOffsetIncrement * copAgressivenessMultiplier;
                             }
                         }
                         avoiding = true;
@@ -3325,26 +3325,26 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             if (!avoiding)
             {
-                if (overtakeOffsetX1 > backToLineIncrement)
+                if (sideCollisionOffsetX > backToLineIncrement)
                 {
-                    overtakeOffsetX1 -= backToLineIncrement;
+                    sideCollisionOffsetX -= backToLineIncrement;
                 }
-                else if (overtakeOffsetX1 < -backToLineIncrement)
+                else if (sideCollisionOffsetX < -backToLineIncrement)
                 {
-                    overtakeOffsetX1 += backToLineIncrement;
+                    sideCollisionOffsetX += backToLineIncrement;
                 }
                 else
                 {
-                    overtakeOffsetX1 = 0;
+                    sideCollisionOffsetX = 0;
                 }
             }
         }
         else
         {
-            overtakeOffsetX1 = 0;
+            sideCollisionOffsetX = 0;
         }
-        overtakeOffsetX1 = Mathf.Clamp(overtakeOffsetX1, -navigateToWaypoints.clampOffsetL, navigateToWaypoints.clampOffsetR);
-        return overtakeOffsetX1;
+        sideCollisionOffsetX = Mathf.Clamp(sideCollisionOffsetX, -navigateToWaypoints.clampOffsetL, navigateToWaypoints.clampOffsetR);
+        return sideCollisionOffsetX;
     }
 
     private float steerSideFilter()
@@ -3360,40 +3360,40 @@ public class IRDSCarControllerAI : MonoBehaviour {
 
             if (leftOnCarX < sideMar)
             {
-                overtakeOffsetX2 += overtakeOffsetIncrement;
+                trackLimitOffsetX += overtakeOffsetIncrement;
             }
             else if (rightOnCarX > -sideMar)
             {
-                overtakeOffsetX2 -= overtakeOffsetIncrement;
+                trackLimitOffsetX -= overtakeOffsetIncrement;
             }
             else if (lWO < sideMar)
             {
-                overtakeOffsetX2 += overtakeOffsetIncrement;
+                trackLimitOffsetX += overtakeOffsetIncrement;
             }
             else if (rWO > -sideMar)
             {
-                overtakeOffsetX2 -= overtakeOffsetIncrement;
+                trackLimitOffsetX -= overtakeOffsetIncrement;
             }
-            else if (overtakeOffsetX2 > backToLineIncrement)
+            else if (trackLimitOffsetX > backToLineIncrement)
             {
-                overtakeOffsetX2 -= backToLineIncrement;
+                trackLimitOffsetX -= backToLineIncrement;
             }
-            else if (overtakeOffsetX2 < -backToLineIncrement)
+            else if (trackLimitOffsetX < -backToLineIncrement)
             {
-                overtakeOffsetX2 += backToLineIncrement;
+                trackLimitOffsetX += backToLineIncrement;
             }
             else
             {
-                overtakeOffsetX2 = 0;
+                trackLimitOffsetX = 0;
             }
         }
         else
         {
-            overtakeOffsetX2 = 0;
+            trackLimitOffsetX = 0;
         }
 
-        overtakeOffsetX2 = Mathf.Clamp(overtakeOffsetX2, -navigateToWaypoints.clampOffsetL, navigateToWaypoints.clampOffsetR);
-        return overtakeOffsetX2;
+        trackLimitOffsetX = Mathf.Clamp(trackLimitOffsetX, -navigateToWaypoints.clampOffsetL, navigateToWaypoints.clampOffsetR);
+        return trackLimitOffsetX;
     }
     private float opponentOvertake(int[] o)
     {
@@ -3510,9 +3510,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
                             if (OpponentsVar[o[2]].hitObject)
                             {
                                 overtakeOffsetX += overtakeOffsetIncrement * Mathf.Sign(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x);
-                                if (Mathf.Abs(overtakeOffsetX) > Mathf.Abs(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - overtakeOffsetX3))
+                                if (Mathf.Abs(overtakeOffsetX) > Mathf.Abs(OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - lineCorrectionOffsetX))
                                 {
-                                    overtakeOffsetX = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - overtakeOffsetX3;
+                                    overtakeOffsetX = OpponentsVar[o[2]].navigateToWaypoints.RelativeWaypointPositionSideways.x - lineCorrectionOffsetX;
                                 }
                                 return overtakeOffsetX;
                             }
@@ -4099,7 +4099,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             Lap = IRDSStatistics.totalLaps;
             if (carInputs.carPilot)
             {
-                overtakeOffsetX3 = navigateToWaypoints.RelativeWaypointPositionSideways.x;
+                lineCorrectionOffsetX = navigateToWaypoints.RelativeWaypointPositionSideways.x;
             }
             carInputs.carPilot = false;
             endRace = true;
@@ -4132,7 +4132,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
             Lap = IRDSStatistics.totalLaps;
             if (carInputs.carPilot)
             {
-                overtakeOffsetX3 = navigateToWaypoints.RelativeWaypointPositionSideways.x;
+                lineCorrectionOffsetX = navigateToWaypoints.RelativeWaypointPositionSideways.x;
             }
             carInputs.carPilot = false;
             endRace = true;
@@ -4611,9 +4611,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
             carInputs.targetGearExtarnelPhysics = 2;
         }
         overtakeOffsetX = 0;
-        overtakeOffsetX1 = 0;
-        overtakeOffsetX2 = 0;
-        overtakeOffsetX3 = 0;
+        sideCollisionOffsetX = 0;
+        trackLimitOffsetX = 0;
+        lineCorrectionOffsetX = 0;
 
         if (carInputs.trailer != null)
         {
@@ -4643,9 +4643,9 @@ public class IRDSCarControllerAI : MonoBehaviour {
         else
         {
             overtakeOffsetX = 0;
-            overtakeOffsetX1 = 0;
-            overtakeOffsetX2 = 0;
-            overtakeOffsetX3 = 0;
+            sideCollisionOffsetX = 0;
+            trackLimitOffsetX = 0;
+            lineCorrectionOffsetX = 0;
         }
 
 
