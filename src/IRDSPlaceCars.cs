@@ -151,18 +151,18 @@ public class IRDSPlaceCars : MonoBehaviour
 		List<UnityEngine.Object> copcars = new List<UnityEngine.Object>();
 
 		//Load the Player cars into the race from "Resources" -> "Cars" folder
-		UnityEngine.Object[] carTemp2 = new UnityEngine.Object[0];
+		UnityEngine.Object[] resourceCars = new UnityEngine.Object[0];
 		if (loadedStettings.instantiateCarsManually)
 		{
-			carTemp2 = new UnityEngine.Object[0];
+			resourceCars = new UnityEngine.Object[0];
 		}
 		else if (!loadedStettings.preloadCarsEnabled)
 		{
-			carTemp2 = Resources.LoadAll("Cars", typeof(GameObject));
-			for (int a = 0; a < carTemp2.Length; a++)
+			resourceCars = Resources.LoadAll("Cars", typeof(GameObject));
+			for (int a = 0; a < resourceCars.Length; a++)
 			{
-				copcars.Add(carTemp2[a]);
-				cars.Add(carTemp2[a]);
+				copcars.Add(resourceCars[a]);
+				cars.Add(resourceCars[a]);
 			}
 		}
 		//Load the Cop cars into the race from the folders that you assigned on the inspector
@@ -200,10 +200,10 @@ public class IRDSPlaceCars : MonoBehaviour
 		List<UnityEngine.Object> carsPlayers = new List<UnityEngine.Object>();
 		if (!loadedStettings.preloadCarsEnabled)
 		{
-			for (int a = 0; a < carTemp2.Length; a++)
+			for (int a = 0; a < resourceCars.Length; a++)
 			{
-				carsPlayers.Add(carTemp2[a]);
-				cars.Add(carTemp2[a]);
+				carsPlayers.Add(resourceCars[a]);
+				cars.Add(resourceCars[a]);
 			}
 
 		}
