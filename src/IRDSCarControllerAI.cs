@@ -2928,10 +2928,10 @@ public class IRDSCarControllerAI : MonoBehaviour {
                     float yAngles = Mathf.Abs(Mathf.Atan2(vt.x, vt.z) * Mathf.Rad2Deg);
                     frontDistance[i] = vt.z;
 
-                    float tLeft = carWidth / 2 + OpponentsVar[i].carWidth / 2 + 1;
-                    if ((yAngles < 60.0f && Mathf.Abs(vt.x) < tLeft) || frontDistance[i] < carDepth + LOOKAHEAD_CONST)
+                    float sideClearance = carWidth / 2 + OpponentsVar[i].carWidth / 2 + 1;
+                    if ((yAngles < 60.0f && Mathf.Abs(vt.x) < sideClearance) || frontDistance[i] < carDepth + LOOKAHEAD_CONST)
                     {
-                        if (frontDistance[i] > 0 && frontDistance[i] < 100 && Mathf.Abs(vt.x) < tLeft)
+                        if (frontDistance[i] > 0 && frontDistance[i] < 100 && Mathf.Abs(vt.x) < sideClearance)
                         {
                             opponentInFront[i] = true;
                             opponentColl[i] = true;
