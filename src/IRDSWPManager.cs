@@ -24,7 +24,7 @@ public class IRDSWPManager : MonoBehaviour
     public bool waypointscreated = false;
     public bool CalculateBanked;
 
-    private int X = 0;
+    private int gizmoDrawCount = 0;
 
     public int numSegments = 1000;
     public int pitEntrance1 = 1990, pitExit1 = 60, numsegmentsPit1 = 25;
@@ -420,7 +420,7 @@ public class IRDSWPManager : MonoBehaviour
                         }
                     }
                 }
-                X++;
+                gizmoDrawCount++;
 
                 //Auto Close functionality for waypoints
                 if (AutoClose)
@@ -496,7 +496,7 @@ public class IRDSWPManager : MonoBehaviour
 
                             }
                         }
-                        X++;
+                        gizmoDrawCount++;
                     }
 
                     //Ini and End waypoints for Track Change Calculation
