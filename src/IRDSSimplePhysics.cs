@@ -89,10 +89,10 @@ public class IRDSSimplePhysics : MonoBehaviour
 		
 		for (int i = 0; i < (carInputs.wheels.Length); i++)
 		{
-			((Behaviour)(carInputs.wheels[i])).enabled = false;
+			carInputs.wheels[i].enabled = false;
 			try
 			{
-				((Collider)(((Component)(carInputs.wheels[i])).GetComponent<WheelCollider>())).enabled = false;
+				carInputs.wheels[i].GetComponent<WheelCollider>().enabled = false;
 			}
 			catch
 			{
@@ -176,7 +176,7 @@ public class IRDSSimplePhysics : MonoBehaviour
 		
 		//calculate the side motion to dampen out sliding while turning
 		Vector3 r = myTransform.TransformDirection (vector3R);
-		slideSpeed = Vector3.Dot(r, (Vector3)flatVelo);
+		slideSpeed = Vector3.Dot(r, flatVelo);
 		
 		speed = mySpeed = (flatVelo).magnitude;
 		

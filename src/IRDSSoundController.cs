@@ -559,7 +559,7 @@ public class IRDSSoundController : MonoBehaviour {
             }
         }
 
-        _tiresForce /= (float)car.wheels.Length;
+        _tiresForce /= car.wheels.Length;
 
         if(float.IsNaN(_tiresForce))
         {

@@ -6,14 +6,14 @@ public class RoadCheck : UnityEngine.MonoBehaviour {
     public RoadCheck() {
     }
     private void OnTriggerStay(UnityEngine.Collider other) {
-        if (((UnityEngine.Component)other).CompareTag("OffroadCollider")) {
+        if (other.CompareTag("OffroadCollider")) {
             // Off-road drag is 2 in pack 0 and 2 + pack later on, so pack 2 gives 4.
             if (DataManager.Instance.currentPack > 0) {
                 CustomUnitySingleton<GameHud>.Instance.player.GetComponent<EVP.VehicleController>().defaultGroundDrag = 2 + DataManager.Instance.currentPack;
             } else {
                 CustomUnitySingleton<GameHud>.Instance.player.GetComponent<EVP.VehicleController>().defaultGroundDrag = 2f;
             }
-        } else if ((UnityEngine.Object)CustomUnitySingleton<GameHud>.Instance.player != (UnityEngine.Object)null) {
+        } else if (CustomUnitySingleton<GameHud>.Instance.player != null) {
             CustomUnitySingleton<GameHud>.Instance.player.GetComponent<EVP.VehicleController>().defaultGroundDrag = 0f;
         }
     }
