@@ -18,7 +18,7 @@ public class GameController : CustomUnitySingleton<GameController> {
     public IsPressedButton[] throttleButtons;
     public IsPressedButton[] brakeButtons;
     public IsPressedButton[] nosButtons;
-    private float GetAxisH;
+    private float tiltAxisH;
     private float steerInputAccelerometer;
     private UnityEngine.Vector3 zeroAc = UnityEngine.Vector3.zero;
     private UnityEngine.Vector3 curAc = UnityEngine.Vector3.zero;
@@ -35,15 +35,15 @@ public class GameController : CustomUnitySingleton<GameController> {
             curAc = UnityEngine.Vector3.Lerp(curAc, UnityEngine.Input.acceleration - zeroAc, UnityEngine.Time.deltaTime / smooth);
             curAc = UnityEngine.Input.acceleration - zeroAc;
             // Doubles the sideways tilt and clamps it to -1 to 1.
-            GetAxisH = UnityEngine.Mathf.Clamp(curAc.x * sensH, -1f, 1f);
+            tiltAxisH = UnityEngine.Mathf.Clamp(curAc.x * sensH, -1f, 1f);
             // Tilt below 0.12 counts as zero. Above it the value is rescaled, so 0.56 becomes
             // (0.56 - 0.12) / 0.88 = 0.5, and -0.56 becomes -0.5.
-            if (UnityEngine.Mathf.Abs(GetAxisH) < deadZone) {
+            if (UnityEngine.Mathf.Abs(tiltAxisH) < deadZone) {
                 steerInputAccelerometer = 0f;
-            } else if (GetAxisH >= 0f) {
-                steerInputAccelerometer = (GetAxisH - deadZone) / (1f - deadZone);
+            } else if (tiltAxisH >= 0f) {
+                steerInputAccelerometer = (tiltAxisH - deadZone) / (1f - deadZone);
             } else {
-                steerInputAccelerometer = (GetAxisH + deadZone) / (1f - deadZone);
+                steerInputAccelerometer = (tiltAxisH + deadZone) / (1f - deadZone);
             }
         } else {
             steerInputAccelerometer = 0f;
