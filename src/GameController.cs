@@ -97,11 +97,11 @@ public class GameController : CustomUnitySingleton<GameController> {
     public float brake {
         get {
             if (CustomUnitySingleton<GameHud>.Instance.currentState != GameHud.ParkingState.End && CustomUnitySingleton<GameHud>.Instance.currentState != GameHud.ParkingState.Start) {
-                float bakeSum = 0f;
+                float brakeSum = 0f;
                 foreach (IsPressedButton button in brakeButtons) {
-                    bakeSum += button.isPressed ? 1 : 0;
+                    brakeSum += button.isPressed ? 1 : 0;
                 }
-                return UnityEngine.Mathf.Clamp01(bakeSum + (UnityEngine.Input.GetAxis("Vertical") < 0f ? 1 : 0));
+                return UnityEngine.Mathf.Clamp01(brakeSum + (UnityEngine.Input.GetAxis("Vertical") < 0f ? 1 : 0));
             } else {
                 // Outside play the brake is held fully on rather than released.
                 return 1f;
