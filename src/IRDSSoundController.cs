@@ -133,7 +133,7 @@ public class IRDSSoundController : MonoBehaviour {
     public AudioClip crashHighSpeedSound;
     public AudioClip backFire;
 
-    private AudioSource carAudio;
+    private AudioSource crashSource;
     private AudioSource engineSource;
     private AudioSource skidSource;
     private AudioSource turboSource;
@@ -244,7 +244,7 @@ public class IRDSSoundController : MonoBehaviour {
     public bool isSkid;
 
   public AudioSource GetCrashSource() {
-    return carAudio;
+    return crashSource;
   }
   public AudioSource GetEngineSource() {
     return engineSource;
@@ -334,7 +334,7 @@ public class IRDSSoundController : MonoBehaviour {
         backFireSource = CreateAudioSource(backFire,false,0f,false,false,false,"BackFire");
         backFireSource.dopplerLevel = backFireDopplerLevel;
 
-        carAudio = CreateAudioSource(crashLowSpeedSound,false,0f,false,false,false,"Crash");
+        crashSource = CreateAudioSource(crashLowSpeedSound,false,0f,false,false,false,"Crash");
         startEngineSource = CreateAudioSource(startEngine,false,0f,false,false,false,"Start Engine");
         policeSirenSource = CreateAudioSource(policeSiren,true,0f,true,true,false,"Police Siren");
         if (crashLowSpeedSound && crashHighSpeedSound)
@@ -461,7 +461,7 @@ public class IRDSSoundController : MonoBehaviour {
     void silence()
     {
         engineSource.volume = 0;
-        carAudio.volume = 0;
+        crashSource.volume = 0;
         engineSource.volume = 0;
         skidSource.volume = 0;
 
@@ -745,13 +745,13 @@ public class IRDSSoundController : MonoBehaviour {
             collision = true;
             if (volumeFactor > 0.9f)
             {
-                carAudio.volume = masterVolume*Mathf.Clamp01((0.5f + volumeFactor * 0.5f) * crashHighVolume);
-                carAudio.PlayOneShot(crashHighSpeedSound);
+                crashSource.volume = masterVolume*Mathf.Clamp01((0.5f + volumeFactor * 0.5f) * crashHighVolume);
+                crashSource.PlayOneShot(crashHighSpeedSound);
             }
             else
             {
-                carAudio.volume = masterVolume * Mathf.Clamp01(volumeFactor * crashLowVolume);
-                carAudio.PlayOneShot(crashLowSpeedSound);
+                crashSource.volume = masterVolume * Mathf.Clamp01(volumeFactor * crashLowVolume);
+                crashSource.PlayOneShot(crashLowSpeedSound);
             }
             lastCrashTime = Time.time;
         }
