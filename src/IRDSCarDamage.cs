@@ -403,11 +403,11 @@ public class IRDSCarDamage : MonoBehaviour
  {
   if(enabled){
    if (collInfo.contacts.Length > 0){
-    float num = Mathf.Clamp01(collInfo.relativeVelocity.magnitude*0.08f);
-    num *= Mathf.Clamp01(0.3f+Mathf.Abs(Vector3.Dot(collInfo.relativeVelocity.normalized,collInfo.contacts[0].normal)));
-    num = num * 0.5f + 0.5f;
+    float volumeFactor = Mathf.Clamp01(collInfo.relativeVelocity.magnitude*0.08f);
+    volumeFactor *= Mathf.Clamp01(0.3f+Mathf.Abs(Vector3.Dot(collInfo.relativeVelocity.normalized,collInfo.contacts[0].normal)));
+    volumeFactor = volumeFactor * 0.5f + 0.5f;
     if(sound != null && sound.enabled){
-     sound.Crash(num);
+     sound.Crash(volumeFactor);
     }
    }
   }
