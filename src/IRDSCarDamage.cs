@@ -413,8 +413,8 @@ public class IRDSCarDamage : MonoBehaviour
   }
  }
 
- public void OnMeshForce(Mesh Meshes, Transform thisTransform ,Vector3 originPos, Vector3 force, Vector3[] orgMesh){
-  Vector3[] verts = Meshes.vertices;
+ public void OnMeshForce(Mesh mesh, Transform thisTransform ,Vector3 originPos, Vector3 force, Vector3[] orgMesh){
+  Vector3[] verts = mesh.vertices;
   Matrix4x4     worldMat = thisTransform.worldToLocalMatrix;
   Vector3 fixedOriginPos = worldMat.MultiplyPoint3x4(originPos);
   Vector3 fixedForce = worldMat.MultiplyVector(force);
@@ -431,8 +431,8 @@ public class IRDSCarDamage : MonoBehaviour
    }
   }
 
-  Meshes.vertices = verts;
-  Meshes.RecalculateBounds();
+  mesh.vertices = verts;
+  mesh.RecalculateBounds();
  }
 
  private float UsedMass(Collision collision){
@@ -486,9 +486,9 @@ public class IRDSCarDamage : MonoBehaviour
   }
  }
 
- public bool  onMeshRepair(Mesh Meshes, Transform thisTransform , Vector3[] orgMesh){
+ public bool  onMeshRepair(Mesh mesh, Transform thisTransform , Vector3[] orgMesh){
   bool repaired = false;
-  Vector3[] verts = Meshes.vertices;
+  Vector3[] verts = mesh.vertices;
   for (int j = 0; j < verts.Length; j++) {
    verts[j] = Vector3.Slerp(verts[j],orgMesh[j],repairDelta);
    if ((verts[j] - orgMesh[j]).magnitude > repairDelta){
@@ -497,8 +497,8 @@ public class IRDSCarDamage : MonoBehaviour
     verts[j] = orgMesh[j];
    }
   }
-  Meshes.vertices = verts;
-  Meshes.RecalculateBounds();
+  mesh.vertices = verts;
+  mesh.RecalculateBounds();
   return repaired;
  }
 
