@@ -454,15 +454,15 @@ public class IRDSCarDamage : MonoBehaviour
    }
   }
  }
- public void OnTransformForce(Transform thisTransform, ContactPoint[] originPos, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle){
+ public void OnTransformForce(Transform thisTransform, ContactPoint[] contacts, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle){
   bool repaired = false;
   if(!repaired){
    Vector3 localForce = thisTransform.InverseTransformDirection(force);
-   for (int j = 0; j < originPos.Length; j++) {
-    if(originPos[j].thisCollider.GetType() == typeof(WheelCollider)){
+   for (int j = 0; j < contacts.Length; j++) {
+    if(contacts[j].thisCollider.GetType() == typeof(WheelCollider)){
      continue;
     }
-    Vector3 localOrigin = thisTransform.InverseTransformPoint(originPos[j].point);
+    Vector3 localOrigin = thisTransform.InverseTransformPoint(contacts[j].point);
     if (localOrigin.magnitude < demolutionRange){
      repaired = true;
      thisTransform.localPosition +=  localForce*(demolutionRange - localOrigin.magnitude)/demolutionRange;
