@@ -455,8 +455,8 @@ public class IRDSCarDamage : MonoBehaviour
   }
  }
  public void OnTransformForce(Transform thisTransform, ContactPoint[] contacts, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle){
-  bool repaired = false;
-  if(!repaired){
+  bool moved = false;
+  if(!moved){
    Vector3 localForce = thisTransform.InverseTransformDirection(force);
    for (int j = 0; j < contacts.Length; j++) {
     if(contacts[j].thisCollider.GetType() == typeof(WheelCollider)){
@@ -464,7 +464,7 @@ public class IRDSCarDamage : MonoBehaviour
     }
     Vector3 localOrigin = thisTransform.InverseTransformPoint(contacts[j].point);
     if (localOrigin.magnitude < demolutionRange){
-     repaired = true;
+     moved = true;
      thisTransform.localPosition +=  localForce*(demolutionRange - localOrigin.magnitude)/demolutionRange;
      float fixLocalX = Mathf.Clamp (thisTransform.localPosition.x,-carWidth/2,carWidth/2);
      float fixLocalY = Mathf.Clamp (thisTransform.localPosition.y,-carHeight/2,carHeight/2);
