@@ -145,7 +145,7 @@ public class IRDSCarDamage : MonoBehaviour
   if(skid != null){
    ParticleEmitter[] emitters = skid.GetComponentsInChildren<ParticleEmitter>();
    foreach (ParticleEmitter emitter in emitters){
-    if (emitter.name.ToString().Contains("Sparks")){
+    if (emitter.name.Contains("Sparks")){
      sparksEmitter = emitter;
 
      ParticleAnimator animator = sparksEmitter.GetComponent<ParticleAnimator>();
