@@ -682,19 +682,19 @@ public class IRDSCarControllInput : MonoBehaviour
                             }
                         }
 
-                        int count = drivetrain.gear;
+                        int targetGear = drivetrain.gear;
 
-                        if ((_inputTorque < drivetrain.maxThrottleToShiftDown && (carSpeed <= drivetrain.gearSpeed[count] * drivetrain.shiftDownRpmPercent)) || carSpeed <= (drivetrain.gearSpeed[count] * drivetrain.minRPMPercentageToShiftDown))
+                        if ((_inputTorque < drivetrain.maxThrottleToShiftDown && (carSpeed <= drivetrain.gearSpeed[targetGear] * drivetrain.shiftDownRpmPercent)) || carSpeed <= (drivetrain.gearSpeed[targetGear] * drivetrain.minRPMPercentageToShiftDown))
                         {
                             if (drivetrain.gear > 2)
                             {
-                                while (carSpeed <= (drivetrain.gearSpeed[count] * drivetrain.shiftDownRpmPercent) && (count > 2))
+                                while (carSpeed <= (drivetrain.gearSpeed[targetGear] * drivetrain.shiftDownRpmPercent) && (targetGear > 2))
                                 {
-                                    count--;
+                                    targetGear--;
                                 }
                                 if (Time.time - drivetrain.lastTimeShifted > drivetrain.ShiftSpeed)
                                 {
-                                    drivetrain.changeGearToTarget(count, drivetrain.ShiftSpeed);
+                                    drivetrain.changeGearToTarget(targetGear, drivetrain.ShiftSpeed);
                                 }
                             }
                         }
