@@ -830,10 +830,10 @@ public class IRDSCarControllInput : MonoBehaviour
     {
         int i = 0;
         
-        foreach (IRDSWheel go in wheels)
+        foreach (IRDSWheel wheel in wheels)
         {
-            float wheelPosX = myTransform.InverseTransformPoint(go.transform.position).x;
-            float wheelPosZ = myTransform.InverseTransformPoint(go.transform.position).z;
+            float wheelPosX = myTransform.InverseTransformPoint(wheel.transform.position).x;
+            float wheelPosZ = myTransform.InverseTransformPoint(wheel.transform.position).z;
 
             if ((wheelPosX < 0) && (wheelPosZ > 0))
             {
