@@ -1026,23 +1026,23 @@ public class IRDSCarControllInput : MonoBehaviour
 
     Bounds CarSize()
     {
-        Bounds bounds1;
+        Bounds bounds;
         Quaternion currentRotation = myTransform.rotation;
-        Vector3 vectoPosition = myTransform.position;
+        Vector3 currentPosition = myTransform.position;
         myTransform.rotation = Quaternion.Euler(Vector3.zero);
         myTransform.position = Vector3.zero;
 
-        bounds1 = new Bounds(myTransform.position, Vector3.zero);
-        Collider[] coliderList = GetComponentsInChildren<Collider>();
+        bounds = new Bounds(myTransform.position, Vector3.zero);
+        Collider[] colliders = GetComponentsInChildren<Collider>();
 
-        foreach (Collider collider in coliderList)
+        foreach (Collider collider in colliders)
         {
-            bounds1.Encapsulate(collider.bounds);
+            bounds.Encapsulate(collider.bounds);
         }
 
         myTransform.rotation = currentRotation;
-        myTransform.position = vectoPosition;
+        myTransform.position = currentPosition;
 
-        return bounds1;
+        return bounds;
     }
 }
