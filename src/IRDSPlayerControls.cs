@@ -757,7 +757,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 			
 		// Traditional pedals
-		bool tract = Input.GetButton(clutchButton);
+		bool clutchPressed = Input.GetButton(clutchButton);
 		
 		if(combinedAxisPedals){
 			
@@ -890,7 +890,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		
 		#region Clutch
 		
-		if(tract){
+		if(clutchPressed){
 			clutchInput -= Time.deltaTime / clutchTime;
 		}else{
 			clutchInput += Time.deltaTime / clutchReleaseTime;
