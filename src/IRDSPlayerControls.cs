@@ -787,11 +787,11 @@ public class IRDSPlayerControls : MonoBehaviour {
 		#region Throttle
         
 		// Button based on/off throttle input, for controllers that don't have an analog input axis for the throttle  
-		bool pressed;
+		bool throttlePressed;
 		
-		pressed = Input.GetButton(throttleButton);
+		throttlePressed = Input.GetButton(throttleButton);
 		
-		if(pressed){
+		if(throttlePressed){
 			throttleButtonInput += Time.deltaTime / throttleTime;
 		}else{
 			throttleButtonInput -= Time.deltaTime / throttleReleaseTime;
@@ -799,11 +799,11 @@ public class IRDSPlayerControls : MonoBehaviour {
 		throttleButtonInput = Mathf.Clamp01(throttleButtonInput);
 		
 		// Button based on/off brake input, for controllers that don't have an analog input axis for the brakes
-		bool pressed1;
+		bool brakePressed;
 		
-		pressed1 = Input.GetButton(brakeButton);
+		brakePressed = Input.GetButton(brakeButton);
 		
-		if(pressed1){
+		if(brakePressed){
 			brakeButtonInput += Time.deltaTime / throttleTime;
 		}else{
 			brakeButtonInput -= Time.deltaTime / throttleReleaseTime;
