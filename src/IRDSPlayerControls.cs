@@ -1054,14 +1054,14 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		
 		// Throttle
-		bool key = Input.GetKey(throttleKey);
-		bool key1 = Input.GetKey(brakesKey);
-		bool key2 = Input.GetKey(clutchKey);
+		bool throttlePressed = Input.GetKey(throttleKey);
+		bool brakePressed = Input.GetKey(brakesKey);
+		bool clutchPressed = Input.GetKey(clutchKey);
 
 		#region Nitro
 		if(!overrideNitroInput){
-			bool key3 = Input.GetKey(nitroKey);
-			if(key3){
+			bool nitroPressed = Input.GetKey(nitroKey);
+			if(nitroPressed){
 				carInputs.activateNitro = true;				
 			}else{
 				carInputs.activateNitro = false;
@@ -1072,7 +1072,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		if(Input.GetKey(altThrottleKey)){
 			Car.Throttle += Time.deltaTime / throttleTime;
 			Car.ThrottleInput += Time.deltaTime / throttleTime;
-		}else if(key){
+		}else if(throttlePressed){
 			Car.Throttle += Time.deltaTime / throttleTime;
 			if(Car.ThrottleInput < 0){
 				Car.ThrottleInput = 0;
@@ -1084,7 +1084,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 
 		Car.Throttle = Mathf.Clamp01(Car.Throttle);
 		
-		if(key1){
+		if(brakePressed){
 			if(drivetrain != null && drivetrain.slipRatio < 0.2f){
 				Car.Brake += Time.deltaTime / throttleTime;
 			}else{
@@ -1107,7 +1107,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		Car.Handbrake = Mathf.Clamp01(Car.Handbrake + (hnd ? Time.deltaTime / handbrakeTime : -Time.deltaTime / handbrakeReleaseTime));
 		
 		// Clutch
-		if(key2){
+		if(clutchPressed){
 			clutchInput -= Time.deltaTime / clutchTime;
 		}else{
 			clutchInput += Time.deltaTime / clutchReleaseTime;
