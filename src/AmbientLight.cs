@@ -12,16 +12,16 @@ public class AmbientLight : MonoBehaviour {
 	public Material skyMat;
 
 	private void Start() {
-		mcUpdate();
+		ApplyRenderSettings();
 	}
 
 	private void Update() {
 		if (!Application.isPlaying || RenderSettings.skybox != skyMat) {
-			mcUpdate();
+			ApplyRenderSettings();
 		}
 	}
 
-	private void mcUpdate () {
+	private void ApplyRenderSettings () {
 		RenderSettings.ambientLight = ambient;
 		if (skyMat != null) {
 			RenderSettings.skybox = skyMat;
