@@ -56,8 +56,7 @@ public class SteeringWheelScript : BaseUIButtonScript, IBeginDragHandler, IDragH
 	
 	private float CurrentTouchAngle {
 		get{	
-			float angle = 360 / (2 * Mathf.PI) * Mathf.Atan2(transform.position.y - currentTouch.y, transform.position.x - currentTouch.x);
-			return angle;
+			return 360 / (2 * Mathf.PI) * Mathf.Atan2(transform.position.y - currentTouch.y, transform.position.x - currentTouch.x);
 		}
 	}
 	
