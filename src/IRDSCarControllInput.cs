@@ -682,19 +682,19 @@ public class IRDSCarControllInput : MonoBehaviour
                             }
                         }
 
-                        int count = drivetrain.gear;
+                        int targetGear = drivetrain.gear;
 
-                        if ((_inputTorque < drivetrain.maxThrottleToShiftDown && (carSpeed <= drivetrain.gearSpeed[count] * drivetrain.shiftDownRpmPercent)) || carSpeed <= (drivetrain.gearSpeed[count] * drivetrain.minRPMPercentageToShiftDown))
+                        if ((_inputTorque < drivetrain.maxThrottleToShiftDown && (carSpeed <= drivetrain.gearSpeed[targetGear] * drivetrain.shiftDownRpmPercent)) || carSpeed <= (drivetrain.gearSpeed[targetGear] * drivetrain.minRPMPercentageToShiftDown))
                         {
                             if (drivetrain.gear > 2)
                             {
-                                while (carSpeed <= (drivetrain.gearSpeed[count] * drivetrain.shiftDownRpmPercent) && (count > 2))
+                                while (carSpeed <= (drivetrain.gearSpeed[targetGear] * drivetrain.shiftDownRpmPercent) && (targetGear > 2))
                                 {
-                                    count--;
+                                    targetGear--;
                                 }
                                 if (Time.time - drivetrain.lastTimeShifted > drivetrain.ShiftSpeed)
                                 {
-                                    drivetrain.changeGearToTarget(count, drivetrain.ShiftSpeed);
+                                    drivetrain.changeGearToTarget(targetGear, drivetrain.ShiftSpeed);
                                 }
                             }
                         }
@@ -830,10 +830,10 @@ public class IRDSCarControllInput : MonoBehaviour
     {
         int i = 0;
         
-        foreach (IRDSWheel go in wheels)
+        foreach (IRDSWheel wheel in wheels)
         {
-            float wheelPosX = myTransform.InverseTransformPoint(go.transform.position).x;
-            float wheelPosZ = myTransform.InverseTransformPoint(go.transform.position).z;
+            float wheelPosX = myTransform.InverseTransformPoint(wheel.transform.position).x;
+            float wheelPosZ = myTransform.InverseTransformPoint(wheel.transform.position).z;
 
             if ((wheelPosX < 0) && (wheelPosZ > 0))
             {
@@ -1026,23 +1026,23 @@ public class IRDSCarControllInput : MonoBehaviour
 
     Bounds CarSize()
     {
-        Bounds bounds1;
+        Bounds bounds;
         Quaternion currentRotation = myTransform.rotation;
-        Vector3 vectoPosition = myTransform.position;
+        Vector3 currentPosition = myTransform.position;
         myTransform.rotation = Quaternion.Euler(Vector3.zero);
         myTransform.position = Vector3.zero;
 
-        bounds1 = new Bounds(myTransform.position, Vector3.zero);
-        Collider[] coliderList = GetComponentsInChildren<Collider>();
+        bounds = new Bounds(myTransform.position, Vector3.zero);
+        Collider[] colliders = GetComponentsInChildren<Collider>();
 
-        foreach (Collider collider in coliderList)
+        foreach (Collider collider in colliders)
         {
-            bounds1.Encapsulate(collider.bounds);
+            bounds.Encapsulate(collider.bounds);
         }
 
         myTransform.rotation = currentRotation;
-        myTransform.position = vectoPosition;
+        myTransform.position = currentPosition;
 
-        return bounds1;
+        return bounds;
     }
 }

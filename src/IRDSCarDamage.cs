@@ -145,7 +145,7 @@ public class IRDSCarDamage : MonoBehaviour
   if(skid != null){
    ParticleEmitter[] emitters = skid.GetComponentsInChildren<ParticleEmitter>();
    foreach (ParticleEmitter emitter in emitters){
-    if (emitter.name.ToString().Contains("Sparks")){
+    if (emitter.name.Contains("Sparks")){
      sparksEmitter = emitter;
 
      ParticleAnimator animator = sparksEmitter.GetComponent<ParticleAnimator>();
@@ -403,18 +403,18 @@ public class IRDSCarDamage : MonoBehaviour
  {
   if(enabled){
    if (collInfo.contacts.Length > 0){
-    float num = Mathf.Clamp01(collInfo.relativeVelocity.magnitude*0.08f);
-    num *= Mathf.Clamp01(0.3f+Mathf.Abs(Vector3.Dot(collInfo.relativeVelocity.normalized,collInfo.contacts[0].normal)));
-    num = num * 0.5f + 0.5f;
+    float volumeFactor = Mathf.Clamp01(collInfo.relativeVelocity.magnitude*0.08f);
+    volumeFactor *= Mathf.Clamp01(0.3f+Mathf.Abs(Vector3.Dot(collInfo.relativeVelocity.normalized,collInfo.contacts[0].normal)));
+    volumeFactor = volumeFactor * 0.5f + 0.5f;
     if(sound != null && sound.enabled){
-     sound.Crash(num);
+     sound.Crash(volumeFactor);
     }
    }
   }
  }
 
- public void OnMeshForce(Mesh Meshes, Transform thisTransform ,Vector3 originPos, Vector3 force, Vector3[] orgMesh){
-  Vector3[] verts = Meshes.vertices;
+ public void OnMeshForce(Mesh mesh, Transform thisTransform ,Vector3 originPos, Vector3 force, Vector3[] orgMesh){
+  Vector3[] verts = mesh.vertices;
   Matrix4x4     worldMat = thisTransform.worldToLocalMatrix;
   Vector3 fixedOriginPos = worldMat.MultiplyPoint3x4(originPos);
   Vector3 fixedForce = worldMat.MultiplyVector(force);
@@ -431,8 +431,8 @@ public class IRDSCarDamage : MonoBehaviour
    }
   }
 
-  Meshes.vertices = verts;
-  Meshes.RecalculateBounds();
+  mesh.vertices = verts;
+  mesh.RecalculateBounds();
  }
 
  private float UsedMass(Collision collision){
@@ -454,17 +454,17 @@ public class IRDSCarDamage : MonoBehaviour
    }
   }
  }
- public void OnTransformForce(Transform thisTransform, ContactPoint[] originPos, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle){
-  bool repaired = false;
-  if(!repaired){
+ public void OnTransformForce(Transform thisTransform, ContactPoint[] contacts, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle){
+  bool moved = false;
+  if(!moved){
    Vector3 localForce = thisTransform.InverseTransformDirection(force);
-   for (int j = 0; j < originPos.Length; j++) {
-    if(originPos[j].thisCollider.GetType() == typeof(WheelCollider)){
+   for (int j = 0; j < contacts.Length; j++) {
+    if(contacts[j].thisCollider.GetType() == typeof(WheelCollider)){
      continue;
     }
-    Vector3 localOrigin = thisTransform.InverseTransformPoint(originPos[j].point);
+    Vector3 localOrigin = thisTransform.InverseTransformPoint(contacts[j].point);
     if (localOrigin.magnitude < demolutionRange){
-     repaired = true;
+     moved = true;
      thisTransform.localPosition +=  localForce*(demolutionRange - localOrigin.magnitude)/demolutionRange;
      float fixLocalX = Mathf.Clamp (thisTransform.localPosition.x,-carWidth/2,carWidth/2);
      float fixLocalY = Mathf.Clamp (thisTransform.localPosition.y,-carHeight/2,carHeight/2);
@@ -486,9 +486,9 @@ public class IRDSCarDamage : MonoBehaviour
   }
  }
 
- public bool  onMeshRepair(Mesh Meshes, Transform thisTransform , Vector3[] orgMesh){
+ public bool  onMeshRepair(Mesh mesh, Transform thisTransform , Vector3[] orgMesh){
   bool repaired = false;
-  Vector3[] verts = Meshes.vertices;
+  Vector3[] verts = mesh.vertices;
   for (int j = 0; j < verts.Length; j++) {
    verts[j] = Vector3.Slerp(verts[j],orgMesh[j],repairDelta);
    if ((verts[j] - orgMesh[j]).magnitude > repairDelta){
@@ -497,8 +497,8 @@ public class IRDSCarDamage : MonoBehaviour
     verts[j] = orgMesh[j];
    }
   }
-  Meshes.vertices = verts;
-  Meshes.RecalculateBounds();
+  mesh.vertices = verts;
+  mesh.RecalculateBounds();
   return repaired;
  }
 
