@@ -599,7 +599,7 @@ public class IRDSCarCamera : MonoBehaviour
 						{
 							if (!overrideFieldOfView)
 							{
-								myCamera.fieldOfView = (float)cameraViewsTransform[targetIndex, viewIndex].fieldOfView;
+								myCamera.fieldOfView = cameraViewsTransform[targetIndex, viewIndex].fieldOfView;
 							}
 							if (!overridePosition)
 							{
@@ -808,7 +808,7 @@ public class IRDSCarCamera : MonoBehaviour
 		for (int i = 0; i < roadpointsList.Count; i++)
 		{
 
-			distance = ((Vector3)(target.InverseTransformPoint(roadpointsList[i].position))).magnitude;
+			distance = target.InverseTransformPoint(roadpointsList[i].position).magnitude;
 			if (distance < minimalDistance)
 			{
 				minimalDistance = distance;
@@ -907,7 +907,7 @@ public class IRDSCarCamera : MonoBehaviour
 			heightDamping = cameraViewsTransform[targetIndex, viewIndex].heightDamping;
 			distanceSides = cameraViewsTransform[targetIndex, viewIndex].distanceSides;
 			sidesDamping = cameraViewsTransform[targetIndex, viewIndex].sidesDamping;
-			myCamera.fieldOfView = (float)cameraViewsTransform[targetIndex, viewIndex].fieldOfView;
+			myCamera.fieldOfView = cameraViewsTransform[targetIndex, viewIndex].fieldOfView;
 		}
 		return target;
 	}
