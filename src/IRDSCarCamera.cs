@@ -17,7 +17,7 @@ public class IRDSCarCamera : MonoBehaviour
 
 	// The variables
 	public Transform target;    // The target the camera goes after
-	private Transform target1;
+	private Transform raceTarget;
 	public float height = 1.0f; // The standard height of the camera
 	public float heightDamping = 3.0f;  // How fast it moves to the new height
 	public float rotationDamping = 3.0f;   // How fast it turns.
@@ -67,7 +67,7 @@ public class IRDSCarCamera : MonoBehaviour
 	public bool overrideFieldOfView;
 
 	public LayerMask ignoreLayers = (-1);
-	private float count;
+	private float blockedTime;
 	private bool wasOnRoadMode;
 
 	public bool runCameraInFixedUpdate;
@@ -277,7 +277,7 @@ public class IRDSCarCamera : MonoBehaviour
 			loadedSettings = FindObjectOfType(typeof(IRDSLevelLoadVariables)) as IRDSLevelLoadVariables;
 		}
 
-		target1 = target;
+		raceTarget = target;
 
 		if (loadedSettings)
 		{
@@ -286,41 +286,41 @@ public class IRDSCarCamera : MonoBehaviour
 
 		IRDSCarControllInput[] findObjects = FindObjectsOfType(typeof(IRDSCarControllInput)) as IRDSCarControllInput[];
 
-		foreach (IRDSCarControllInput victim in findObjects)
+		foreach (IRDSCarControllInput car in findObjects)
 		{
-			IRDSCarControllerAI aiController = victim.GetComponent<IRDSCarControllerAI>();
-			if ((victim.GetDrivetrain() && aiController != null && potentialTarget.Contains(victim) == false) || (aiController != null && aiController.isExternalCarPhysics == true))
+			IRDSCarControllerAI aiController = car.GetComponent<IRDSCarControllerAI>();
+			if ((car.GetDrivetrain() && aiController != null && potentialTarget.Contains(car) == false) || (aiController != null && aiController.isExternalCarPhysics == true))
 			{
-				potentialTarget.Add(victim);
+				potentialTarget.Add(car);
 			}
 		}
 		int i = 0;
-		if (!target1)
+		if (!raceTarget)
 		{
-			foreach (IRDSCarControllInput victim in potentialTarget)
+			foreach (IRDSCarControllInput car in potentialTarget)
 			{
-				IRDSCarControllerAI aiController = victim.GetComponent<IRDSCarControllerAI>();
-				if (victim.GetComponent<IRDSCarControllInput>().carPilot || (aiController != null && aiController.IsPlayer == true))
+				IRDSCarControllerAI aiController = car.GetComponent<IRDSCarControllerAI>();
+				if (car.GetComponent<IRDSCarControllInput>().carPilot || (aiController != null && aiController.IsPlayer == true))
 				{
-					target1 = victim.transform;
+					raceTarget = car.transform;
 					targetIndex = i;
 				}
 				i++;
 			}
-			if (!target1 && potentialTarget.Count > 0) { target1 = potentialTarget[0].transform; }
+			if (!raceTarget && potentialTarget.Count > 0) { raceTarget = potentialTarget[0].transform; }
 		}
 
 		if (potentialTarget.Count > 0)
 		{
-			int j2 = 0;
+			int carIndex = 0;
 			depthObject = new Transform[potentialTarget.Count];
 			foreach (IRDSCarControllInput carController in potentialTarget)
 			{
 				if (carController.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>())
 				{
-					depthObject[j2] = carController.GetComponentInChildren<IRDSObjectDepthPointFinder>().transform;
+					depthObject[carIndex] = carController.GetComponentInChildren<IRDSObjectDepthPointFinder>().transform;
 				}
-				j2++;
+				carIndex++;
 			}
 		}
 
@@ -383,8 +383,8 @@ public class IRDSCarCamera : MonoBehaviour
 				if (potentialTarget.Count > 0)
 				{
 					IRDSStatistics.startTime1 = Time.time;
-					if (target1 == false) { target1 = potentialTarget[0].transform; }
-					target = target1;
+					if (raceTarget == false) { raceTarget = potentialTarget[0].transform; }
+					target = raceTarget;
 					targetRigidbody = target.root.GetComponent<Rigidbody>();
 					IRDSStatistics.instance.CurrentCar = target.GetComponent<IRDSCarControllerAI>();
 					justOnce = true;
@@ -472,9 +472,9 @@ public class IRDSCarCamera : MonoBehaviour
 							}
 						}
 
-                        bool distanceSidesB = (distanceSides.sqrMagnitude != 0f);
+                        bool useDistanceSides = (distanceSides.sqrMagnitude != 0f);
 
-						if (distance != 0f || (distanceSidesB))
+						if (distance != 0f || (useDistanceSides))
 						{
 							if (!overrideFieldOfView)
 							{
@@ -507,14 +507,14 @@ public class IRDSCarCamera : MonoBehaviour
 							}
 							float currentRotationAngle = transform.eulerAngles.y;
 
-							if (!overrideRotation && (distanceSidesB == false))
+							if (!overrideRotation && (useDistanceSides == false))
 							{
 								currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 							}
 							// Convert the angle into a rotation
 							var currentRotation = Quaternion.Euler(0, externalRotation.y + currentRotationAngle, 0);
 
-							if (!overridePosition && (distanceSidesB == false))
+							if (!overridePosition && (useDistanceSides == false))
 							{
 								float wantedHeight = target.position.y + height;
 								float currentHeight = transform.position.y;
@@ -526,7 +526,7 @@ public class IRDSCarCamera : MonoBehaviour
 								transform.position = currentPosition;
 							}
 
-							if (distanceSidesB)
+							if (useDistanceSides)
 							{
 								float wantedHeight = target.position.y + distanceSides.y;
 								float currentHeight = transform.position.y;
@@ -581,8 +581,8 @@ public class IRDSCarCamera : MonoBehaviour
                                 Vector3 offsetTargetPosition = target.transform.position - new Vector3(0f, -height, 0f);
 								if (Physics.Linecast(offsetTargetPosition, transform.position, out hitInfo) == true && hitInfo.transform != null && hitInfo.transform.root != target.root)
 								{
-									count += Time.deltaTime;
-									if (count > 0.01f)
+									blockedTime += Time.deltaTime;
+									if (blockedTime > 0.01f)
 									{
                                         float hitDistance = Vector3.Distance(offsetTargetPosition, hitInfo.point) - .28f;
                                         transform.position = target.position - (currentRotation * Vector3.forward * hitDistance + new Vector3(0f, -height, 0f));
@@ -591,7 +591,7 @@ public class IRDSCarCamera : MonoBehaviour
 								else
 								{
 
-									count = 0f;
+									blockedTime = 0f;
 								}
 							}
 						}
@@ -955,21 +955,21 @@ public class IRDSCarCamera : MonoBehaviour
 	{
 		int i = 0;
 		int j = 0;
-		int m = 0;
+		int maxViews = 0;
 		foreach (IRDSCarControllInput carController in potentialTarget)
 		{
 			j = 0;
 			foreach (IRDSCameraPosition cameraP in carController.transform.GetComponentsInChildren<IRDSCameraPosition>())
 			{
 				j++;
-				if (j > m)
+				if (j > maxViews)
 				{
-					m = j;
+					maxViews = j;
 				}
 			}
 			i++;
 		}
-		cameraViewsTransform = new IRDSCameraPosition[potentialTarget.Count, m];
+		cameraViewsTransform = new IRDSCameraPosition[potentialTarget.Count, maxViews];
 		i = 0;
 		j = 0;
 		foreach (IRDSCarControllInput carController in potentialTarget)
