@@ -241,19 +241,19 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void resetHUD()
 	{
-		proportionalSize = (float)Screen.width / 1500f;
-		rpmBarDialscreenWidth = (float)Screen.width - dialRpmWidth * proportionalSize;
-		rpmBarDialscreenHeight = (float)Screen.height - dialRpmHeight * proportionalSize;
-		rpmGaugeDialscreenWidth = (float)Screen.width - dialAcceloWidth * proportionalSize;
-		rpmGaugeDialscreenHeight = (float)Screen.height - dialAcceloHeight * proportionalSize;
-		turboGaugeDialscreenWidth = (float)Screen.width - dialTurboWidth * proportionalSize;
-		turboGaugeDialscreenHeight = (float)Screen.height - dialTurboHeight * proportionalSize;
-		speedGaugeDialscreenWidth = (float)Screen.width - dialSpeedoWidth * proportionalSize;
-		speedGaugeDialscreenHeight = (float)Screen.height - dialSpeedoHeight * proportionalSize;
-		fuelBarDialscreenWidth = (float)Screen.width - dialFuelWidth * proportionalSize;
-		fuelBarDialscreenHeight = (float)Screen.height - dialFuelHeight * proportionalSize;
-		fuelGaugeDialscreenWidth = (float)Screen.width - dialFuelGaugeWidth * proportionalSize;
-		fuelGaugeDialscreenHeight = (float)Screen.height - dialFuelGaugeHeight * proportionalSize;
+		proportionalSize = Screen.width / 1500f;
+		rpmBarDialscreenWidth = Screen.width - dialRpmWidth * proportionalSize;
+		rpmBarDialscreenHeight = Screen.height - dialRpmHeight * proportionalSize;
+		rpmGaugeDialscreenWidth = Screen.width - dialAcceloWidth * proportionalSize;
+		rpmGaugeDialscreenHeight = Screen.height - dialAcceloHeight * proportionalSize;
+		turboGaugeDialscreenWidth = Screen.width - dialTurboWidth * proportionalSize;
+		turboGaugeDialscreenHeight = Screen.height - dialTurboHeight * proportionalSize;
+		speedGaugeDialscreenWidth = Screen.width - dialSpeedoWidth * proportionalSize;
+		speedGaugeDialscreenHeight = Screen.height - dialSpeedoHeight * proportionalSize;
+		fuelBarDialscreenWidth = Screen.width - dialFuelWidth * proportionalSize;
+		fuelBarDialscreenHeight = Screen.height - dialFuelHeight * proportionalSize;
+		fuelGaugeDialscreenWidth = Screen.width - dialFuelGaugeWidth * proportionalSize;
+		fuelGaugeDialscreenHeight = Screen.height - dialFuelGaugeHeight * proportionalSize;
 		gearScreenWidth = Screen.width;
 		gearScreenHeight = Screen.height;
 		digitalSpeedScreenWidth = Screen.width;
@@ -274,7 +274,7 @@ public class IRDSCarGUI : MonoBehaviour
 	{
 		if (Time.timeScale != 0f)
 		{
-			proportionalSize = (float)Screen.width / 1500f;
+			proportionalSize = Screen.width / 1500f;
 			if (IRDSStatistics.instance.CurrentCar != null && !IRDSStatistics.instance.CurrentCar.isExternalCarPhysics)
 			{
 				if (!GUIactivated)
@@ -286,7 +286,7 @@ public class IRDSCarGUI : MonoBehaviour
 				if (!carInstance || carInstance.GetInstanceID() != CurrentCar.GetInstanceID())
 				{
 					IRDSPerCarGUI component = CurrentCar.GetComponent<IRDSPerCarGUI>();
-					if ((bool)component)
+					if (component)
 					{
 						if (!component.useGlobalCarHUD)
 						{
@@ -358,7 +358,7 @@ public class IRDSCarGUI : MonoBehaviour
 				if (!targetInstance || targetInstance.GetInstanceID() != target.GetInstanceID())
 				{
 					IRDSPerCarGUI component2 = target.GetComponent<IRDSPerCarGUI>();
-					if ((bool)component2)
+					if (component2)
 					{
 						if (!component2.useGlobalCarHUD)
 						{
@@ -456,7 +456,7 @@ public class IRDSCarGUI : MonoBehaviour
 		Gear.text = "N";
 		Gear.transform.position = new Vector3(0f, 0f, Gear.transform.position.z);
 		Gear.transform.localScale = Vector3.zero;
-		Gear.fontSize = Mathf.FloorToInt((float)GearfontSize * proportionalSize);
+		Gear.fontSize = Mathf.FloorToInt(GearfontSize * proportionalSize);
 		if (Application.isPlaying)
 		{
 			Gear.material.color = gearColor;
@@ -469,7 +469,7 @@ public class IRDSCarGUI : MonoBehaviour
 		int num = Mathf.RoundToInt(speed);
 		if (digitalOdometerType == DigitalOdometerType.MPH)
 		{
-			num = Mathf.RoundToInt((float)num / 1.6f);
+			num = Mathf.RoundToInt(num / 1.6f);
 		}
 		speedOBJ.text = num.ToString();
 	}
@@ -483,7 +483,7 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		speedOBJ.transform.position = new Vector3(0f, 0f, speedOBJ.transform.position.z);
 		speedOBJ.transform.localScale = Vector3.zero;
-		speedOBJ.fontSize = Mathf.FloorToInt((float)speedfontSize * proportionalSize);
+		speedOBJ.fontSize = Mathf.FloorToInt(speedfontSize * proportionalSize);
 		speedOBJ.anchor = TextAnchor.MiddleRight;
 		if (Application.isPlaying)
 		{
@@ -498,7 +498,7 @@ public class IRDSCarGUI : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)CurrentCar || target != null)
+		if (CurrentCar || target != null)
 		{
 			if (CurrentCarDrivetrain != null && CurrentCarDrivetrain.PSI != 0f && CurrentCarDrivetrain.PSI > 0f && turboGui)
 			{
@@ -634,7 +634,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	public void CreateTiresGui()
 	{
-		if ((bool)tireTexture)
+		if (tireTexture)
 		{
 			tireColor = new Color[4];
 			for (int i = 0; i < 4; i++)
@@ -654,15 +654,15 @@ public class IRDSCarGUI : MonoBehaviour
 			}
 			if (Tire != null && Tire.Length > 0 && Tire[0].texture != null)
 			{
-				tireScreenWidth = (float)Screen.width - (float)Tire[0].texture.width * (tireSize * proportionalSize);
-				tireScreenHeight = (float)Screen.height - (float)Tire[0].texture.height * (tireSize * proportionalSize);
+				tireScreenWidth = Screen.width - Tire[0].texture.width * (tireSize * proportionalSize);
+				tireScreenHeight = Screen.height - Tire[0].texture.height * (tireSize * proportionalSize);
 			}
 			if (Tire.Length >= 4)
 			{
-				Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+				Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
 			}
 		}
 		else if (Tire.Length >= 4)
@@ -745,10 +745,10 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		if (Tire.Length >= 4)
 		{
-			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
 		}
 	}
 
@@ -767,10 +767,10 @@ public class IRDSCarGUI : MonoBehaviour
 		fuelBarDialscreenHeight = sceneScreen.y - dialFuelHeight * proportionalSize;
 		fuelGaugeDialscreenWidth = sceneScreen.x - dialFuelGaugeWidth * proportionalSize;
 		fuelGaugeDialscreenHeight = sceneScreen.y - dialFuelGaugeHeight * proportionalSize;
-		if ((bool)Tire[0].texture)
+		if (Tire[0].texture)
 		{
-			tireScreenWidth = sceneScreen.x - (float)Tire[0].texture.width * tireSize * proportionalSize;
-			tireScreenHeight = sceneScreen.y - (float)Tire[0].texture.height * tireSize * proportionalSize;
+			tireScreenWidth = sceneScreen.x - Tire[0].texture.width * tireSize * proportionalSize;
+			tireScreenHeight = sceneScreen.y - Tire[0].texture.height * tireSize * proportionalSize;
 		}
 		gearScreenWidth = sceneScreen.x;
 		gearScreenHeight = sceneScreen.y;
@@ -1003,7 +1003,7 @@ public class IRDSCarGUI : MonoBehaviour
 		GearfontSize = carHud.GearfontSize;
 		gearColor = carHud.gearColor;
 		Gear.font = carHud.gearFont;
-		if ((bool)carHud.gearFont)
+		if (carHud.gearFont)
 		{
 			Gear.material = carHud.gearFont.material;
 		}
@@ -1017,7 +1017,7 @@ public class IRDSCarGUI : MonoBehaviour
 		speedfontSize = carHud.speedfontSize;
 		speedColor = carHud.speedColor;
 		speedOBJ.font = carHud.speedFont;
-		if ((bool)carHud.speedFont)
+		if (carHud.speedFont)
 		{
 			speedOBJ.material = carHud.speedFont.material;
 		}
