@@ -816,18 +816,16 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		if (tireGui)
 		{
-			GUITexture[] tire = Tire;
-			foreach (GUITexture gUITexture in tire)
+			foreach (GUITexture tire in Tire)
 			{
-				gUITexture.enabled = true;
+				tire.enabled = true;
 			}
 		}
 		else
 		{
-			GUITexture[] tire2 = Tire;
-			foreach (GUITexture gUITexture2 in tire2)
+			foreach (GUITexture tire in Tire)
 			{
-				gUITexture2.enabled = false;
+				tire.enabled = false;
 			}
 		}
 		if (analogBarFuel)
@@ -873,10 +871,9 @@ public class IRDSCarGUI : MonoBehaviour
 		tachoBar.enabled = false;
 		tachoBarBK.enabled = false;
 		tachoGauge.enabled = false;
-		GUITexture[] tire = Tire;
-		foreach (GUITexture gUITexture in tire)
+		foreach (GUITexture tire in Tire)
 		{
-			gUITexture.enabled = false;
+			tire.enabled = false;
 		}
 		fuelBar.enabled = false;
 		fuelBarBK.enabled = false;
