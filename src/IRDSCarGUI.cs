@@ -285,12 +285,12 @@ public class IRDSCarGUI : MonoBehaviour
 				CurrentCar = IRDSStatistics.instance.CurrentCar;
 				if (!carInstance || carInstance.GetInstanceID() != CurrentCar.GetInstanceID())
 				{
-					IRDSPerCarGUI component = CurrentCar.GetComponent<IRDSPerCarGUI>();
-					if (component)
+					IRDSPerCarGUI perCarGUI = CurrentCar.GetComponent<IRDSPerCarGUI>();
+					if (perCarGUI)
 					{
-						if (!component.useGlobalCarHUD)
+						if (!perCarGUI.useGlobalCarHUD)
 						{
-							SetCarHUDSettings(component.carHud);
+							SetCarHUDSettings(perCarGUI.carHud);
 						}
 						else
 						{
@@ -357,12 +357,12 @@ public class IRDSCarGUI : MonoBehaviour
 				}
 				if (!targetInstance || targetInstance.GetInstanceID() != target.GetInstanceID())
 				{
-					IRDSPerCarGUI component2 = target.GetComponent<IRDSPerCarGUI>();
-					if (component2)
+					IRDSPerCarGUI perCarGUI = target.GetComponent<IRDSPerCarGUI>();
+					if (perCarGUI)
 					{
-						if (!component2.useGlobalCarHUD)
+						if (!perCarGUI.useGlobalCarHUD)
 						{
-							SetCarHUDSettings(component2.carHud);
+							SetCarHUDSettings(perCarGUI.carHud);
 						}
 						else
 						{
@@ -425,7 +425,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getGears()
 	{
-		int num = CurrentCarDrivetrain.gear - 1;
+		int shownGear = CurrentCarDrivetrain.gear - 1;
 		if (CurrentCarDrivetrain.gear == 0)
 		{
 			if (Gear.text[0] != 'R')
@@ -440,9 +440,9 @@ public class IRDSCarGUI : MonoBehaviour
 				Gear.text = "N";
 			}
 		}
-		else if (num > 0 && (Gear.text[0] == 'N' || Gear.text[0] == 'R' || Convert.ToInt32(Gear.text) != num))
+		else if (shownGear > 0 && (Gear.text[0] == 'N' || Gear.text[0] == 'R' || Convert.ToInt32(Gear.text) != shownGear))
 		{
-			Gear.text = num.ToString();
+			Gear.text = shownGear.ToString();
 		}
 	}
 
@@ -466,12 +466,12 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getSpeed()
 	{
-		int num = Mathf.RoundToInt(speed);
+		int shownSpeed = Mathf.RoundToInt(speed);
 		if (digitalOdometerType == DigitalOdometerType.MPH)
 		{
-			num = Mathf.RoundToInt(num / 1.6f);
+			shownSpeed = Mathf.RoundToInt(shownSpeed / 1.6f);
 		}
-		speedOBJ.text = num.ToString();
+		speedOBJ.text = shownSpeed.ToString();
 	}
 
 	public void createSpeedGUI()
@@ -502,36 +502,36 @@ public class IRDSCarGUI : MonoBehaviour
 		{
 			if (CurrentCarDrivetrain != null && CurrentCarDrivetrain.PSI != 0f && CurrentCarDrivetrain.PSI > 0f && turboGui)
 			{
-				Vector2 dialpos = new Vector2(dialTurboPos.x, dialTurboPos.y * ((!stickTogether[5]) ? 1f : (proportionalSize * 1000f / turboGaugeDialscreenHeight)));
-				gaugeDisplay(needleTurboTex, dialpos, turboGaugeDialscreenWidth, turboGaugeDialscreenHeight, dialTurboWidth, dialTurboHeight, CurrentCarDrivetrain.turboAirPresure, CurrentCarDrivetrain.PSI, topTurboAngle, stopTurboAngle, needleTurboWidth, needleTurboHeight, needleCenterTurbo);
+				Vector2 turboDialPos = new Vector2(dialTurboPos.x, dialTurboPos.y * ((!stickTogether[5]) ? 1f : (proportionalSize * 1000f / turboGaugeDialscreenHeight)));
+				gaugeDisplay(needleTurboTex, turboDialPos, turboGaugeDialscreenWidth, turboGaugeDialscreenHeight, dialTurboWidth, dialTurboHeight, CurrentCarDrivetrain.turboAirPresure, CurrentCarDrivetrain.PSI, topTurboAngle, stopTurboAngle, needleTurboWidth, needleTurboHeight, needleCenterTurbo);
 			}
 			if (analogSpeed)
 			{
-				Vector2 dialpos2 = new Vector2(dialSpeedoPos.x, dialSpeedoPos.y * ((!stickTogether[2]) ? 1f : (proportionalSize * 1000f / speedGaugeDialscreenHeight)));
-				gaugeDisplay(needleSpeedoTex, dialpos2, speedGaugeDialscreenWidth, speedGaugeDialscreenHeight, dialSpeedoWidth, dialSpeedoHeight, speed, topSpeed, topSpeedoAngle, stopSpeedoAngle, needleSpeedoWidth, needleSpeedoHeight, needleCenterSpeedo);
+				Vector2 speedoDialPos = new Vector2(dialSpeedoPos.x, dialSpeedoPos.y * ((!stickTogether[2]) ? 1f : (proportionalSize * 1000f / speedGaugeDialscreenHeight)));
+				gaugeDisplay(needleSpeedoTex, speedoDialPos, speedGaugeDialscreenWidth, speedGaugeDialscreenHeight, dialSpeedoWidth, dialSpeedoHeight, speed, topSpeed, topSpeedoAngle, stopSpeedoAngle, needleSpeedoWidth, needleSpeedoHeight, needleCenterSpeedo);
 			}
 			if (analogTachoGauge)
 			{
-				Vector2 dialpos3 = new Vector2(dialAcceloPos.x, dialAcceloPos.y * ((!stickTogether[4]) ? 1f : (proportionalSize * 1000f / rpmGaugeDialscreenHeight)));
-				gaugeDisplay(needleAcceloTex, dialpos3, rpmGaugeDialscreenWidth, rpmGaugeDialscreenHeight, dialAcceloWidth, dialAcceloHeight, rpms, topRpm, topAcceloAngle, stopAcceloAngle, needleAcceloWidth, needleAcceloHeight, needleCenterAccelo);
+				Vector2 tachoDialPos = new Vector2(dialAcceloPos.x, dialAcceloPos.y * ((!stickTogether[4]) ? 1f : (proportionalSize * 1000f / rpmGaugeDialscreenHeight)));
+				gaugeDisplay(needleAcceloTex, tachoDialPos, rpmGaugeDialscreenWidth, rpmGaugeDialscreenHeight, dialAcceloWidth, dialAcceloHeight, rpms, topRpm, topAcceloAngle, stopAcceloAngle, needleAcceloWidth, needleAcceloHeight, needleCenterAccelo);
 			}
 			if (analogFuelGauge && topFuel != 0f)
 			{
-				Vector2 dialpos4 = new Vector2(dialFuelGaugePos.x, dialFuelGaugePos.y * ((!stickTogether[7]) ? 1f : (proportionalSize * 1000f / fuelGaugeDialscreenHeight)));
-				gaugeDisplay(needleFuelGaugeTex, dialpos4, fuelGaugeDialscreenWidth, fuelGaugeDialscreenHeight, dialFuelGaugeWidth, dialFuelGaugeHeight, fuel, topFuel, topFuelGaugeAngle, stopFuelGaugeAngle, needleFuelGaugeWidth, needleFuelGaugeHeight, needleCenterFuelGauge);
+				Vector2 fuelGaugeDialPos = new Vector2(dialFuelGaugePos.x, dialFuelGaugePos.y * ((!stickTogether[7]) ? 1f : (proportionalSize * 1000f / fuelGaugeDialscreenHeight)));
+				gaugeDisplay(needleFuelGaugeTex, fuelGaugeDialPos, fuelGaugeDialscreenWidth, fuelGaugeDialscreenHeight, dialFuelGaugeWidth, dialFuelGaugeHeight, fuel, topFuel, topFuelGaugeAngle, stopFuelGaugeAngle, needleFuelGaugeWidth, needleFuelGaugeHeight, needleCenterFuelGauge);
 			}
 		}
 	}
 
 	private void gaugeDisplay(Texture2D needleTex, Vector2 dialpos, float dialscreenwidth, float dialscreenheight, float dialWidth, float dialheight, float mainCurrent, float mainTotal, float topAngle, float stopangle, float needleWidth, float needleHeight, Vector2 needleCenter)
 	{
-		Vector2 vector = new Vector2(dialpos.x * dialscreenwidth + dialWidth * proportionalSize / 2f, (1f - dialpos.y) * dialscreenheight + dialheight * proportionalSize / 2f);
-		Matrix4x4 matrix = GUI.matrix;
-		float num = mainCurrent / mainTotal;
-		float a = Mathf.Lerp(stopangle, topAngle, num);
-		GUIUtility.RotateAroundPivot(a, vector);
-		GUI.DrawTexture(new Rect(vector.x - needleWidth * proportionalSize / needleCenter.x, vector.y - needleHeight * proportionalSize / needleCenter.y, needleWidth * proportionalSize, needleHeight * proportionalSize), needleTex);
-		GUI.matrix = matrix;
+		Vector2 pivot = new Vector2(dialpos.x * dialscreenwidth + dialWidth * proportionalSize / 2f, (1f - dialpos.y) * dialscreenheight + dialheight * proportionalSize / 2f);
+		Matrix4x4 savedMatrix = GUI.matrix;
+		float fraction = mainCurrent / mainTotal;
+		float angle = Mathf.Lerp(stopangle, topAngle, fraction);
+		GUIUtility.RotateAroundPivot(angle, pivot);
+		GUI.DrawTexture(new Rect(pivot.x - needleWidth * proportionalSize / needleCenter.x, pivot.y - needleHeight * proportionalSize / needleCenter.y, needleWidth * proportionalSize, needleHeight * proportionalSize), needleTex);
+		GUI.matrix = savedMatrix;
 	}
 
 	public void createAccelGui()
