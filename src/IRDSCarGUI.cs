@@ -236,7 +236,7 @@ public class IRDSCarGUI : MonoBehaviour
 			stickTogether = new bool[9];
 		}
 		resetHUD();
-		SaveOrignialSettings();
+		SaveOriginalSettings();
 	}
 
 	private void resetHUD()
@@ -882,7 +882,7 @@ public class IRDSCarGUI : MonoBehaviour
 		turboGauge.enabled = false;
 	}
 
-	private void SaveOrignialSettings()
+	private void SaveOriginalSettings()
 	{
 		originalHUDSettings.gearOffSetX = gearOffSetX;
 		originalHUDSettings.gearOffSetY = gearOffSetY;
