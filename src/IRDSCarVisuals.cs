@@ -440,7 +440,7 @@ public class IRDSCarVisuals : MonoBehaviour
 					w.isLeft && w.isFront? frontTiresSkidmarkOffset * -1 * transform.lossyScale.x : w.isLeft && !w.isFront ? rearTiresSkidmarkOffset * -1 * transform.lossyScale.x: rearTiresSkidmarkOffset * transform.lossyScale.x;
 				if(skid.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !skid.trackPhysicMaterial.newParticlesEmitters[0].useLegacy) 
 				{
-					tireSmoke[bindex] = (ParticleSystem)Instantiate(skid.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire);
+					tireSmoke[bindex] = Instantiate(skid.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire);
 					tireSmoke[bindex].transform.parent = w.model.transform.parent;
 					float width =  w.isFront? frontTiresSkidmarksWidth * transform.lossyScale.x : rearTiresSkidmarksWidth * transform.lossyScale.x;
 					if(w.isLeft) 
@@ -711,22 +711,22 @@ public class IRDSCarVisuals : MonoBehaviour
 								carController.grassSound = true;
 								if(useLegacyParticle[1]) 
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
 								}
 								break;
 							case -3: // Sand particles
 								carController.gravelSound = true;
 								if(useLegacyParticle[2]) 
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
 								}
 
 								break;
@@ -734,20 +734,20 @@ public class IRDSCarVisuals : MonoBehaviour
 								carController.grassSound = true;
 								if(useLegacyParticle[1]) 
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
 								}
 								carController.gravelSound = true;
 								if(useLegacyParticle[2]) 
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
 								}
 								break;
 							case -5: // User particle system not matter the physics maretial
@@ -759,11 +759,11 @@ public class IRDSCarVisuals : MonoBehaviour
 										carController.grassSound = true;
 										if(useLegacyParticle[1]) 
 										{
-											lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
+											lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],false);
 										}
 										else
 										{
-											lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
+											lastGrass[i] = skid.addGrass(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastGrass[i],lastEmitTimeOthers[i],true);
 										}
 									}
 									if(skid.defaulNoPhysicMaterial.useSandParticles) 
@@ -771,11 +771,11 @@ public class IRDSCarVisuals : MonoBehaviour
 										carController.gravelSound = true;
 										if(useLegacyParticle[2]) 
 										{
-											lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
+											lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],false);
 										}
 										else
 										{
-											lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
+											lastPowder[i] = skid.addPowder(othersPos,normal,others,wheels[i].wheelVelo, wheels[i].GetIRDSWheelTransform(),lastPowder[i],lastEmitTimeOthers[i],true);
 										}
 									}
 								}
@@ -974,11 +974,11 @@ public class IRDSCarVisuals : MonoBehaviour
 								carController.grassSound = true;
 								if(useLegacyParticle[1]) 
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
 								}
 							}
 							else if(simplePhysics.contactMaterial == skid.sandPhysicMaterial.physicsMaterials)
@@ -986,11 +986,11 @@ public class IRDSCarVisuals : MonoBehaviour
 								carController.gravelSound = true;
 								if(useLegacyParticle[2]) 
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
 								}
 							}
 							else if(simplePhysics.contactMaterial == skid.grassSandPhysicMaterial.physicsMaterials) // Grass and Sand
@@ -998,20 +998,20 @@ public class IRDSCarVisuals : MonoBehaviour
 								carController.grassSound = true;
 								if(useLegacyParticle[1]) 
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
+									lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
 								}
 								carController.gravelSound = true;
 								if(useLegacyParticle[2]) 
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
 								}
 								else
 								{
-									lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
+									lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
 								}
 							}
 							else if(contactMaterial == null) 
@@ -1024,11 +1024,11 @@ public class IRDSCarVisuals : MonoBehaviour
 										carController.grassSound = true;
 										if(useLegacyParticle[1]) 
 										{
-											lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
+											lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],false);
 										}
 										else
 										{
-											lastGrass[i] = (Vector3)skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
+											lastGrass[i] = skid.addGrass(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastGrass[i],lastEmitTimeOthers[i],true);
 										}
 									}
 									if(skid.defaulNoPhysicMaterial.useSandParticles) 
@@ -1036,11 +1036,11 @@ public class IRDSCarVisuals : MonoBehaviour
 										carController.gravelSound = true;
 										if(useLegacyParticle[2]) 
 										{
-											lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
+											lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],false);
 										}
 										else
 										{
-											lastPowder[i] = (Vector3)skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
+											lastPowder[i] = skid.addPowder(othersPos,normal,others,simplePhysics.body.velocity, wheelTransform,lastPowder[i],lastEmitTimeOthers[i],true);
 										}
 									}
 								}
