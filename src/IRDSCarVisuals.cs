@@ -48,9 +48,9 @@ public class IRDSCarVisuals : MonoBehaviour
 	/// </summary>
 	public float skidEffectsThreshold = 0.5f;
 	/// <summary>
-	/// The particle system.
+	/// The exhaust's particle systems: [0] the backfire's, [1] the nitro's when it has its own.
 	/// </summary>
-	private List<ParticleSystem[]> particleSystem1;
+	private List<ParticleSystem[]> exhaustParticles;
 	/// <summary>
 	/// The use back fire light.
 	/// </summary>
@@ -309,17 +309,17 @@ public class IRDSCarVisuals : MonoBehaviour
 			propertyName ="_Intensity";
 		}
 		IRDSBackFireFinder[] backfires = transform.GetComponentsInChildren<IRDSBackFireFinder>();
-		particleSystem1 = new List<ParticleSystem[]>();
-		particleSystem1.Add(new ParticleSystem[backfires.Length]);
+		exhaustParticles = new List<ParticleSystem[]>();
+		exhaustParticles.Add(new ParticleSystem[backfires.Length]);
 		if(!useBackFireForNitro) 
 		{
-			particleSystem1.Add(new ParticleSystem[backfires.Length]);
+			exhaustParticles.Add(new ParticleSystem[backfires.Length]);
 		}
 		backFireLights = new Light[backfires.Length];
 		nitroLights = new Light[backfires.Length];
 		int bindex = 0;
 		// Initiate backfire particles values.
-		if(particleSystem1.Count != 0)
+		if(exhaustParticles.Count != 0)
 		{
 			foreach(IRDSBackFireFinder backfire in backfires) 
 			{
@@ -346,8 +346,8 @@ public class IRDSCarVisuals : MonoBehaviour
 					backFireLights[bindex].intensity = 0f;
 					backFireLights[bindex].enabled = false;
 				}
-				particleSystem1[0][bindex] = prefab.GetComponent<ParticleSystem>();
-				particleSystem1[0][bindex].transform.parent = transform;
+				exhaustParticles[0][bindex] = prefab.GetComponent<ParticleSystem>();
+				exhaustParticles[0][bindex].transform.parent = transform;
 				bindex++;
 			}
 			// Iniciate nitro particles values.
@@ -379,9 +379,9 @@ public class IRDSCarVisuals : MonoBehaviour
 						nitroLights[bindex].intensity = 0f;
 						nitroLights[bindex].enabled = false;
 					}
-					particleSystem1[1][bindex] = prefab.GetComponent<ParticleSystem>();
+					exhaustParticles[1][bindex] = prefab.GetComponent<ParticleSystem>();
 					
-					particleSystem1[1][bindex].transform.parent = transform;
+					exhaustParticles[1][bindex].transform.parent = transform;
 					bindex++;
 				}	
 			}
@@ -400,12 +400,12 @@ public class IRDSCarVisuals : MonoBehaviour
 		lastPosition = new List<List<Vector3[]>>();
 		if(skid != null) 
 		{
-			for(int np1 = 0; np1 < skid.physicsMaterials.Count; np1++) 
+			for(int surfaceIndex = 0; surfaceIndex < skid.physicsMaterials.Count; surfaceIndex++) 
 			{
 				lastPosition.Add(new List<Vector3[]>());
-				for(int np2 = 0; np2 < skid.physicsMaterials[np1].newParticlesEmitters.Count; np2++) 
+				for(int emitterIndex = 0; emitterIndex < skid.physicsMaterials[surfaceIndex].newParticlesEmitters.Count; emitterIndex++) 
 				{
-					lastPosition[np1].Add(new Vector3[carController.wheels.Length]);
+					lastPosition[surfaceIndex].Add(new Vector3[carController.wheels.Length]);
 				}
 			}
 		}
@@ -466,7 +466,7 @@ public class IRDSCarVisuals : MonoBehaviour
 	{
 		if(Time.timeScale != 0f) 
 		{
-			steeringIRDSWheelRotation();
+			steeringWheelRotation();
 			brakeLight(carController.GetBrakeInput());
 			if(useSimplePhysics) 
 			{
@@ -484,7 +484,7 @@ public class IRDSCarVisuals : MonoBehaviour
 	/// <summary>
 	/// Steering wheel rotation.
 	/// </summary>
-	void steeringIRDSWheelRotation() {
+	void steeringWheelRotation() {
 		// Spining the steering wheel to rotate front.
 		if(steeringIRDSWheel != null) 
 		{
@@ -1096,15 +1096,15 @@ public class IRDSCarVisuals : MonoBehaviour
 	/// <returns>The brake lights array.</returns>
 	private int[] getBrakeLights()
 	{
-		int[] _brakeLights;
+		int[] materialIndexes;
 		int itBrakeLight= 0;
 		int itBrakeLightsTransform = 0;
-		int itLights = 0;
-		_brakeLights = new int[brakeLightsTransform.Length];
+		int maxFlares = 0;
+		materialIndexes = new int[brakeLightsTransform.Length];
 		brakeLightRenderers = new Renderer[brakeLightsTransform.Length];
 		if(brakeLightsTransform.Length == 0) 
 		{
-			return _brakeLights;
+			return materialIndexes;
 		}
 		LensFlare[] flare;
 		LensFlare[,] activeBrakeLights;
@@ -1113,10 +1113,10 @@ public class IRDSCarVisuals : MonoBehaviour
 		{
 			if(brake != null) 
 			{
-				itLights = Mathf.Max(itLights, brake.GetComponentsInChildren<LensFlare>().Length);
+				maxFlares = Mathf.Max(maxFlares, brake.GetComponentsInChildren<LensFlare>().Length);
 			}
 		}
-		activeBrakeLights = new LensFlare[brakeLightsTransform.Length,itLights];
+		activeBrakeLights = new LensFlare[brakeLightsTransform.Length,maxFlares];
 		foreach(Transform brake in brakeLightsTransform) 
 		{
 			if(brake != null) 
@@ -1137,7 +1137,7 @@ public class IRDSCarVisuals : MonoBehaviour
 		int itArray = 0;
 		for(int i = 0; i < brakeLightsTransform.Length;i ++) 
 		{
-			for(int e = 0;e < itLights; e++) 
+			for(int e = 0;e < maxFlares; e++) 
 			{
 				if(activeBrakeLights[i,e] != null) 
 				{
@@ -1159,14 +1159,14 @@ public class IRDSCarVisuals : MonoBehaviour
 					{
 						if(brakeLightsTransform[i].GetComponent<Renderer>().materials[e] && brakeLightsTransform[i].GetComponent<Renderer>().materials[e].shader.name == "Car/LightsEmmissive") 
 						{
-							_brakeLights[itBrakeLight] = e;
+							materialIndexes[itBrakeLight] = e;
 						}
 					}
 				}
 				itBrakeLight ++;
 			}
 		}
-		return _brakeLights;
+		return materialIndexes;
 	}
 	#endregion
 	#region Back fire
@@ -1175,12 +1175,12 @@ public class IRDSCarVisuals : MonoBehaviour
 	/// </summary>
 	void BackFireVisual() 
 	{
-		if(particleSystem1.Count != 0 && carController.GetDrivetrain()) 
+		if(exhaustParticles.Count != 0 && carController.GetDrivetrain()) 
 		{
 			if(activateBackFireEffect &&  drivetrain.rpm > (drivetrain.maxRPM / 1.2f) && drivetrain.throttle < 0.25f || activateNitroEffect && drivetrain.nitroFuel > 0f && drivetrain.useNitro && useBackFireForNitro) 
 			{
 				float size = 0f;
-				if(particleSystem1[0].Length > 0) 
+				if(exhaustParticles[0].Length > 0) 
 				{
 					size = (drivetrain.currentPower == 0 ? drivetrain.originalPower * .002f : drivetrain.currentPower) / drivetrain.originalPower * .2f * 745.6999f;
 				}
@@ -1188,11 +1188,11 @@ public class IRDSCarVisuals : MonoBehaviour
 				// Emit random grater particles on particle system and control the lights.
 				if(Time.time - Random.Range(0.001f,1f) > lastBackFireTime) 
 				{
-					for(int i = 0; i< particleSystem1[0].Length;i ++) 
+					for(int i = 0; i< exhaustParticles[0].Length;i ++) 
 					{
-						particleSystem1[0][i].startSize = size * particleMultiplier;
-						particleSystem1[0][i].enableEmission = true;
-						particleSystem1[0][i].Play();
+						exhaustParticles[0][i].startSize = size * particleMultiplier;
+						exhaustParticles[0][i].enableEmission = true;
+						exhaustParticles[0][i].Play();
 					}
 					if(useBackFireLight) 
 					{
@@ -1222,9 +1222,9 @@ public class IRDSCarVisuals : MonoBehaviour
 			}
 			else
 			{
-				for(int i = 0; i < particleSystem1[0].Length; i++) 
+				for(int i = 0; i < exhaustParticles[0].Length; i++) 
 				{
-					particleSystem1[0][i].enableEmission = false;
+					exhaustParticles[0][i].enableEmission = false;
 				}
 				if(useBackFireLight) 
 				{
@@ -1242,11 +1242,11 @@ public class IRDSCarVisuals : MonoBehaviour
 				float lightInt = size * nitroLightMultiplier;
 				if(Time.time - Random.Range(0.001f,1f) > lastBackFireTime) 
 				{
-					for(int i = 0; i < particleSystem1[1].Length;i ++) 
+					for(int i = 0; i < exhaustParticles[1].Length;i ++) 
 					{
-						particleSystem1[1][i].startSize = size * nitroParticleMultiplier;
-						particleSystem1[1][i].enableEmission = true;
-						particleSystem1[1][i].Play();
+						exhaustParticles[1][i].startSize = size * nitroParticleMultiplier;
+						exhaustParticles[1][i].enableEmission = true;
+						exhaustParticles[1][i].Play();
 					}
 					if(useNitroLight) 
 					{
@@ -1275,9 +1275,9 @@ public class IRDSCarVisuals : MonoBehaviour
 			}
 			else if(!useBackFireForNitro)
 			{
-				for(int i = 0; i < particleSystem1[1].Length; i++) 
+				for(int i = 0; i < exhaustParticles[1].Length; i++) 
 				{
-					particleSystem1[1][i].enableEmission = false;
+					exhaustParticles[1][i].enableEmission = false;
 				}
 				if(useNitroLight) 
 				{
