@@ -6,6 +6,6 @@ public class MirrorFOV : UnityEngine.MonoBehaviour {
     public MirrorFOV() {
     }
     private void Update() {
-        base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = ((UnityEngine.Component)base.transform.parent).gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
+        base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = base.transform.parent.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
     }
 }
