@@ -4,8 +4,6 @@
 /// </summary>
 public class Backfires_new : UnityEngine.MonoBehaviour {
     public UnityEngine.GameObject[] backfires;
-    public Backfires_new() {
-    }
     private void Start() {
         foreach (UnityEngine.GameObject backfire in backfires) {
             backfire.SetActive(false);

@@ -19,8 +19,6 @@ public class IRDSCameraPosition : UnityEngine.MonoBehaviour {
     public int maxFieldOfView = 72;
     public float fieldOfViewChangeSpeedMultiplier = 1f;
     public UnityEngine.Vector3 distanceSides = UnityEngine.Vector3.zero;
-    public IRDSCameraPosition() {
-    }
     /// <summary>
     /// Passes straight through to the field, as do the other underscore properties.
     /// </summary>

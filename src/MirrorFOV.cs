@@ -3,8 +3,6 @@
 /// Camera component.
 /// </summary>
 public class MirrorFOV : UnityEngine.MonoBehaviour {
-    public MirrorFOV() {
-    }
     private void Update() {
         base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = base.transform.parent.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
     }
