@@ -259,13 +259,13 @@ public class UITrakerManager : CustomUnitySingleton<UITrakerManager>
     /// <param name="parentSize">The size of parent transform</param>
     /// <returns>float with roration angle in degree by calculate with method GetRotation</returns>
 	public static float GetPivotRotation(Vector2 direction, Vector2 parentSize) {
-		Vector2 tmp = new Vector2();
+		Vector2 point = new Vector2();
 		float aspectRatio = parentSize.y / parentSize.x;
-		// Taking the centre away from tmp leaves parentSize.y times direction, so the result is
+		// Taking the centre away from point leaves parentSize.y times direction, so the result is
 		// the direction's own angle; e.g. (-0.6, 0.8) gives about 126.9 degrees.
-		tmp.x = parentSize.x * (direction.x * aspectRatio + 0.5f);
-		tmp.y = parentSize.y * (direction.y + 0.5f);
-		return GetRotation(parentSize.x / 2f, parentSize.y / 2f, tmp.x, tmp.y);
+		point.x = parentSize.x * (direction.x * aspectRatio + 0.5f);
+		point.y = parentSize.y * (direction.y + 0.5f);
+		return GetRotation(parentSize.x / 2f, parentSize.y / 2f, point.x, point.y);
 	}
 	
 	/// <summary>
@@ -277,41 +277,41 @@ public class UITrakerManager : CustomUnitySingleton<UITrakerManager>
     /// <returns>Vector2 pivot on the edge of the parent space</returns>
     public static Vector2 GetPivot(Vector2 direction, Vector2 parentSize, Vector2 objectSize)
     {
-        Vector2 tmp = new Vector2();
+        Vector2 point = new Vector2();
         float aspectRatio = parentSize.y / parentSize.x;
-        tmp.x = parentSize.x * (direction.x * aspectRatio + 0.5f);
-        tmp.y = parentSize.y * (direction.y + 0.5f);
+        point.x = parentSize.x * (direction.x * aspectRatio + 0.5f);
+        point.y = parentSize.y * (direction.y + 0.5f);
 
-        float x = tmp.x - parentSize.x * 0.5f;
-        float y = tmp.y - parentSize.y * 0.5f;
+        float x = point.x - parentSize.x * 0.5f;
+        float y = point.y - parentSize.y * 0.5f;
         float tangens = y / x;
         Vector2 returnVector = Vector2.zero;
 
-        float direction_;
+        float scale;
         // A slope steeper than the height-to-width ratio leaves through the top or bottom edge;
         // otherwise the ray leaves through a side. The ray is scaled to that edge, less half the
         // object size. On 1600 x 900 with zero size, direction (0.6, 0.8) gives x 540 and y 720, a
         // slope of 1.33 above 0.5625, so the result is (337.5, 450); (1, 0) gives (800, 0).
         if (tangens > aspectRatio || tangens < -aspectRatio) {
-            direction_ = (parentSize.y / 2f - objectSize.y / 2f) / y;
+            scale = (parentSize.y / 2f - objectSize.y / 2f) / y;
             if (y < 0) {
                 returnVector.y = objectSize.y / 2f - parentSize.y / 2f;
                 // Dividing by a negative y makes the scale negative, so it is negated to keep x on
                 // the same side as the direction.
-                direction_ = direction_ * -1;
+                scale = scale * -1;
             } else {
                 returnVector.y = parentSize.y / 2f - objectSize.y / 2f;
             }
-            returnVector.x = x * direction_;
+            returnVector.x = x * scale;
         } else {
-            direction_ = (parentSize.x / 2f - objectSize.x / 2f) / x;
+            scale = (parentSize.x / 2f - objectSize.x / 2f) / x;
             if (x < 0) {
                 returnVector.x = objectSize.x / 2f - parentSize.x / 2f;
-                direction_ = direction_ * -1;
+                scale = scale * -1;
             } else {
                 returnVector.x = parentSize.x / 2f - objectSize.x / 2f;
             }
-            returnVector.y = y * direction_;
+            returnVector.y = y * scale;
         }
 
         return returnVector;
