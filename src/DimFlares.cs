@@ -8,7 +8,7 @@ public class DimFlares : MonoBehaviour {
 
     public float strength = 1.0f;
 	public bool compareCameraAngle = false;
-	float distance, idx;
+	float distance, distanceFactor;
 	LensFlare[] flares;
 	// Use this for initialization
 	void Start () {
@@ -18,22 +18,22 @@ public class DimFlares : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		distance = Mathf.Clamp(Vector3.Distance(Camera.main.transform.position,transform.position), 1, 300);
-		// The distance is clamped to 1..300, so idx ranges from 3.5*strength down to about
-		// 0.0117*strength; with strength 1 at distance 10, idx is 0.35.
-		idx = 7.0f * strength / (2.0f * distance);
-		float disc = 1;
+		// The distance is clamped to 1..300, so distanceFactor ranges from 3.5*strength down to about
+		// 0.0117*strength; with strength 1 at distance 10, distanceFactor is 0.35.
+		distanceFactor = 7.0f * strength / (2.0f * distance);
+		float angleFactor = 1;
 		if(compareCameraAngle){
 			// Angles of 120 degrees or less give 0, 150 degrees gives 0.5, and 180 degrees gives
 			// 1.
-			disc = (Vector3.Angle(transform.forward,Camera.main.transform.forward)-120)/60;
-			if(disc<0) disc = 0;
+			angleFactor = (Vector3.Angle(transform.forward,Camera.main.transform.forward)-120)/60;
+			if(angleFactor<0) angleFactor = 0;
 		}
 		else{
-			disc = 1;
+			angleFactor = 1;
 		}
 
 		for(int i=0;i<flares.Length;i++){
-			flares[i].brightness = strength*idx*disc;
+			flares[i].brightness = strength*distanceFactor*angleFactor;
 		}
 	}
 }
