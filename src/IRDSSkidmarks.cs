@@ -331,20 +331,20 @@ public class IRDSSkidmarks : MonoBehaviour
 		m.Clear();
 		int size = skidmarks.Length;
 		int first = Mathf.Max(numMarks - size, 0);
-		int ln = 0;
+		int quads = 0;
 		for(int i = first; i < numMarks; i++) 
 		{
 			if(skidmarks[i % size].lastIndex >= first) 
 			{
-				ln++;
+				quads++;
 			}
 		}
-		Vector3[] vertices = new Vector3[ln * 4];
-		Vector3[] normals = new Vector3[ln * 4];
-		Color[] colors = new Color[ln * 4];
-		Vector2[] uvs = new Vector2[ln * 4];
-		int[] triangles = new int[ln * 6];
-		ln = 0;
+		Vector3[] vertices = new Vector3[quads * 4];
+		Vector3[] normals = new Vector3[quads * 4];
+		Color[] colors = new Color[quads * 4];
+		Vector2[] uvs = new Vector2[quads * 4];
+		int[] triangles = new int[quads * 6];
+		quads = 0;
 		for(int i = first; i < numMarks; i++) 
 		{
 			MarkSection curr = skidmarks[i % size];
@@ -353,7 +353,7 @@ public class IRDSSkidmarks : MonoBehaviour
 				continue;
 			}
 			MarkSection last = skidmarks[curr.lastIndex % size];
-			int v = ln * 4;
+			int v = quads * 4;
 			vertices[v + 0] = transform.InverseTransformPoint(last.posl);
 			vertices[v + 1] = transform.InverseTransformPoint(last.posr);
 			vertices[v + 2] = transform.InverseTransformPoint(curr.posl);
@@ -371,14 +371,14 @@ public class IRDSSkidmarks : MonoBehaviour
 			uvs[v + 2] = new Vector2(0f, 1f);
 			uvs[v + 3] = new Vector2(1f, 1f);
 			// Clockwise seen from the normal's side: 0,2,1 and 2,3,1.
-			int t = ln * 6;
+			int t = quads * 6;
 			triangles[t + 0] = v + 0;
 			triangles[t + 1] = v + 2;
 			triangles[t + 2] = v + 1;
 			triangles[t + 3] = v + 2;
 			triangles[t + 4] = v + 3;
 			triangles[t + 5] = v + 1;
-			ln++;
+			quads++;
 		}
 		m.vertices = vertices;
 		m.normals = normals;
