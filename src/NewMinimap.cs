@@ -42,7 +42,7 @@ public class NewMinimap : CustomUnitySingleton<NewMinimap> {
             {
                 // Refreshed before any conversion, because TransformPosition and TransformRotation
                 // return zero while player is null.
-                player = CustomUnitySingleton<GameHud>.Instance.player.transform.transform;
+                player = CustomUnitySingleton<GameHud>.Instance.player.transform;
                 Vector2 pos = TransformPosition(player.position);
                 if (KeepInBounds)
                 {
