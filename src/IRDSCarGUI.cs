@@ -236,24 +236,24 @@ public class IRDSCarGUI : MonoBehaviour
 			stickTogether = new bool[9];
 		}
 		resetHUD();
-		SaveOrignialSettings();
+		SaveOriginalSettings();
 	}
 
 	private void resetHUD()
 	{
-		proportionalSize = (float)Screen.width / 1500f;
-		rpmBarDialscreenWidth = (float)Screen.width - dialRpmWidth * proportionalSize;
-		rpmBarDialscreenHeight = (float)Screen.height - dialRpmHeight * proportionalSize;
-		rpmGaugeDialscreenWidth = (float)Screen.width - dialAcceloWidth * proportionalSize;
-		rpmGaugeDialscreenHeight = (float)Screen.height - dialAcceloHeight * proportionalSize;
-		turboGaugeDialscreenWidth = (float)Screen.width - dialTurboWidth * proportionalSize;
-		turboGaugeDialscreenHeight = (float)Screen.height - dialTurboHeight * proportionalSize;
-		speedGaugeDialscreenWidth = (float)Screen.width - dialSpeedoWidth * proportionalSize;
-		speedGaugeDialscreenHeight = (float)Screen.height - dialSpeedoHeight * proportionalSize;
-		fuelBarDialscreenWidth = (float)Screen.width - dialFuelWidth * proportionalSize;
-		fuelBarDialscreenHeight = (float)Screen.height - dialFuelHeight * proportionalSize;
-		fuelGaugeDialscreenWidth = (float)Screen.width - dialFuelGaugeWidth * proportionalSize;
-		fuelGaugeDialscreenHeight = (float)Screen.height - dialFuelGaugeHeight * proportionalSize;
+		proportionalSize = Screen.width / 1500f;
+		rpmBarDialscreenWidth = Screen.width - dialRpmWidth * proportionalSize;
+		rpmBarDialscreenHeight = Screen.height - dialRpmHeight * proportionalSize;
+		rpmGaugeDialscreenWidth = Screen.width - dialAcceloWidth * proportionalSize;
+		rpmGaugeDialscreenHeight = Screen.height - dialAcceloHeight * proportionalSize;
+		turboGaugeDialscreenWidth = Screen.width - dialTurboWidth * proportionalSize;
+		turboGaugeDialscreenHeight = Screen.height - dialTurboHeight * proportionalSize;
+		speedGaugeDialscreenWidth = Screen.width - dialSpeedoWidth * proportionalSize;
+		speedGaugeDialscreenHeight = Screen.height - dialSpeedoHeight * proportionalSize;
+		fuelBarDialscreenWidth = Screen.width - dialFuelWidth * proportionalSize;
+		fuelBarDialscreenHeight = Screen.height - dialFuelHeight * proportionalSize;
+		fuelGaugeDialscreenWidth = Screen.width - dialFuelGaugeWidth * proportionalSize;
+		fuelGaugeDialscreenHeight = Screen.height - dialFuelGaugeHeight * proportionalSize;
 		gearScreenWidth = Screen.width;
 		gearScreenHeight = Screen.height;
 		digitalSpeedScreenWidth = Screen.width;
@@ -274,7 +274,7 @@ public class IRDSCarGUI : MonoBehaviour
 	{
 		if (Time.timeScale != 0f)
 		{
-			proportionalSize = (float)Screen.width / 1500f;
+			proportionalSize = Screen.width / 1500f;
 			if (IRDSStatistics.instance.CurrentCar != null && !IRDSStatistics.instance.CurrentCar.isExternalCarPhysics)
 			{
 				if (!GUIactivated)
@@ -285,12 +285,12 @@ public class IRDSCarGUI : MonoBehaviour
 				CurrentCar = IRDSStatistics.instance.CurrentCar;
 				if (!carInstance || carInstance.GetInstanceID() != CurrentCar.GetInstanceID())
 				{
-					IRDSPerCarGUI component = CurrentCar.GetComponent<IRDSPerCarGUI>();
-					if ((bool)component)
+					IRDSPerCarGUI perCarGUI = CurrentCar.GetComponent<IRDSPerCarGUI>();
+					if (perCarGUI)
 					{
-						if (!component.useGlobalCarHUD)
+						if (!perCarGUI.useGlobalCarHUD)
 						{
-							SetCarHUDSettings(component.carHud);
+							SetCarHUDSettings(perCarGUI.carHud);
 						}
 						else
 						{
@@ -357,12 +357,12 @@ public class IRDSCarGUI : MonoBehaviour
 				}
 				if (!targetInstance || targetInstance.GetInstanceID() != target.GetInstanceID())
 				{
-					IRDSPerCarGUI component2 = target.GetComponent<IRDSPerCarGUI>();
-					if ((bool)component2)
+					IRDSPerCarGUI perCarGUI = target.GetComponent<IRDSPerCarGUI>();
+					if (perCarGUI)
 					{
-						if (!component2.useGlobalCarHUD)
+						if (!perCarGUI.useGlobalCarHUD)
 						{
-							SetCarHUDSettings(component2.carHud);
+							SetCarHUDSettings(perCarGUI.carHud);
 						}
 						else
 						{
@@ -425,7 +425,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getGears()
 	{
-		int num = CurrentCarDrivetrain.gear - 1;
+		int shownGear = CurrentCarDrivetrain.gear - 1;
 		if (CurrentCarDrivetrain.gear == 0)
 		{
 			if (Gear.text[0] != 'R')
@@ -440,9 +440,9 @@ public class IRDSCarGUI : MonoBehaviour
 				Gear.text = "N";
 			}
 		}
-		else if (num > 0 && (Gear.text[0] == 'N' || Gear.text[0] == 'R' || Convert.ToInt32(Gear.text) != num))
+		else if (shownGear > 0 && (Gear.text[0] == 'N' || Gear.text[0] == 'R' || Convert.ToInt32(Gear.text) != shownGear))
 		{
-			Gear.text = num.ToString();
+			Gear.text = shownGear.ToString();
 		}
 	}
 
@@ -456,7 +456,7 @@ public class IRDSCarGUI : MonoBehaviour
 		Gear.text = "N";
 		Gear.transform.position = new Vector3(0f, 0f, Gear.transform.position.z);
 		Gear.transform.localScale = Vector3.zero;
-		Gear.fontSize = Mathf.FloorToInt((float)GearfontSize * proportionalSize);
+		Gear.fontSize = Mathf.FloorToInt(GearfontSize * proportionalSize);
 		if (Application.isPlaying)
 		{
 			Gear.material.color = gearColor;
@@ -466,12 +466,12 @@ public class IRDSCarGUI : MonoBehaviour
 
 	private void getSpeed()
 	{
-		int num = Mathf.RoundToInt(speed);
+		int shownSpeed = Mathf.RoundToInt(speed);
 		if (digitalOdometerType == DigitalOdometerType.MPH)
 		{
-			num = Mathf.RoundToInt((float)num / 1.6f);
+			shownSpeed = Mathf.RoundToInt(shownSpeed / 1.6f);
 		}
-		speedOBJ.text = num.ToString();
+		speedOBJ.text = shownSpeed.ToString();
 	}
 
 	public void createSpeedGUI()
@@ -483,7 +483,7 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		speedOBJ.transform.position = new Vector3(0f, 0f, speedOBJ.transform.position.z);
 		speedOBJ.transform.localScale = Vector3.zero;
-		speedOBJ.fontSize = Mathf.FloorToInt((float)speedfontSize * proportionalSize);
+		speedOBJ.fontSize = Mathf.FloorToInt(speedfontSize * proportionalSize);
 		speedOBJ.anchor = TextAnchor.MiddleRight;
 		if (Application.isPlaying)
 		{
@@ -498,40 +498,40 @@ public class IRDSCarGUI : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)CurrentCar || target != null)
+		if (CurrentCar || target != null)
 		{
 			if (CurrentCarDrivetrain != null && CurrentCarDrivetrain.PSI != 0f && CurrentCarDrivetrain.PSI > 0f && turboGui)
 			{
-				Vector2 dialpos = new Vector2(dialTurboPos.x, dialTurboPos.y * ((!stickTogether[5]) ? 1f : (proportionalSize * 1000f / turboGaugeDialscreenHeight)));
-				gaugeDisplay(needleTurboTex, dialpos, turboGaugeDialscreenWidth, turboGaugeDialscreenHeight, dialTurboWidth, dialTurboHeight, CurrentCarDrivetrain.turboAirPresure, CurrentCarDrivetrain.PSI, topTurboAngle, stopTurboAngle, needleTurboWidth, needleTurboHeight, needleCenterTurbo);
+				Vector2 turboDialPos = new Vector2(dialTurboPos.x, dialTurboPos.y * ((!stickTogether[5]) ? 1f : (proportionalSize * 1000f / turboGaugeDialscreenHeight)));
+				gaugeDisplay(needleTurboTex, turboDialPos, turboGaugeDialscreenWidth, turboGaugeDialscreenHeight, dialTurboWidth, dialTurboHeight, CurrentCarDrivetrain.turboAirPresure, CurrentCarDrivetrain.PSI, topTurboAngle, stopTurboAngle, needleTurboWidth, needleTurboHeight, needleCenterTurbo);
 			}
 			if (analogSpeed)
 			{
-				Vector2 dialpos2 = new Vector2(dialSpeedoPos.x, dialSpeedoPos.y * ((!stickTogether[2]) ? 1f : (proportionalSize * 1000f / speedGaugeDialscreenHeight)));
-				gaugeDisplay(needleSpeedoTex, dialpos2, speedGaugeDialscreenWidth, speedGaugeDialscreenHeight, dialSpeedoWidth, dialSpeedoHeight, speed, topSpeed, topSpeedoAngle, stopSpeedoAngle, needleSpeedoWidth, needleSpeedoHeight, needleCenterSpeedo);
+				Vector2 speedoDialPos = new Vector2(dialSpeedoPos.x, dialSpeedoPos.y * ((!stickTogether[2]) ? 1f : (proportionalSize * 1000f / speedGaugeDialscreenHeight)));
+				gaugeDisplay(needleSpeedoTex, speedoDialPos, speedGaugeDialscreenWidth, speedGaugeDialscreenHeight, dialSpeedoWidth, dialSpeedoHeight, speed, topSpeed, topSpeedoAngle, stopSpeedoAngle, needleSpeedoWidth, needleSpeedoHeight, needleCenterSpeedo);
 			}
 			if (analogTachoGauge)
 			{
-				Vector2 dialpos3 = new Vector2(dialAcceloPos.x, dialAcceloPos.y * ((!stickTogether[4]) ? 1f : (proportionalSize * 1000f / rpmGaugeDialscreenHeight)));
-				gaugeDisplay(needleAcceloTex, dialpos3, rpmGaugeDialscreenWidth, rpmGaugeDialscreenHeight, dialAcceloWidth, dialAcceloHeight, rpms, topRpm, topAcceloAngle, stopAcceloAngle, needleAcceloWidth, needleAcceloHeight, needleCenterAccelo);
+				Vector2 tachoDialPos = new Vector2(dialAcceloPos.x, dialAcceloPos.y * ((!stickTogether[4]) ? 1f : (proportionalSize * 1000f / rpmGaugeDialscreenHeight)));
+				gaugeDisplay(needleAcceloTex, tachoDialPos, rpmGaugeDialscreenWidth, rpmGaugeDialscreenHeight, dialAcceloWidth, dialAcceloHeight, rpms, topRpm, topAcceloAngle, stopAcceloAngle, needleAcceloWidth, needleAcceloHeight, needleCenterAccelo);
 			}
 			if (analogFuelGauge && topFuel != 0f)
 			{
-				Vector2 dialpos4 = new Vector2(dialFuelGaugePos.x, dialFuelGaugePos.y * ((!stickTogether[7]) ? 1f : (proportionalSize * 1000f / fuelGaugeDialscreenHeight)));
-				gaugeDisplay(needleFuelGaugeTex, dialpos4, fuelGaugeDialscreenWidth, fuelGaugeDialscreenHeight, dialFuelGaugeWidth, dialFuelGaugeHeight, fuel, topFuel, topFuelGaugeAngle, stopFuelGaugeAngle, needleFuelGaugeWidth, needleFuelGaugeHeight, needleCenterFuelGauge);
+				Vector2 fuelGaugeDialPos = new Vector2(dialFuelGaugePos.x, dialFuelGaugePos.y * ((!stickTogether[7]) ? 1f : (proportionalSize * 1000f / fuelGaugeDialscreenHeight)));
+				gaugeDisplay(needleFuelGaugeTex, fuelGaugeDialPos, fuelGaugeDialscreenWidth, fuelGaugeDialscreenHeight, dialFuelGaugeWidth, dialFuelGaugeHeight, fuel, topFuel, topFuelGaugeAngle, stopFuelGaugeAngle, needleFuelGaugeWidth, needleFuelGaugeHeight, needleCenterFuelGauge);
 			}
 		}
 	}
 
 	private void gaugeDisplay(Texture2D needleTex, Vector2 dialpos, float dialscreenwidth, float dialscreenheight, float dialWidth, float dialheight, float mainCurrent, float mainTotal, float topAngle, float stopangle, float needleWidth, float needleHeight, Vector2 needleCenter)
 	{
-		Vector2 vector = new Vector2(dialpos.x * dialscreenwidth + dialWidth * proportionalSize / 2f, (1f - dialpos.y) * dialscreenheight + dialheight * proportionalSize / 2f);
-		Matrix4x4 matrix = GUI.matrix;
-		float num = mainCurrent / mainTotal;
-		float a = Mathf.Lerp(stopangle, topAngle, num);
-		GUIUtility.RotateAroundPivot(a, vector);
-		GUI.DrawTexture(new Rect(vector.x - needleWidth * proportionalSize / needleCenter.x, vector.y - needleHeight * proportionalSize / needleCenter.y, needleWidth * proportionalSize, needleHeight * proportionalSize), needleTex);
-		GUI.matrix = matrix;
+		Vector2 pivot = new Vector2(dialpos.x * dialscreenwidth + dialWidth * proportionalSize / 2f, (1f - dialpos.y) * dialscreenheight + dialheight * proportionalSize / 2f);
+		Matrix4x4 savedMatrix = GUI.matrix;
+		float fraction = mainCurrent / mainTotal;
+		float angle = Mathf.Lerp(stopangle, topAngle, fraction);
+		GUIUtility.RotateAroundPivot(angle, pivot);
+		GUI.DrawTexture(new Rect(pivot.x - needleWidth * proportionalSize / needleCenter.x, pivot.y - needleHeight * proportionalSize / needleCenter.y, needleWidth * proportionalSize, needleHeight * proportionalSize), needleTex);
+		GUI.matrix = savedMatrix;
 	}
 
 	public void createAccelGui()
@@ -634,7 +634,7 @@ public class IRDSCarGUI : MonoBehaviour
 
 	public void CreateTiresGui()
 	{
-		if ((bool)tireTexture)
+		if (tireTexture)
 		{
 			tireColor = new Color[4];
 			for (int i = 0; i < 4; i++)
@@ -654,15 +654,15 @@ public class IRDSCarGUI : MonoBehaviour
 			}
 			if (Tire != null && Tire.Length > 0 && Tire[0].texture != null)
 			{
-				tireScreenWidth = (float)Screen.width - (float)Tire[0].texture.width * (tireSize * proportionalSize);
-				tireScreenHeight = (float)Screen.height - (float)Tire[0].texture.height * (tireSize * proportionalSize);
+				tireScreenWidth = Screen.width - Tire[0].texture.width * (tireSize * proportionalSize);
+				tireScreenHeight = Screen.height - Tire[0].texture.height * (tireSize * proportionalSize);
 			}
 			if (Tire.Length >= 4)
 			{
-				Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-				Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+				Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+				Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
 			}
 		}
 		else if (Tire.Length >= 4)
@@ -745,10 +745,10 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		if (Tire.Length >= 4)
 		{
-			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
-			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + (float)tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - (float)tireTexture.height * tireSize * proportionalSize, (float)tireTexture.width * tireSize * proportionalSize, (float)tireTexture.height * tireSize * proportionalSize);
+			Tire[0].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[1].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[2].pixelInset = new Rect(tirePos.x * tireScreenWidth, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
+			Tire[3].pixelInset = new Rect(tirePos.x * tireScreenWidth + tireTexture.width * tireSize * proportionalSize, tirePos.y * ((!stickTogether[8]) ? 1f : (proportionalSize * 1000f / tireScreenHeight)) * tireScreenHeight - tireTexture.height * tireSize * proportionalSize, tireTexture.width * tireSize * proportionalSize, tireTexture.height * tireSize * proportionalSize);
 		}
 	}
 
@@ -767,10 +767,10 @@ public class IRDSCarGUI : MonoBehaviour
 		fuelBarDialscreenHeight = sceneScreen.y - dialFuelHeight * proportionalSize;
 		fuelGaugeDialscreenWidth = sceneScreen.x - dialFuelGaugeWidth * proportionalSize;
 		fuelGaugeDialscreenHeight = sceneScreen.y - dialFuelGaugeHeight * proportionalSize;
-		if ((bool)Tire[0].texture)
+		if (Tire[0].texture)
 		{
-			tireScreenWidth = sceneScreen.x - (float)Tire[0].texture.width * tireSize * proportionalSize;
-			tireScreenHeight = sceneScreen.y - (float)Tire[0].texture.height * tireSize * proportionalSize;
+			tireScreenWidth = sceneScreen.x - Tire[0].texture.width * tireSize * proportionalSize;
+			tireScreenHeight = sceneScreen.y - Tire[0].texture.height * tireSize * proportionalSize;
 		}
 		gearScreenWidth = sceneScreen.x;
 		gearScreenHeight = sceneScreen.y;
@@ -816,18 +816,16 @@ public class IRDSCarGUI : MonoBehaviour
 		}
 		if (tireGui)
 		{
-			GUITexture[] tire = Tire;
-			foreach (GUITexture gUITexture in tire)
+			foreach (GUITexture tire in Tire)
 			{
-				gUITexture.enabled = true;
+				tire.enabled = true;
 			}
 		}
 		else
 		{
-			GUITexture[] tire2 = Tire;
-			foreach (GUITexture gUITexture2 in tire2)
+			foreach (GUITexture tire in Tire)
 			{
-				gUITexture2.enabled = false;
+				tire.enabled = false;
 			}
 		}
 		if (analogBarFuel)
@@ -873,10 +871,9 @@ public class IRDSCarGUI : MonoBehaviour
 		tachoBar.enabled = false;
 		tachoBarBK.enabled = false;
 		tachoGauge.enabled = false;
-		GUITexture[] tire = Tire;
-		foreach (GUITexture gUITexture in tire)
+		foreach (GUITexture tire in Tire)
 		{
-			gUITexture.enabled = false;
+			tire.enabled = false;
 		}
 		fuelBar.enabled = false;
 		fuelBarBK.enabled = false;
@@ -885,7 +882,7 @@ public class IRDSCarGUI : MonoBehaviour
 		turboGauge.enabled = false;
 	}
 
-	private void SaveOrignialSettings()
+	private void SaveOriginalSettings()
 	{
 		originalHUDSettings.gearOffSetX = gearOffSetX;
 		originalHUDSettings.gearOffSetY = gearOffSetY;
@@ -1003,7 +1000,7 @@ public class IRDSCarGUI : MonoBehaviour
 		GearfontSize = carHud.GearfontSize;
 		gearColor = carHud.gearColor;
 		Gear.font = carHud.gearFont;
-		if ((bool)carHud.gearFont)
+		if (carHud.gearFont)
 		{
 			Gear.material = carHud.gearFont.material;
 		}
@@ -1017,7 +1014,7 @@ public class IRDSCarGUI : MonoBehaviour
 		speedfontSize = carHud.speedfontSize;
 		speedColor = carHud.speedColor;
 		speedOBJ.font = carHud.speedFont;
-		if ((bool)carHud.speedFont)
+		if (carHud.speedFont)
 		{
 			speedOBJ.material = carHud.speedFont.material;
 		}

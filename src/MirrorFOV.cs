@@ -3,9 +3,7 @@
 /// Camera component.
 /// </summary>
 public class MirrorFOV : UnityEngine.MonoBehaviour {
-    public MirrorFOV() {
-    }
     private void Update() {
-        base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = ((UnityEngine.Component)base.transform.parent).gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
+        base.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView = base.transform.parent.gameObject.GetComponent<UnityEngine.Camera>().fieldOfView;
     }
 }
