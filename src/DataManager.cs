@@ -7,7 +7,7 @@
 public class DataManager : BaseDataManager {
     public const int globalMaxPacks = 3;
     public const int levelsPerPack = 6;
-    public const int globablTotalLevels = 18;
+    public const int globalTotalLevels = 18;
     internal bool isMenuActive;
     internal bool isMoreGamesActive;
     internal int currentPack;
