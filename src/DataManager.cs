@@ -22,7 +22,7 @@ public class DataManager : BaseDataManager {
         get {
             // Reads the instance kept by the persistent singleton base and casts it to this
             // subclass.
-            return (DataManager)(object)CustomUnitySingletonPersistent<BaseDataManager>._instance;
+            return (DataManager)CustomUnitySingletonPersistent<BaseDataManager>._instance;
         }
     }
     /// <summary>
@@ -90,7 +90,7 @@ public class DataManager : BaseDataManager {
                     totals += persistentObject.starsLevels[i];
                 }
             }
-            return (decimal)totals;
+            return totals;
         }
     }
     public void unlockLockedCar() {
@@ -168,10 +168,9 @@ public class DataManager : BaseDataManager {
         if (!persistentObject.analyticsUserType) {
             persistentObject.analyticsUserType = true;
             AnalyticsManager analytics = CustomUnitySingletonPersistent<AnalyticsManager>.Instance;
-            string param = "Spender";
             System.Collections.Generic.Dictionary<string, object> paramObject = new System.Collections.Generic.Dictionary<string, object>();
-            paramObject.Add("Spender", (object)1);
-            analytics.SendEventHit(param, paramObject);
+            paramObject.Add("Spender", 1);
+            analytics.SendEventHit("Spender", paramObject);
         }
     }
     public int getLevelNormal(int i) {
