@@ -16,7 +16,7 @@ public class SeltetorGoogleAnalytics : PersistentLocalSingleton<SeltetorGoogleAn
 	string trackingIDTest = "UA-XXXXXXXX-2";
 	
 	string prevExceptionLogString = string.Empty;
-	string prevExceptionStrackTrace = string.Empty;
+	string prevExceptionStackTrace = string.Empty;
 	
 	static int getPOSIXTime()
 	{
@@ -152,11 +152,11 @@ public class SeltetorGoogleAnalytics : PersistentLocalSingleton<SeltetorGoogleAn
 			// but that'll be corrected when the app is next updated/released.
 			gua.cancelHit();
 			
-			if (!prevExceptionLogString.Equals(logString) || !prevExceptionStrackTrace.Equals(stackTrace))
+			if (!prevExceptionLogString.Equals(logString) || !prevExceptionStackTrace.Equals(stackTrace))
 				gua.sendExceptionHit("(" + type + ")" + logString + ":\n" + stackTrace, isFatal );
 			
 			prevExceptionLogString = logString != null ? logString : string.Empty;
-			prevExceptionStrackTrace = stackTrace != null ? stackTrace : string.Empty;
+			prevExceptionStackTrace = stackTrace != null ? stackTrace : string.Empty;
 		}
 	}
 	
