@@ -30,7 +30,7 @@ public class LocalizationPanel : MonoBehaviour {
 				if(languages[i]==DataManager.Instance.persistentObject.currentLanguage){
 					// Scrolls toward the current language, where 1 is the top; for example, index
 					// 2 of 10 gives 0.8.
-					table.GetComponentInParent<ScrollRect>().verticalNormalizedPosition=1f-((float)i/(float)table.number);
+					table.GetComponentInParent<ScrollRect>().verticalNormalizedPosition=1f-((float)i/table.number);
 				}
 
 				// A copy made in each iteration, because a lambda that captured i itself would see

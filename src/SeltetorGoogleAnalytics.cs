@@ -106,7 +106,7 @@ public class SeltetorGoogleAnalytics : PersistentLocalSingleton<SeltetorGoogleAn
 				sendSystemInfoEvent(eventCategory, "GraphicsDeviceVendorID", SystemInfo.graphicsDeviceVendorID.ToString(), SystemInfo.graphicsDeviceVendorID );
 				sendSystemInfoEvent(eventCategory, "GraphicsDeviceVersion", SystemInfo.graphicsDeviceVersion );
 				sendSystemInfoEvent(eventCategory, "GraphicsShaderLevel", SystemInfo.graphicsShaderLevel.ToString(), SystemInfo.graphicsShaderLevel );
-				sendSystemInfoEvent(eventCategory, "GraphicsMultiThreaded", SystemInfo.graphicsMultiThreaded ? "yes" : "no", SystemInfo.graphicsMultiThreaded ? (int)1 : 0 );
+				sendSystemInfoEvent(eventCategory, "GraphicsMultiThreaded", SystemInfo.graphicsMultiThreaded ? "yes" : "no", SystemInfo.graphicsMultiThreaded ? 1 : 0 );
 				
 				// device
 				sendSystemInfoEvent(eventCategory, "DeviceType", SystemInfo.deviceType.ToString() );

@@ -257,7 +257,7 @@ namespace UnityEngine.UI.Extensions
 
 			int maxOffset = newXPosition + (offset * -1);
 			
-			_screensContainer.GetComponent<RectTransform> ().offsetMax = new Vector2( (float) maxOffset, 0 );
+			_screensContainer.GetComponent<RectTransform> ().offsetMax = new Vector2( maxOffset, 0 );
 			
 		}
 
