@@ -425,7 +425,7 @@ public static class GoogleSpreadsheetUtils
             yield return null;
         }
         CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.loadAdCodes();
-        while (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.isAdCodedLoading)
+        while (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.isLoadingAdCodes)
         {
             yield return null;
         }

@@ -52,10 +52,10 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	internal string unityAdsid;
 	internal string FBAdsid;
 
-    internal bool isAdCodedLoading;
+    internal bool isLoadingAdCodes;
 
     public void loadAdCodes() {
-        isAdCodedLoading = true;
+        isLoadingAdCodes = true;
         StartCoroutine(loadAdCodesEnum());
     }
 
@@ -81,7 +81,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
             print("Zenmerex Games adMobInterstitial"+CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.adMobInterstitial.platformValue);
             print("Zenmerex Games unityAds"+CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.unityAds.platformValue);
         }
-        isAdCodedLoading=false;
+        isLoadingAdCodes=false;
     }
 
 	public void showad() {
