@@ -42,7 +42,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	internal UnityEngine.UI.Image instImage;
 	internal GameObject instcanvas;
 	
-	string blink;
+	string bannerLink;
 	string spotid;
 	string adid;
 	internal string[] addcompany;
@@ -191,7 +191,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	{
 		WWW www = new WWW(houseadslink+"/loadbanner.php?clicked=1&spotid="+spotid+"&adid="+adid+"&bid="+CustomUnitySingletonPersistent<LocalDataManager>.Instance.bundleId+"&deviceid="+SystemInfo.deviceUniqueIdentifier);
 		yield return www;
-		Application.OpenURL(blink);
+		Application.OpenURL(bannerLink);
 		closenow();
 	}
 
@@ -268,7 +268,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		
 		spotid=bannerinfo[0].SelectSingleNode("spotid").InnerText;
 		adid=bannerinfo[0].SelectSingleNode("adid").InnerText;
-		blink=bannerinfo[0].SelectSingleNode("link").InnerText;
+		bannerLink=bannerinfo[0].SelectSingleNode("link").InnerText;
 			DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			var cur_time = (System.DateTime.UtcNow - epochStart).TotalSeconds;
 			PlayerPrefs.SetInt("vginstshowtimeout",(int)cur_time+int.Parse(bannerinfo[0].SelectSingleNode("showtimeout").InnerText)*60);
