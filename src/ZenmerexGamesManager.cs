@@ -45,7 +45,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	string bannerLink;
 	string spotid;
 	string adid;
-	internal string[] addcompany;
+	internal string[] adCompanies;
 	internal int adcounter;
 	
 	internal string admobAdsid;
@@ -208,9 +208,9 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		print("installcheck "+admobAdsid);
 		unityAdsid=bannerinfo[0].SelectSingleNode("adunityid").InnerXml;
 		FBAdsid=bannerinfo[0].SelectSingleNode("adfbid").InnerXml;
-		addcompany=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
+		adCompanies=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
 		
-		showadcompany = int.Parse(addcompany[0]);
+		showadcompany = int.Parse(adCompanies[0]);
 		closenow();
 	}
 	
@@ -233,9 +233,9 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		
 		
 		
-		addcompany=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
+		adCompanies=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
 
-		showadcompany = int.Parse(addcompany[0]);
+		showadcompany = int.Parse(adCompanies[0]);
 
 
 		admobAdsid=bannerinfo[0].SelectSingleNode("adadmobid").InnerXml;
@@ -351,14 +351,14 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	internal int adcountern = 0;
 	public void nextcompany()
 	{
-        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany==null)
+        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies==null)
             return;
-		if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany.Length>1)
+		if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length>1)
 		{
 			adccounter++;
-			if (adccounter>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany.Length)
+			if (adccounter>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length)
 				adccounter=0;
-			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany[adccounter]));
+			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies[adccounter]));
 		}
 	}
 
