@@ -355,15 +355,15 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
             return;
 		if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length>1)
 		{
-			adccounter++;
-			if (adccounter>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length)
-				adccounter=0;
-			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies[adccounter]));
+			adCompanyIndex++;
+			if (adCompanyIndex>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length)
+				adCompanyIndex=0;
+			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies[adCompanyIndex]));
 		}
 	}
 
 	//VERSION 2.0 - Prewarm ads
-	int adccounter=0;
+	int adCompanyIndex=0;
 	public void prewarm_ads() {
 		StartCoroutine(Delay_ads(ad_reload_time));
 	}
