@@ -348,7 +348,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	}
 
 	// VERSION 2.0 - next company
-	internal int adcountern = 0;
+	internal int adRequestCount = 0;
 	public void nextcompany()
 	{
         if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies==null)
@@ -388,10 +388,10 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	
 	public void LoadAd () {
 
-        adcountern++;
-        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adcounter<=adcountern)
+        adRequestCount++;
+        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adcounter<=adRequestCount)
         {
-        adcountern = 0;
+        adRequestCount = 0;
 		switch(Priority_Ad) {
 		case 1:
 				show_admob();
