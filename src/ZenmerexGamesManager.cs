@@ -10,7 +10,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 
     private int getTime {
         get {
-            return (int)(DateTime.UtcNow - epochStart).TotalSeconds;;
+            return (int)(DateTime.UtcNow - epochStart).TotalSeconds;
         }
     }
 
@@ -269,7 +269,6 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		spotid=bannerinfo[0].SelectSingleNode("spotid").InnerText;
 		adid=bannerinfo[0].SelectSingleNode("adid").InnerText;
 		bannerLink=bannerinfo[0].SelectSingleNode("link").InnerText;
-			DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			var cur_time = (System.DateTime.UtcNow - epochStart).TotalSeconds;
 			PlayerPrefs.SetInt("vginstshowtimeout",(int)cur_time+int.Parse(bannerinfo[0].SelectSingleNode("showtimeout").InnerText)*60);
 		
@@ -436,7 +435,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 
     public void show_page_ad()
     {
-        GameObject newAd = Instantiate(Resources.Load("vg_ownpagead")) as GameObject;
+        Instantiate(Resources.Load("vg_ownpagead"));
     }
 	
 	public void show_unityads() {
