@@ -9,7 +9,7 @@ public static class GoogleSpreadsheetUtils
     [Serializable]
     public class ContainerDataCollection
     {
-        public GoogleSpreadsheetUtils.ContainerData[] container = new GoogleSpreadsheetUtils.ContainerData[0];
+        public ContainerData[] container = new ContainerData[0];
         // Helper array for more languages.
         public Dictionary<string, string>[] dictionary = new Dictionary<string, string>[0];
 
@@ -44,7 +44,7 @@ public static class GoogleSpreadsheetUtils
             ERROR
         }
 
-        public GoogleSpreadsheetUtils.GetDataResult.EndStatus status;
+        public GetDataResult.EndStatus status;
 
         public string responseString = string.Empty;
     }
@@ -56,11 +56,11 @@ public static class GoogleSpreadsheetUtils
 
     private static float maxWaitTime = 20f;
 
-    private static bool checkLoadedWWW(GoogleSpreadsheetUtils.GetDataResult result, WWW www, float elapsedTime)
+    private static bool checkLoadedWWW(GetDataResult result, WWW www, float elapsedTime)
     {
         if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.IndexOf("<!DOCTYPE html>", StringComparison.Ordinal) == 0)
         {
-            result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
+            result.status = GetDataResult.EndStatus.ERROR;
             if (Debug.isDebugBuild)
             {
                 Debug.Log("Connection error after" + elapsedTime + "seconds: " + www.error);
@@ -68,7 +68,7 @@ public static class GoogleSpreadsheetUtils
         }
         else if (www.text == "\"Incorrect Password.\"")
         {
-            result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
+            result.status = GetDataResult.EndStatus.ERROR;
             if (Debug.isDebugBuild)
             {
                 Debug.Log("Connection error: Incorrect Password.");
@@ -76,10 +76,10 @@ public static class GoogleSpreadsheetUtils
         }
         else
         {
-            result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.SUCCESS;
+            result.status = GetDataResult.EndStatus.SUCCESS;
             result.responseString = www.text;
         }
-        return result.status == GoogleSpreadsheetUtils.GetDataResult.EndStatus.SUCCESS;
+        return result.status == GetDataResult.EndStatus.SUCCESS;
     }
 
     public static void parseGeneralSettings(object mObject, string arrayData)
@@ -89,12 +89,12 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"container\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
-                GoogleSpreadsheetUtils.ContainerData[] container = containers.container;
+                ContainerData[] container = containers.container;
                 for (int j = 0; j < container.Length; j++)
                 {
-                    GoogleSpreadsheetUtils.ContainerData container2 = container[j];
+                    ContainerData container2 = container[j];
                     Utils.SetField(mObject, container2.key, container2.value);
                 }
             }
@@ -119,12 +119,12 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"container\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
-                GoogleSpreadsheetUtils.ContainerData[] container = containers.container;
+                ContainerData[] container = containers.container;
                 for (int j = 0; j < container.Length; j++)
                 {
-                    GoogleSpreadsheetUtils.ContainerData container2 = container[j];
+                    ContainerData container2 = container[j];
                     Utils.SetField(mObject, container2.key, new LocalDataObject.PlatformValues
                     {
                         googlePlay = container2.googlePlay,
@@ -153,7 +153,7 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"container\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
                 List<LocalDataObject.StoreSettings.GameCurrency> dPackList = new List<LocalDataObject.StoreSettings.GameCurrency>();
                 List<LocalDataObject.StoreSettings.GameCurrency> cPackList = new List<LocalDataObject.StoreSettings.GameCurrency>();
@@ -181,7 +181,7 @@ public static class GoogleSpreadsheetUtils
                     }
                     else
                     {
-                        GoogleSpreadsheetUtils.ContainerData container = containers.container[j];
+                        ContainerData container = containers.container[j];
                         Utils.SetField(storeSettings, container.key, container.value1);
                     }
                 }
@@ -210,7 +210,7 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"container\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
 
                 LocalDataObject.LocalItemsSettings.ItemPrices[] prices = (new LocalDataObject.LocalItemsSettings.ItemPrices[containers.container.Length]);
@@ -246,7 +246,7 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"container\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
 
                 array = new List<LocalDataObject.CrossPromotionSettings.GameThumb>();
@@ -279,7 +279,7 @@ public static class GoogleSpreadsheetUtils
             try
             {
                 arrayData = "{\"dictionary\":" + arrayData + "}";
-                GoogleSpreadsheetUtils.ContainerDataCollection containers = new GoogleSpreadsheetUtils.ContainerDataCollection();
+                ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
 
                 for (int i = 0; i < containers.dictionary.Length; i++)
@@ -322,13 +322,13 @@ public static class GoogleSpreadsheetUtils
         }
     }
 
-    public static void getDataFromSpreadsheet(MonoBehaviour monoBehaviour, int indexString, string worksheetName, string spreadsheetId, string spreadsheetPass, Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    public static void getDataFromSpreadsheet(MonoBehaviour monoBehaviour, int indexString, string worksheetName, string spreadsheetId, string spreadsheetPass, Action<GetDataResult> endAction)
     {
-        GoogleSpreadsheetUtils.GetDataResult result = new GoogleSpreadsheetUtils.GetDataResult();
+        GetDataResult result = new GetDataResult();
         if (string.IsNullOrEmpty(spreadsheetId) || string.IsNullOrEmpty(spreadsheetPass) || string.IsNullOrEmpty(worksheetName))
         {
             Debug.Log("Some");
-            result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
+            result.status = GetDataResult.EndStatus.ERROR;
             endAction(result);
         }
         else
@@ -336,37 +336,37 @@ public static class GoogleSpreadsheetUtils
             string connectionString = webServiceUrl + "?ssid=" + spreadsheetId + "&sheet=" + worksheetName + "&pass=" + spreadsheetPass + "&action=GetData";
             if (Application.isPlaying)
             {
-                monoBehaviour.StartCoroutine(GoogleSpreadsheetUtils.loadDataFromWWW(indexString, connectionString, result, endAction));
+                monoBehaviour.StartCoroutine(loadDataFromWWW(indexString, connectionString, result, endAction));
             }
             else
             {
-                GoogleSpreadsheetUtils.loadDataFromWWWonEditor(monoBehaviour, indexString, connectionString, result, endAction);
+                loadDataFromWWWonEditor(monoBehaviour, indexString, connectionString, result, endAction);
             }
         }
     }
 
-    private static void loadDataFromWWWonEditor(MonoBehaviour monoBehaviour, int indexString, string connectionString, GoogleSpreadsheetUtils.GetDataResult result, Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    private static void loadDataFromWWWonEditor(MonoBehaviour monoBehaviour, int indexString, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
     {
     }
 
-    private static IEnumerator loadDataFromWWW(int indexString, string connectionString, GoogleSpreadsheetUtils.GetDataResult result, Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    private static IEnumerator loadDataFromWWW(int indexString, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
     {
         float elapsedTime = 0f;
         WWW www = new WWW(connectionString);
-        GoogleSpreadsheetUtils.loadQueue.Add(www);
+        loadQueue.Add(www);
         while (!www.isDone)
         {
             elapsedTime += Time.deltaTime;
-            if (elapsedTime >= GoogleSpreadsheetUtils.maxWaitTime)
+            if (elapsedTime >= maxWaitTime)
             {
                 Debug.Log("Max wait time reached, connection aborted.");
-                result.status = GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR;
-                GoogleSpreadsheetUtils.loadQueue.Remove(www);
+                result.status = GetDataResult.EndStatus.ERROR;
+                loadQueue.Remove(www);
                 break;
             }
             yield return null;
         }
-        if (GoogleSpreadsheetUtils.checkLoadedWWW(result, www, elapsedTime))
+        if (checkLoadedWWW(result, www, elapsedTime))
         {
             Utils.AddAt(CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings, indexString, result.responseString);
         }
@@ -382,44 +382,44 @@ public static class GoogleSpreadsheetUtils
         endAction(result);
     }
 
-    public static void onEndLoadData(MonoBehaviour monoBehaviour, Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    public static void onEndLoadData(MonoBehaviour monoBehaviour, Action<GetDataResult> endAction)
     {
         if (Application.isPlaying)
         {
-            monoBehaviour.StartCoroutine(GoogleSpreadsheetUtils.onEndLoad(endAction));
+            monoBehaviour.StartCoroutine(onEndLoad(endAction));
         }
         else
         {
-            GoogleSpreadsheetUtils.onEndLoadEditor(endAction);
+            onEndLoadEditor(endAction);
         }
     }
 
-    private static void onEndLoadEditor(Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    private static void onEndLoadEditor(Action<GetDataResult> endAction)
     {
     }
 
-    private static IEnumerator onEndLoad(Action<GoogleSpreadsheetUtils.GetDataResult> endAction)
+    private static IEnumerator onEndLoad(Action<GetDataResult> endAction)
     {
-        GoogleSpreadsheetUtils.GetDataResult getDataResult = new GoogleSpreadsheetUtils.GetDataResult();
+        GetDataResult getDataResult = new GetDataResult();
         bool isLoading = true;
         while (isLoading)
         {
             isLoading = false;
-            int i = GoogleSpreadsheetUtils.loadQueue.Count - 1;
+            int i = loadQueue.Count - 1;
             while (i >= 0)
             {
-                WWW www = GoogleSpreadsheetUtils.loadQueue[i];
+                WWW www = loadQueue[i];
                 if (!www.isDone)
                 {
                     isLoading = true;
                     break;
                 }
-                if (!GoogleSpreadsheetUtils.checkLoadedWWW(getDataResult, www, 0f))
+                if (!checkLoadedWWW(getDataResult, www, 0f))
                 {
-                    GoogleSpreadsheetUtils.loadQueue.RemoveAt(i);
+                    loadQueue.RemoveAt(i);
                     break;
                 }
-                GoogleSpreadsheetUtils.loadQueue.RemoveAt(i);
+                loadQueue.RemoveAt(i);
                 i--;
             }
             yield return null;
