@@ -82,7 +82,7 @@ public static class GoogleSpreadsheetUtils
         return result.status == GetDataResult.EndStatus.SUCCESS;
     }
 
-    public static void parseGeneralSettings(object mObject, string arrayData)
+    public static void parseGeneralSettings(object target, string arrayData)
     {
         if (!string.IsNullOrEmpty(arrayData))
         {
@@ -95,7 +95,7 @@ public static class GoogleSpreadsheetUtils
                 for (int j = 0; j < container.Length; j++)
                 {
                     ContainerData container2 = container[j];
-                    Utils.SetField(mObject, container2.key, container2.value);
+                    Utils.SetField(target, container2.key, container2.value);
                 }
             }
             catch (Exception ex)
@@ -112,7 +112,7 @@ public static class GoogleSpreadsheetUtils
         }
     }
 
-    public static void parseAdCodes(object mObject, string arrayData)
+    public static void parseAdCodes(object target, string arrayData)
     {
         if (!string.IsNullOrEmpty(arrayData))
         {
@@ -125,7 +125,7 @@ public static class GoogleSpreadsheetUtils
                 for (int j = 0; j < container.Length; j++)
                 {
                     ContainerData container2 = container[j];
-                    Utils.SetField(mObject, container2.key, new LocalDataObject.PlatformValues
+                    Utils.SetField(target, container2.key, new LocalDataObject.PlatformValues
                     {
                         googlePlay = container2.googlePlay,
                         iTunes = container2.iTunes
