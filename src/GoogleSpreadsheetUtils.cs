@@ -91,11 +91,11 @@ public static class GoogleSpreadsheetUtils
                 arrayData = "{\"container\":" + arrayData + "}";
                 ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
-                ContainerData[] container = containers.container;
-                for (int j = 0; j < container.Length; j++)
+                ContainerData[] rows = containers.container;
+                for (int j = 0; j < rows.Length; j++)
                 {
-                    ContainerData container2 = container[j];
-                    Utils.SetField(target, container2.key, container2.value);
+                    ContainerData row = rows[j];
+                    Utils.SetField(target, row.key, row.value);
                 }
             }
             catch (Exception ex)
@@ -121,14 +121,14 @@ public static class GoogleSpreadsheetUtils
                 arrayData = "{\"container\":" + arrayData + "}";
                 ContainerDataCollection containers = new ContainerDataCollection();
                 JsonConvert.PopulateObject(arrayData, containers);
-                ContainerData[] container = containers.container;
-                for (int j = 0; j < container.Length; j++)
+                ContainerData[] rows = containers.container;
+                for (int j = 0; j < rows.Length; j++)
                 {
-                    ContainerData container2 = container[j];
-                    Utils.SetField(target, container2.key, new LocalDataObject.PlatformValues
+                    ContainerData row = rows[j];
+                    Utils.SetField(target, row.key, new LocalDataObject.PlatformValues
                     {
-                        googlePlay = container2.googlePlay,
-                        iTunes = container2.iTunes
+                        googlePlay = row.googlePlay,
+                        iTunes = row.iTunes
                     });
                 }
             }
@@ -181,8 +181,8 @@ public static class GoogleSpreadsheetUtils
                     }
                     else
                     {
-                        ContainerData container = containers.container[j];
-                        Utils.SetField(storeSettings, container.key, container.value1);
+                        ContainerData row = containers.container[j];
+                        Utils.SetField(storeSettings, row.key, row.value1);
                     }
                 }
 
