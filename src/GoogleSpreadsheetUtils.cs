@@ -322,7 +322,7 @@ public static class GoogleSpreadsheetUtils
         }
     }
 
-    public static void getDataFromSpreadsheet(MonoBehaviour monoBehaviour, int indexString, string worksheetName, string spreadsheetId, string spreadsheetPass, Action<GetDataResult> endAction)
+    public static void getDataFromSpreadsheet(MonoBehaviour monoBehaviour, int stringIndex, string worksheetName, string spreadsheetId, string spreadsheetPass, Action<GetDataResult> endAction)
     {
         GetDataResult result = new GetDataResult();
         if (string.IsNullOrEmpty(spreadsheetId) || string.IsNullOrEmpty(spreadsheetPass) || string.IsNullOrEmpty(worksheetName))
@@ -336,20 +336,20 @@ public static class GoogleSpreadsheetUtils
             string connectionString = webServiceUrl + "?ssid=" + spreadsheetId + "&sheet=" + worksheetName + "&pass=" + spreadsheetPass + "&action=GetData";
             if (Application.isPlaying)
             {
-                monoBehaviour.StartCoroutine(loadDataFromWWW(indexString, connectionString, result, endAction));
+                monoBehaviour.StartCoroutine(loadDataFromWWW(stringIndex, connectionString, result, endAction));
             }
             else
             {
-                loadDataFromWWWonEditor(monoBehaviour, indexString, connectionString, result, endAction);
+                loadDataFromWWWonEditor(monoBehaviour, stringIndex, connectionString, result, endAction);
             }
         }
     }
 
-    private static void loadDataFromWWWonEditor(MonoBehaviour monoBehaviour, int indexString, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
+    private static void loadDataFromWWWonEditor(MonoBehaviour monoBehaviour, int stringIndex, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
     {
     }
 
-    private static IEnumerator loadDataFromWWW(int indexString, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
+    private static IEnumerator loadDataFromWWW(int stringIndex, string connectionString, GetDataResult result, Action<GetDataResult> endAction)
     {
         float elapsedTime = 0f;
         WWW www = new WWW(connectionString);
@@ -368,15 +368,15 @@ public static class GoogleSpreadsheetUtils
         }
         if (checkLoadedWWW(result, www, elapsedTime))
         {
-            Utils.AddAt(CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings, indexString, result.responseString);
+            Utils.AddAt(CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings, stringIndex, result.responseString);
         }
-        else if (CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings != null && CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings.Count > indexString)
+        else if (CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings != null && CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings.Count > stringIndex)
         {
-            result.responseString = CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings[indexString];
+            result.responseString = CustomUnitySingletonPersistent<BaseDataManager>.Instance.persistentObject.localDataStrings[stringIndex];
         }
         else
         {
-            result.responseString = ((indexString >= CustomUnitySingletonPersistent<LocalDataManager>.Instance.localDataStrings.Count) ? string.Empty : CustomUnitySingletonPersistent<LocalDataManager>.Instance.localDataStrings[indexString]);
+            result.responseString = ((stringIndex >= CustomUnitySingletonPersistent<LocalDataManager>.Instance.localDataStrings.Count) ? string.Empty : CustomUnitySingletonPersistent<LocalDataManager>.Instance.localDataStrings[stringIndex]);
         }
 
         endAction(result);
