@@ -9,7 +9,7 @@ public class NextCar : MonoBehaviour
 {
     public GameObject[] cars;
 
-    private int i;
+    private int carIndex;
 
     private void OnGUI()
     {
@@ -27,21 +27,21 @@ public class NextCar : MonoBehaviour
 
     private void Start()
     {
-        for (i = 0; i < cars.Length; i++)
+        for (carIndex = 0; carIndex < cars.Length; carIndex++)
         {
-            cars[i].gameObject.SetActive(false);
+            cars[carIndex].gameObject.SetActive(false);
         }
 
         cars[0].gameObject.SetActive(true);
-        i = 0;
+        carIndex = 0;
     }
 
     private void SelectNext()
     {
-        cars[i].gameObject.SetActive(false);
+        cars[carIndex].gameObject.SetActive(false);
         // Wraps around: with three cars the index goes 0, 1, 2 and then back to 0.
-        i = i == cars.Length - 1 ? 0 : i + 1;
-        cars[i].gameObject.SetActive(true);
+        carIndex = carIndex == cars.Length - 1 ? 0 : carIndex + 1;
+        cars[carIndex].gameObject.SetActive(true);
     }
 
     public void clickStart()
