@@ -31,11 +31,11 @@ public class UnScaledTime : CustomUnitySingletonPersistent<UnScaledTime> {
 		}
 	}
 	void Update() {
-		float temptime = Time.realtimeSinceStartup;
+		float now = Time.realtimeSinceStartup;
 		// The gap is clamped to 0..1, so a 3 s stall reports 1. The first frame, with time still
 		// 0, also reports at most 1.
-		deltaTime = Mathf.Clamp01(temptime - time);
-		time = temptime;
+		deltaTime = Mathf.Clamp01(now - time);
+		time = now;
 	}
 	public void setDelay (float delay, System.Action onComplete) {
 		StartCoroutine (doSomethingInAWhile (delay, onComplete));
