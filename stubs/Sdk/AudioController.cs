@@ -13,13 +13,13 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBe
 
 	public static T Instance {
 		get {
-			if ((UnityEngine.Object)instance == null) instance = FindObjectOfType<T>();
+			if (instance == null) instance = FindObjectOfType<T>();
 			return instance;
 		}
 	}
 
 	public static bool DoesInstanceExist () {
-		return (UnityEngine.Object)Instance != null;
+		return Instance != null;
 	}
 }
 

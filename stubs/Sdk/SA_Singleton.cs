@@ -9,9 +9,9 @@ public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 
 	public static T Instance {
 		get {
-			if ((Object)instance == null) {
+			if (instance == null) {
 				instance = FindObjectOfType<T>();
-				if ((Object)instance == null) {
+				if (instance == null) {
 					GameObject go = new GameObject(typeof(T).Name);
 					DontDestroyOnLoad(go);
 					instance = go.AddComponent<T>();

@@ -67,7 +67,7 @@ namespace UnityEngine {
 			if (ma < kEpsilon || mb < kEpsilon) return Lerp(a, b, t);
 			Vector3 na = a / ma, nb = b / mb;
 			float len = ma + (mb - ma) * t;
-			double dot = Math.Max(-1.0, Math.Min(1.0, (double)Dot(na, nb)));
+			double dot = Math.Max(-1.0, Math.Min(1.0, Dot(na, nb)));
 			double theta = Math.Acos(dot);
 			if (theta < 1e-6) return Lerp(na, nb, t).normalized * len;
 			Vector3 axis = Cross(na, nb);
