@@ -77,7 +77,6 @@ public class LevelButton : MonoBehaviour
 
 	private int RandomNo()
 	{
-		int randomNum = UnityEngine.Random.Range(2,3);
-		return randomNum;
+		return UnityEngine.Random.Range(2,3);
 	}
 }

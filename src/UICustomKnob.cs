@@ -68,8 +68,7 @@ public class UICustomKnob : BaseUIButtonScript, IBeginDragHandler, IDragHandler,
 	
 	private float CurrentTouchAngle {
 		get{			
-			float angle = 360 / (2 * Mathf.PI) * Mathf.Atan2(knobObject.position.y - currentTouch.y, knobObject.position.x - currentTouch.x);
-			return angle;
+			return 360 / (2 * Mathf.PI) * Mathf.Atan2(knobObject.position.y - currentTouch.y, knobObject.position.x - currentTouch.x);
 		}
 	}
 	
