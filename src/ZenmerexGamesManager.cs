@@ -10,7 +10,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 
     private int getTime {
         get {
-            return (int)(DateTime.UtcNow - epochStart).TotalSeconds;;
+            return (int)(DateTime.UtcNow - epochStart).TotalSeconds;
         }
     }
 
@@ -42,20 +42,20 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	internal UnityEngine.UI.Image instImage;
 	internal GameObject instcanvas;
 	
-	string blink;
+	string bannerLink;
 	string spotid;
 	string adid;
-	internal string[] addcompany;
+	internal string[] adCompanies;
 	internal int adcounter;
 	
 	internal string admobAdsid;
 	internal string unityAdsid;
 	internal string FBAdsid;
 
-    internal bool isAdCodedLoading;
+    internal bool isLoadingAdCodes;
 
     public void loadAdCodes() {
-        isAdCodedLoading = true;
+        isLoadingAdCodes = true;
         StartCoroutine(loadAdCodesEnum());
     }
 
@@ -81,7 +81,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
             print("Zenmerex Games adMobInterstitial"+CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.adMobInterstitial.platformValue);
             print("Zenmerex Games unityAds"+CustomUnitySingletonPersistent<LocalDataManager>.Instance.localData.unityAds.platformValue);
         }
-        isAdCodedLoading=false;
+        isLoadingAdCodes=false;
     }
 
 	public void showad() {
@@ -191,7 +191,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	{
 		WWW www = new WWW(houseadslink+"/loadbanner.php?clicked=1&spotid="+spotid+"&adid="+adid+"&bid="+CustomUnitySingletonPersistent<LocalDataManager>.Instance.bundleId+"&deviceid="+SystemInfo.deviceUniqueIdentifier);
 		yield return www;
-		Application.OpenURL(blink);
+		Application.OpenURL(bannerLink);
 		closenow();
 	}
 
@@ -208,9 +208,9 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		print("installcheck "+admobAdsid);
 		unityAdsid=bannerinfo[0].SelectSingleNode("adunityid").InnerXml;
 		FBAdsid=bannerinfo[0].SelectSingleNode("adfbid").InnerXml;
-		addcompany=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
+		adCompanies=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
 		
-		showadcompany = int.Parse(addcompany[0]);
+		showadcompany = int.Parse(adCompanies[0]);
 		closenow();
 	}
 	
@@ -233,9 +233,9 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		
 		
 		
-		addcompany=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
+		adCompanies=bannerinfo[0].SelectSingleNode("showadcompany").InnerXml.Split(","[0]);
 
-		showadcompany = int.Parse(addcompany[0]);
+		showadcompany = int.Parse(adCompanies[0]);
 
 
 		admobAdsid=bannerinfo[0].SelectSingleNode("adadmobid").InnerXml;
@@ -268,8 +268,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 		
 		spotid=bannerinfo[0].SelectSingleNode("spotid").InnerText;
 		adid=bannerinfo[0].SelectSingleNode("adid").InnerText;
-		blink=bannerinfo[0].SelectSingleNode("link").InnerText;
-			DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		bannerLink=bannerinfo[0].SelectSingleNode("link").InnerText;
 			var cur_time = (System.DateTime.UtcNow - epochStart).TotalSeconds;
 			PlayerPrefs.SetInt("vginstshowtimeout",(int)cur_time+int.Parse(bannerinfo[0].SelectSingleNode("showtimeout").InnerText)*60);
 		
@@ -348,22 +347,22 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	}
 
 	// VERSION 2.0 - next company
-	internal int adcountern = 0;
+	internal int adRequestCount = 0;
 	public void nextcompany()
 	{
-        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany==null)
+        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies==null)
             return;
-		if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany.Length>1)
+		if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length>1)
 		{
-			adccounter++;
-			if (adccounter>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany.Length)
-				adccounter=0;
-			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.addcompany[adccounter]));
+			adCompanyIndex++;
+			if (adCompanyIndex>=CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies.Length)
+				adCompanyIndex=0;
+			change_priority(int.Parse(CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adCompanies[adCompanyIndex]));
 		}
 	}
 
 	//VERSION 2.0 - Prewarm ads
-	int adccounter=0;
+	int adCompanyIndex=0;
 	public void prewarm_ads() {
 		StartCoroutine(Delay_ads(ad_reload_time));
 	}
@@ -388,10 +387,10 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 	
 	public void LoadAd () {
 
-        adcountern++;
-        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adcounter<=adcountern)
+        adRequestCount++;
+        if (CustomUnitySingletonPersistent<ZenmerexGamesManager>.Instance.adcounter<=adRequestCount)
         {
-        adcountern = 0;
+        adRequestCount = 0;
 		switch(Priority_Ad) {
 		case 1:
 				show_admob();
@@ -436,7 +435,7 @@ public class ZenmerexGamesManager : CustomUnitySingletonPersistent<ZenmerexGames
 
     public void show_page_ad()
     {
-        GameObject newAd = Instantiate(Resources.Load("vg_ownpagead")) as GameObject;
+        Instantiate(Resources.Load("vg_ownpagead"));
     }
 	
 	public void show_unityads() {
