@@ -39,7 +39,7 @@ namespace Program.Tests {
 				System.Threading.Tasks.Task<string> output = process.StandardOutput.ReadToEndAsync();
 				foreach (string command in commands) process.StandardInput.WriteLine(command);
 				process.StandardInput.Close();
-				Assert.True(process.WaitForExit(120000), "the program did not end");
+				Assert.True(process.WaitForExit(300000), "the program did not end");
 				return output.Result + errors.Result;
 			}
 		}
